@@ -1,0 +1,324 @@
+using System.Collections.Generic;
+using System.Linq;
+using DalraDor.File;
+using DalraDor.Module;
+using DalraDor.Script;
+using DalraDor.Status;
+using DalraDor.Utility;
+using IronPython.Runtime;
+using UnityEngine;
+
+namespace DalraDor.Develop
+{
+	/// <summary>
+	/// Developer tool hub: connects the debug views and DevelopBase.
+	/// </summary>
+	public class DevelopManager : SingletonClass<DevelopManager>
+	{
+		public DebugInfo DebugInfo { get; } = new DebugInfo();
+
+		public DevelopBase developBase { get; private set; }
+
+		/// <summary>
+		/// The views are optional; they stay null when DalraDor has no objects assigned for them.
+		/// </summary>
+		public void Initialize(DevelopBase _developBase)
+		{
+			this.developBase = _developBase;
+			GameObject sceneSelectObject = SingletonMonoBehaviour<DalraDor>.Instance.SceneSelectObject;
+			if (sceneSelectObject != null)
+			{
+				this.sceneSelectView = sceneSelectObject.GetComponent<SceneSelectView>();
+			}
+			sceneSelectObject = SingletonMonoBehaviour<DalraDor>.Instance.VisualStatusViewObject;
+			if (sceneSelectObject != null)
+			{
+				this.visualStatusView = sceneSelectObject.GetComponent<VisualStatusView>();
+			}
+			this.vramView = new VramView();
+			if (Platform.Get() == Platform.platform.WindowsDevice || Platform.Get() == Platform.platform.WindowsEditor)
+			{
+				this.WindowsInitialize();
+			}
+			this.TestInit();
+		}
+
+		private void WindowsInitialize()
+		{
+		}
+
+		public void End()
+		{
+		}
+
+		public void Update()
+		{
+		}
+
+		/// <summary>
+		/// Runs at most once; later calls return as soon as a script instance exists.
+		/// </summary>
+		public void TestPython2()
+		{
+			Debug.Log("python test");
+			if (this.python != null)
+			{
+				return;
+			}
+			FileTag fileTag = new FileTag("PYTHON", "");
+			string text = "pytest";
+			string text2 = fileTag.ReadFile(text);
+			if (text2 == null)
+			{
+				Debug.Log("python script read error");
+				return;
+			}
+			this.python = new PythonInstance();
+			this.python.SetSourceFileName(text);
+			if (!this.python.LoadWithExecute(text2))
+			{
+				Debug.Log("python script compile error");
+				return;
+			}
+			this.python.CallAction("test");
+		}
+
+		public void SetDebugInfo()
+		{
+			string debugText = DebugInfo.GetDebugText();
+			Debug.Log(debugText);
+			GUIUtility.systemCopyBuffer = debugText;
+		}
+
+		/// <summary>
+		/// The end callback is set before the loading check, so an enumeration already running also
+		/// refreshes the list when it finishes.
+		/// </summary>
+		public void ReloadLabel()
+		{
+			LabelManager labelManager = this.developBase.CurrentScriptModel.LoaderModel.LabelManager;
+			this.UpdatingSceneList();
+			bool isLoading = labelManager.IsLoading;
+			labelManager.SetLoadingEndCallback(delegate()
+			{
+				this.UpdateSceneList();
+			});
+			if (isLoading)
+			{
+				return;
+			}
+			labelManager.EnumerateLabels();
+		}
+
+		/// <summary>
+		/// Labels that are not ready yet are reloaded first, and the list is refreshed when loading
+		/// ends.
+		/// </summary>
+		public void DisplayLabel()
+		{
+			if (!this.developBase.CurrentScriptModel.LoaderModel.LabelManager.IsOK)
+			{
+				this.ReloadLabel();
+				return;
+			}
+			this.UpdateSceneList();
+		}
+
+		public void UpdatingSceneList()
+		{
+			if (this.sceneSelectView != null)
+			{
+				this.sceneSelectView.UpdatingSceneList();
+			}
+		}
+
+		public void UpdateSceneList()
+		{
+			if (this.sceneSelectView != null)
+			{
+				this.sceneSelectView.UpdateSceneList();
+			}
+		}
+
+		/// <summary>
+		/// Looks up the module once and keeps it for later calls.
+		/// </summary>
+		private global::DalraDor.Module.ModuleDalraDor2 GetDalraDor2()
+		{
+			if (this.cs2 == null)
+			{
+				this.cs2 = SingletonClass<global::DalraDor.Module.ModuleManager>.Instance.GetModule<global::DalraDor.Module.ModuleDalraDor2>();
+			}
+			return this.cs2;
+		}
+
+		public void MessageBox(string title, string message)
+		{
+		}
+
+		private void TestInit()
+		{
+			SaveLoadManager instance = SingletonClass<SaveLoadManager>.Instance;
+		}
+
+		private void TestF1()
+		{
+			this.TestGetPixel();
+		}
+
+		/// <summary>
+		/// The test points sit around the 316–320 boundary to check lookups at the edges.
+		/// </summary>
+		private void TestGetPixel()
+		{
+			CsGraphicAtrasTexture csGraphicAtrasTexture = new CsGraphicAtrasTexture();
+			csGraphicAtrasTexture.IsTextureReadable = true;
+			if (!csGraphicAtrasTexture.ReadFile("gg_colortest"))
+			{
+				Debug.Log("read file error");
+				return;
+			}
+			List<Vector2> testPoints = new List<Vector2>
+			{
+				new Vector2(0f, 0f),
+				new Vector2(160f, 100f),
+				new Vector2(315f, 200f),
+				new Vector2(316f, 200f),
+				new Vector2(317f, 200f),
+				new Vector2(318f, 200f),
+				new Vector2(320f, 200f),
+				new Vector2(480f, 300f),
+				new Vector2(1120f, 0f)
+			};
+			using (List<Vector2>.Enumerator enumerator = testPoints.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					Vector2 point = enumerator.Current;
+					Color32 color32;
+					if (!csGraphicAtrasTexture.TryGetPixelByOffset(point, out color32, 128))
+					{
+						Debug.Log("point outside");
+					}
+				}
+			}
+			csGraphicAtrasTexture.Dispose();
+		}
+
+		private void TestPython()
+		{
+			FileTag fileTag = new FileTag("PYTHON", "");
+			string text = fileTag.ReadFile("test01");
+			if (text == null)
+			{
+				Debug.Log("python script read error");
+				return;
+			}
+			string text2 = fileTag.ReadFile("test02");
+			if (text2 == null)
+			{
+				Debug.Log("python script read error");
+				return;
+			}
+			PythonInstance pythonInstance = new PythonInstance();
+			if (!pythonInstance.LoadWithExecute(text))
+			{
+				Debug.Log("python script 01 compile error");
+				return;
+			}
+			PythonInstance pythonInstance2 = new PythonInstance();
+			if (!pythonInstance2.LoadWithExecute(text2))
+			{
+				Debug.Log("python script 02 compile error");
+				return;
+			}
+			pythonInstance.CallAction("test01");
+			pythonInstance2.CallAction("test02");
+			pythonInstance.CallAction("test01");
+			pythonInstance2.CallAction("test02");
+		}
+
+		private void TestF4()
+		{
+			Debug.Log("Test Load");
+			this.GetDalraDor2().LoadData(1);
+		}
+
+		private void TestF5()
+		{
+			Debug.Log("Test Save");
+			this.GetDalraDor2().SaveData(1);
+		}
+
+		private void DebugTest()
+		{
+			GraphicManager instance = KeyManager<GraphicManager, CsGraphic>.Instance;
+			string[] keys = instance.Keys.ToArray<string>();
+			global::DalraDor.File.SaveBuffer saveBuffer = new global::DalraDor.File.SaveBuffer();
+			saveBuffer.OnSaveDataProcess(instance, false);
+			PipedData data = new PipedData("GraphicStatus");
+			data.FromSaveBuffer(saveBuffer);
+			this.SyncGraphicStatus(data);
+		}
+
+		public void SyncGraphicStatus(PipedData data)
+		{
+			this.SyncGraphicStatus(data, TargetGraphicType.Pl1);
+		}
+
+		/// <summary>
+		/// Reads entries named "&lt;type&gt; 0", "&lt;type&gt; 1" and so on, stopping at the first
+		/// index that is missing.
+		/// </summary>
+		private void SyncGraphicStatus(PipedData data, TargetGraphicType type)
+		{
+			int num = 0;
+			for (;;)
+			{
+				string name = string.Format("{0} {1}", type.GetTypeName(), num);
+				byte[] array = data[name];
+				if (array == null)
+				{
+					break;
+				}
+				this.SyncGraphicStatus(type, num, array);
+				num++;
+			}
+		}
+
+		/// <summary>
+		/// The outer buffer holds a packed "status" and "filename"; the status is unpacked again
+		/// into a visual status set.
+		/// </summary>
+		private void SyncGraphicStatus(TargetGraphicType type, int index, byte[] array)
+		{
+			global::DalraDor.File.SaveBuffer saveBuffer = global::DalraDor.File.SaveBuffer.FromByteArray(array);
+			saveBuffer.AddPackKeys(new string[]
+			{
+				"status",
+				"filename"
+			});
+			saveBuffer.Unpack();
+			global::DalraDor.File.SaveBuffer saveBuffer2 = global::DalraDor.File.SaveBuffer.FromByteArray(saveBuffer["status"]);
+			CommonVisualStatusSet commonVisualStatusSet = new CommonVisualStatusSet();
+			saveBuffer2.OnLoadDataProcess(commonVisualStatusSet);
+			CommonVisualStatus newVisualStatus = commonVisualStatusSet.newVisualStatus;
+			string @string = saveBuffer.GetString("filename");
+			bool isDisplay = newVisualStatus.IsDisplay;
+		}
+
+		private SceneSelectView sceneSelectView;
+
+		private VisualStatusView visualStatusView;
+
+		private VramView vramView;
+
+		private DevelopClient developClient;
+
+		private LayerInput layerInput;
+
+		private global::DalraDor.Module.ModuleDalraDor2 cs2;
+
+		private PythonInstance python;
+	}
+}
