@@ -883,7 +883,7 @@ namespace DalraDor
         /// </summary>
         protected override AtxImageBase ReadAtxImageFromFile(string baseName)
         {
-            var fm = DalraDor.File.FileManager.Instance;
+            var fm = global::DalraDor.File.FileManager.Instance;
             AtxImageBase result = null;
 
             var cache = ImageCacheManager.Instance;

@@ -254,7 +254,7 @@ namespace DalraDor
         /// </summary>
         /// <param name="id">再生ID</param>
         /// <param name="soundStatus">サウンドステータス</param>
-        public bool ApplyStatus(int id, DalraDor.Status.SoundStatus soundStatus)
+        public bool ApplyStatus(int id, global::DalraDor.Status.SoundStatus soundStatus)
         {
             bool ret = false;
             ret |= SetVolume(id, soundStatus.Volume);

@@ -112,7 +112,7 @@ namespace DalraDor
 			capturePlane.BaseGameObject.transform.SetParent( BaseGameObject.transform, false );
 			capturePlane.SetTexture( CsCapturePlane.RenderMode.Normal, renderTexture, null );
 
-			capturePlane.SetParentLayer( DalraDor.KeyManager<DalraDor.LayerSetManager, DalraDor.CsLayerSet>.Instance.DefaultVisual2DLayerSet.RootLayer );
+			capturePlane.SetParentLayer( global::DalraDor.KeyManager<global::DalraDor.LayerSetManager, global::DalraDor.CsLayerSet>.Instance.DefaultVisual2DLayerSet.RootLayer );
 
 		}
 

@@ -173,7 +173,7 @@ namespace DalraDor
         {
             // This assumes Status is a PlaneVisualStatus; any other type makes visualStatus null
             // and the position read below throws.
-            var visualStatus = Status as DalraDor.Status.PlaneVisualStatus;
+            var visualStatus = Status as global::DalraDor.Status.PlaneVisualStatus;
 
             var planeBaseTransform     = PlaneBaseGameObject.transform;
             var planeVideoTransform      = PlaneVideoGameObject.transform;
@@ -255,7 +255,7 @@ namespace DalraDor
         // Save/Load
 
         // 保存
-        public override void OnSaveData(DalraDor.File.SaveBuffer saveBuffer)
+        public override void OnSaveData(global::DalraDor.File.SaveBuffer saveBuffer)
         {
             base.OnSaveData(saveBuffer);
 
@@ -267,7 +267,7 @@ namespace DalraDor
         }
 
         // 読込
-        public override bool OnLoadData(DalraDor.File.SaveBuffer saveBuffer)
+        public override bool OnLoadData(global::DalraDor.File.SaveBuffer saveBuffer)
         {
             var first = base.OnLoadData(saveBuffer);
 
@@ -280,7 +280,7 @@ namespace DalraDor
         }
 
         // デバッグ用に変数の中身をテキストで出力する
-        public override void OnDebugData(DalraDor.File.SaveBuffer saveBuffer, DalraDor.File.SaveDebugText text)
+        public override void OnDebugData(global::DalraDor.File.SaveBuffer saveBuffer, global::DalraDor.File.SaveDebugText text)
         {
             base.OnDebugData(saveBuffer, text);
             

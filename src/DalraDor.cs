@@ -232,7 +232,7 @@ namespace DalraDor
 
 		private void InitializePlatform()
 		{
-			Platform.Set(Platform.platform.WindowsDevice);
+			global::DalraDor.Platform.Platform.Set(global::DalraDor.Platform.Platform.platform.WindowsDevice);
 		}
 
 		/// <summary>

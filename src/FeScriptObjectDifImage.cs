@@ -1,5 +1,5 @@
 using DalraDor;
-using DalraDor.Module.ModuleFeScript;
+using static DalraDor.Module.ModuleFeScript;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -117,7 +117,7 @@ namespace DalraDor
         }
 
         int LookAheadCount = 5;
-        public void LookAhead(DalraDor.Script.LabelBlocks labelBlock)
+        public void LookAhead(global::DalraDor.Script.LabelBlocks labelBlock)
         {
             List<string> label;
 
@@ -126,7 +126,7 @@ namespace DalraDor
             for (int i = 0; i <= LookAheadCount; i++)
             {
                 label = labelBlock.GetLabel(i);
-                DalraDor.Script.LabelBlocks.Block block = labelBlock[labelBlock.JoinName(label)];
+                global::DalraDor.Script.LabelBlocks.Block block = labelBlock[labelBlock.JoinName(label)];
                 if (block == null)
                 {
                     return;
@@ -147,13 +147,13 @@ namespace DalraDor
             }
         }
 
-        public void ClearLookAhead(DalraDor.Script.LabelBlocks labelBlock)
+        public void ClearLookAhead(global::DalraDor.Script.LabelBlocks labelBlock)
         {
             // Advances labelBlock one step at a time until StepLabel fails, closing the caches of
             // flagged blocks; this moves the block position as a side effect.
             while (labelBlock.StepLabel(1))
             {
-                DalraDor.Script.LabelBlocks.Block block;
+                global::DalraDor.Script.LabelBlocks.Block block;
                 block = labelBlock.CurrentBlock;
                 if (block.CacheFlag != false)
                 {

@@ -85,7 +85,7 @@ namespace DalraDor
             var layer = OwnerGraphic.ParentLayer;
             var type = layer.LayerType;
             GameObject layergo = layer.BaseGameObject;
-            if (type == DalraDor.LayerType.Plane)
+            if (type == global::DalraDor.LayerType.Plane)
             {
                 if (layer is CsPlane plane)
                 {

@@ -7,7 +7,7 @@ namespace DalraDor
 	{
 		namespace FeScript
 		{
-			using DalraDor.Module.ModuleFeScript;
+			using static global::DalraDor.Module.ModuleFeScript;
 
 			/// <summary>
 			/// Caches loaded atlases by lower-cased file name so each file is loaded once until

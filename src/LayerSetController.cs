@@ -1,3 +1,4 @@
+using DalraDor;
 using UnityEngine;
 
 /// <summary>

@@ -26,7 +26,7 @@ namespace DalraDor {
             if (meshMask != null) {
                 // The mask is drawn every frame with Graphics.DrawMesh, so it is not a persistent
                 // renderer; it appears only while this component updates.
-                Graphics.DrawMesh(meshMask, gameObject.transform.localToWorldMatrix, vramMaskMaterial, 0, null, 0);
+                UnityEngine.Graphics.DrawMesh(meshMask, gameObject.transform.localToWorldMatrix, vramMaskMaterial, 0, null, 0);
             }
         }
 

@@ -60,11 +60,11 @@ namespace DalraDor
         private DragEventInfo dragEventRight = null;
 
         //表示への参照
-        public Text ViewText = null;
-        public Text ViewFile = null;
-        public Text ViewColor = null;
-        public Text ViewTone = null;
-        public Text ViewDisplay = null;
+        public UnityEngine.UI.Text ViewText = null;
+        public UnityEngine.UI.Text ViewFile = null;
+        public UnityEngine.UI.Text ViewColor = null;
+        public UnityEngine.UI.Text ViewTone = null;
+        public UnityEngine.UI.Text ViewDisplay = null;
 
         //各種参照
         private GraphicManager graphicManager = null;

@@ -345,9 +345,9 @@ namespace DalraDor.AddOn
             if (accessToken == null)
             {
                 var path = saveFolder + "/twitter.json";
-                if (File.Exists(path))
+                if (System.IO.File.Exists(path))
                 {
-                    var json = File.ReadAllText(path);
+                    var json = System.IO.File.ReadAllText(path);
                     accessToken = JsonUtility.FromJson<AccessToken>(json);
                 }
             }
@@ -373,7 +373,7 @@ namespace DalraDor.AddOn
             if (accessToken == null) return;
 
             var json = JsonUtility.ToJson(accessToken);
-            File.WriteAllText(saveFolder + "/twitter.json", json);
+            System.IO.File.WriteAllText(saveFolder + "/twitter.json", json);
         }
 
         /// <summary>
@@ -548,7 +548,7 @@ namespace DalraDor.AddOn
             var tran = EditDialog.transform.Find("Remain");
             if (tran != null)
             {
-                var text = tran.gameObject.GetComponent<Text>();
+                var text = tran.gameObject.GetComponent<UnityEngine.UI.Text>();
                 if (text != null)
                 {
                     int remain = GetRemain();
@@ -621,7 +621,7 @@ namespace DalraDor.AddOn
             var tran = Error.transform.Find("ErrorText");
             if (tran != null)
             {
-                var text = tran.gameObject.GetComponent<Text>();
+                var text = tran.gameObject.GetComponent<UnityEngine.UI.Text>();
                 if (text != null)
                 {
                     text.text = errorMessage;

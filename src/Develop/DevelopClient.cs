@@ -31,7 +31,7 @@ namespace DalraDor.Develop
 			{
 				return;
 			}
-			this.thread = new Thread(new ThreadStart(this.ThreadMethod));
+			this.thread = new System.Threading.Thread(new ThreadStart(this.ThreadMethod));
 			this.thread.IsBackground = true;
 			this.thread.Start();
 		}
@@ -191,7 +191,7 @@ namespace DalraDor.Develop
 
 		private bool IsListen;
 
-		private Thread thread;
+		private System.Threading.Thread thread;
 
 		private DevelopBase develop;
 

@@ -36,7 +36,7 @@ namespace DalraDor.Develop
 				this.visualStatusView = sceneSelectObject.GetComponent<VisualStatusView>();
 			}
 			this.vramView = new VramView();
-			if (Platform.Get() == Platform.platform.WindowsDevice || Platform.Get() == Platform.platform.WindowsEditor)
+			if (global::DalraDor.Platform.Platform.Get() == global::DalraDor.Platform.Platform.platform.WindowsDevice || global::DalraDor.Platform.Platform.Get() == global::DalraDor.Platform.Platform.platform.WindowsEditor)
 			{
 				this.WindowsInitialize();
 			}

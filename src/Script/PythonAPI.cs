@@ -410,7 +410,7 @@ namespace DalraDor.Script
 
         bool LoadImage(string fileName, int id = 0)
         {
-            var image = SingletonClass<DalraDor.File.FileManager>.Instance.ReadAtxImage("IMAGE", fileName, true);
+            var image = SingletonClass<global::DalraDor.File.FileManager>.Instance.ReadAtxImage("IMAGE", fileName, true);
             if (image != null)
             {
                 // The previous image is replaced only after the container accepts the new one.
@@ -470,7 +470,7 @@ namespace DalraDor.Script
         public PyImage load(string fileName)
         {
             // Returns null when the file cannot be read.
-            var image = SingletonClass<DalraDor.File.FileManager>.Instance.ReadAtxImage("IMAGE", fileName, true);
+            var image = SingletonClass<global::DalraDor.File.FileManager>.Instance.ReadAtxImage("IMAGE", fileName, true);
             PyImage pyImage = null;
             if (image != null)
             {

@@ -85,11 +85,11 @@ namespace DalraDor.Sound
 			{
 				audioClipLoader[0].Dispose();
 			}
-			var manager = SingletonClass<DalraDor.Config.ConfigData>.Instance.Sound;
+			var manager = SingletonClass<global::DalraDor.Config.ConfigData>.Instance.Sound;
             soundLabel = soundlabel;
             // The file tag is derived from the label, while the name selects the file within that
             // tag.
-            Stream input = SingletonClass<DalraDor.File.FileManager>.Instance.GetStream(SoundLabelToFileTag(soundlabel), name);
+            Stream input = SingletonClass<global::DalraDor.File.FileManager>.Instance.GetStream(SoundLabelToFileTag(soundlabel), name);
 			if (input == null)
 			{
 				return false;
@@ -136,7 +136,7 @@ namespace DalraDor.Sound
             string labelTag = soundlabel.ToUpper();
 
             // ラベルからファイルタグを求める（見つからなかったらdefaultを使う）
-			var tag = SingletonClass<DalraDor.Config.ConfigData>.Instance.Sound.SearchFileTagFromLabel(soundlabel);
+			var tag = SingletonClass<global::DalraDor.Config.ConfigData>.Instance.Sound.SearchFileTagFromLabel(soundlabel);
 			// A null or empty tag falls back to the upper-cased label, e.g. "bgm" becomes "BGM".
 			if (!string.IsNullOrEmpty(tag))
 			{

@@ -7,7 +7,7 @@ namespace DalraDor.Sound
     /// <summary>
     /// Sounds stored by string key. Each sound is saved under its own key.
     /// </summary>
-    class SoundManager : KeyManager<SoundManager, CsSound>, DalraDor.File.ISaveData
+    class SoundManager : KeyManager<SoundManager, CsSound>, global::DalraDor.File.ISaveData
     {
         public override void BeforeOverWrite(string key, CsSound newSound)
 		{
@@ -61,7 +61,7 @@ namespace DalraDor.Sound
         #region セーブ／ロード
 
         // セーブデータ処理
-        public void OnSaveData(DalraDor.File.SaveBuffer saveBuffer)
+        public void OnSaveData(global::DalraDor.File.SaveBuffer saveBuffer)
         {
             foreach (var key in Keys)
             {
@@ -70,7 +70,7 @@ namespace DalraDor.Sound
                 // under its key.
                 if(snd.IsSave())
                 {
-                    var savebuf = new DalraDor.File.SaveBuffer();
+                    var savebuf = new global::DalraDor.File.SaveBuffer();
                     savebuf.OnSaveDataProcess(snd);
                     saveBuffer[key] = savebuf.ToByteArray();
                 }
@@ -78,7 +78,7 @@ namespace DalraDor.Sound
         }
 
         // セーブデータ再生処理
-        public bool OnLoadData(DalraDor.File.SaveBuffer saveBuffer)
+        public bool OnLoadData(global::DalraDor.File.SaveBuffer saveBuffer)
         {
             // Everything playing is cleared before the saved sounds are rebuilt.
             SingletonClass<SoundController>.Instance.CommandClearAll();
@@ -130,7 +130,7 @@ namespace DalraDor.Sound
         }
 
         // デバッグ表示用データ処理
-        public void OnDebugData(DalraDor.File.SaveBuffer saveBuffer, DalraDor.File.SaveDebugText text)
+        public void OnDebugData(global::DalraDor.File.SaveBuffer saveBuffer, global::DalraDor.File.SaveDebugText text)
         {
             var sorted = new List<string>(saveBuffer.DataBuffer.Keys);
             sorted.Sort();

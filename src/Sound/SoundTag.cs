@@ -16,7 +16,7 @@ namespace DalraDor.Sound
             this.key = key;
             // Cleared first, so a missing file leaves no tags.
             tagList.Clear();
-            var fileBin = SingletonClass<DalraDor.File.FileManager>.Instance.ReadBytes("SOUNDTAG", fileName);
+            var fileBin = SingletonClass<global::DalraDor.File.FileManager>.Instance.ReadBytes("SOUNDTAG", fileName);
             if (fileBin != null)
             {
                 var binLength = fileBin.Length;

@@ -90,7 +90,7 @@ namespace DalraDor.Module.DalraDor2
 		private void Exit()
 		{
 			topMask.SetStatusDisplay(false);
-			SingletonMonoBehaviour<DalraDor.Cs2InputManager>.Instance.EnableSceneButton(true);
+			SingletonMonoBehaviour<global::DalraDor.Cs2InputManager>.Instance.EnableSceneButton(true);
 		}
 	}
 }

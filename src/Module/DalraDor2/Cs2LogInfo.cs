@@ -98,7 +98,7 @@ namespace DalraDor.Module.DalraDor2
 			
 			int index = 0;
 			var routeInfo = cs2Player.GetCs2Data().routePathInfo;
-			DalraDor.Script.MessageTextCsScene MessageText = new DalraDor.Script.MessageTextCsScene();
+			global::DalraDor.Script.MessageTextCsScene MessageText = new global::DalraDor.Script.MessageTextCsScene();
 			while(Log.Count < logLimit)
 			{
 				var route = routeInfo.GetRoute(index);

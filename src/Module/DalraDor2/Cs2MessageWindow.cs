@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using DalraDor;
 using DalraDor.Module.FeScript;
-using DalraDor.Module.Setting.WndInfo;
+using static DalraDor.Module.Setting.WndInfo;
+using DalraDor.Develop;
 
 namespace DalraDor.Module.DalraDor2
 {

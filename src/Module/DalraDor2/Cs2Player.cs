@@ -6,11 +6,11 @@ using UnityEngine;
 using DalraDor.Script;
 using DalraDor.Sound;
 using DalraDor.Develop;
-using DalraDor.Module.ModuleDalraDor2;
+using static DalraDor.Module.ModuleDalraDor2;
 using DalraDor.Utility;
 using DalraDor.Value;
 using DalraDor.Module.FeScript;
-using DalraDor.Module.ModuleFeScript;
+using static DalraDor.Module.ModuleFeScript;
 
 namespace DalraDor.Module.DalraDor2
 {

@@ -778,8 +778,8 @@ namespace DalraDor.Module.DalraDor2
 	/// </summary>
 	internal class GlobalMotionParticle : GlobalMotionBase
 	{
-		private DalraDor.Particle.Cs2Particle.Cs2Particle cs2Particle = null;
-		private DalraDor.CsPlaneBase AttachPlane = null;
+		private global::DalraDor.Particle.Cs2Particle.Cs2Particle cs2Particle = null;
+		private global::DalraDor.CsPlaneBase AttachPlane = null;
 
 		// パーティクルのフェードアルファ設定--
 		private double fadeAlphaPassTime = 0.0f;
@@ -817,7 +817,7 @@ namespace DalraDor.Module.DalraDor2
 				cs2Particle = null;
 			}
 
-			cs2Particle = DalraDor.Particle.Cs2Particle.Cs2Particle.Create();
+			cs2Particle = global::DalraDor.Particle.Cs2Particle.Cs2Particle.Create();
 			
 			// If Initialize fails, the particle is disposed and execMotion stays false, so the
 			// manager drops this motion on its next Update.

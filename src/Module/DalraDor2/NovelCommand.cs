@@ -1473,7 +1473,7 @@ namespace DalraDor.Module.DalraDor2
 		// 1行Queueに追加
 		//======================================================
 
-		public bool QueueCommand( DalraDor.Script.LabelBlocks labelBlocks, string command )
+		public bool QueueCommand( global::DalraDor.Script.LabelBlocks labelBlocks, string command )
 		{
 			command = command.Trim();
 			
@@ -1924,7 +1924,7 @@ namespace DalraDor.Module.DalraDor2
 			cs2Player.EndTask();
 			// The current task is ended before the new scene loads. If the load fails, the player
 			// has no running task and false is returned.
-			var next =  DalraDor.Module.ModuleDalraDor2.DalraDor2.LoadScene( label );
+			var next =  global::DalraDor.Module.ModuleDalraDor2.DalraDor2.LoadScene( label );
 			var nextCs2 = next as TaskCs2Scene;
 
 			if( nextCs2 == null )
@@ -1936,7 +1936,7 @@ namespace DalraDor.Module.DalraDor2
 			{
 				nextCs2.OnLabelChanged();
 
-				var nextFe = currentTask as DalraDor.Module.FeScript.TaskFeScript;
+				var nextFe = currentTask as global::DalraDor.Module.FeScript.TaskFeScript;
 				if(nextFe != null )
 				{
 					nextFe.ChangeSceneTask( nextCs2 );

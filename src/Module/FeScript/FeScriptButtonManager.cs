@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DalraDor.Text;
-using DalraDor.Module.ModuleFeScript;
+using static DalraDor.Module.ModuleFeScript;
 using DalraDor.Utility;
 
 namespace DalraDor.Module.FeScript
@@ -52,7 +52,7 @@ namespace DalraDor.Module.FeScript
 		/// <value>The empty mouse position.</value>
 		public Vector2 emptyMousePosition { get; private set; } = new Vector2(-1,-1);
 
-		DalraDor.LayerInputWrapper layerInput;
+		global::DalraDor.LayerInputWrapper layerInput;
 
 		public FeScriptButtonManager( FesLayerSet parent )
 		{

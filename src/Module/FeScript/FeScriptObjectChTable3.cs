@@ -11,7 +11,7 @@ namespace DalraDor.Module.FeScript
 	internal class FeScriptObjectChTable3 : FeScriptObjectDifImage
 	{
 		string tableFile = "";
-		DalraDor.ChListTable chTable = new DalraDor.ChListTable();
+		global::DalraDor.ChListTable chTable = new global::DalraDor.ChListTable();
 
 		// constractor
 		public FeScriptObjectChTable3(FeScriptObjectManager manager, int id)

@@ -453,7 +453,7 @@ namespace DalraDor.Module.FeScript
 		void ResetTextScrollSpeed()
 		{
 			//--- 初回のテキストスクロール速度はこうでセットする
-			this.scrollSpeed = SingletonClass<DalraDor.Config.ConfigData>.Instance.Text.MessageScrollSpeed;
+			this.scrollSpeed = SingletonClass<global::DalraDor.Config.ConfigData>.Instance.Text.MessageScrollSpeed;
 		}
 
 		/// <summary>

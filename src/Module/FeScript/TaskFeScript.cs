@@ -45,7 +45,7 @@ namespace DalraDor.Module.FeScript
             fesPlayer.Play(deltaTime);
         }
 
-        public void ChangeSceneTask(DalraDor.Script.ScriptTask task)
+        public void ChangeSceneTask(global::DalraDor.Script.ScriptTask task)
         {
             if(fesPlayer != null)
             {
@@ -83,7 +83,7 @@ namespace DalraDor.Module.FeScript
         /// <summary>
         /// Only the return position names are read here; no player state is rebuilt at this point.
         /// </summary>
-        public override bool OnLoadData(DalraDor.File.SaveBuffer saveBuffer)
+        public override bool OnLoadData(global::DalraDor.File.SaveBuffer saveBuffer)
         {
             saveParentModelName = saveBuffer.GetString("parentModel");
             saveParentTaskName  = saveBuffer.GetString("parentTask");

@@ -234,7 +234,7 @@ namespace DalraDor.Particle.Cs2Particle
                 SetMatrix();
                 updateMatrix = false;
             }
-            Graphics.DrawMesh(mesh, matrix, material, 0, null, 0, propertyBlock);
+            UnityEngine.Graphics.DrawMesh(mesh, matrix, material, 0, null, 0, propertyBlock);
         }
 
         /// <summary>

@@ -1,0 +1,203 @@
+// Host example: plays the part of the Unity player for the engine. It sets the paths and the
+// screen, builds the scene a Unity scene would hold, then reads commands from standard input,
+// one a line, running a frame between lines. Mouse coordinates are Unity screen coordinates
+// (origin at the bottom left).
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Program
+	{
+		private static readonly Assembly Engine = typeof(DalraDor.SingletonClass<>).Assembly;
+
+		public static int Main(string[] args)
+		{
+			if (args.Length < 1)
+			{
+				Console.Error.WriteLine("usage: player <game folder> [TestHappiness2|TestFes|LP02MiniGameTest|TestObject|CsScrollViewTest]");
+				return 2;
+			}
+			string game = Path.GetFullPath(args[0]);
+			string boot = args.Length > 1 ? args[1] : "TestHappiness2";
+
+			Application.dataPath = Path.Combine(game, "Game_Data");
+			Application.persistentDataPath = Path.Combine(game, "persistent");
+			Directory.CreateDirectory(Application.persistentDataPath);
+			Screen.SetResolution(1280, 720, false);
+
+			BuildScene(boot);
+
+			string line;
+			while (!UnityEngine.Player.IsQuitting && (line = Console.ReadLine()) != null)
+			{
+				if (!Run(line.Trim()))
+				{
+					break;
+				}
+			}
+			if (!UnityEngine.Player.IsQuitting)
+			{
+				Application.Quit();
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// The objects of the scene: the camera, the system resources, the engine root, then the
+		/// boot component. A type that is not in the engine's build yet is left out.
+		/// </summary>
+		private static void BuildScene(string boot)
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.AddComponent<Camera>();
+			AddEngineComponent(camera, "DalraDor.AspectCamera");
+			AddEngineComponent(new GameObject("System"), "DalraDor.SystemResource");
+			AddEngineComponent(new GameObject("DalraDor"), "DalraDor.DalraDor");
+
+			GameObject bootObject = new GameObject(boot);
+			if (boot == "CsScrollViewTest")
+			{
+				bootObject.AddComponent<RectTransform>();
+				GameObject viewport = new GameObject("Viewport");
+				viewport.transform.SetParent(bootObject.transform, false);
+				GameObject content = new GameObject("Content");
+				content.AddComponent<RectTransform>();
+				content.transform.SetParent(viewport.transform, false);
+			}
+			AddEngineComponent(bootObject, boot == "TestObject" ? "DalraDor.TestObject" : boot);
+		}
+
+		private static void AddEngineComponent(GameObject gameObject, string typeName)
+		{
+			Type type = Engine.GetType(typeName);
+			if (type == null)
+			{
+				Console.Error.WriteLine("player: " + typeName + " is not in the engine's build");
+				return;
+			}
+			gameObject.AddComponent(type);
+		}
+
+		/// <summary>Runs one command; false ends the input.</summary>
+		private static bool Run(string line)
+		{
+			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				UnityEngine.Player.RunFrame();
+				return true;
+			}
+			switch (words[0])
+			{
+				case "frames":
+					for (int i = int.Parse(words[1]); i > 0 && !UnityEngine.Player.IsQuitting; i--)
+					{
+						UnityEngine.Player.RunFrame();
+					}
+					return true;
+				case "move":
+					Input.mousePosition = Position(words);
+					break;
+				case "click":
+				case "rclick":
+					KeyCode button = words[0] == "click" ? KeyCode.Mouse0 : KeyCode.Mouse1;
+					Input.mousePosition = Position(words);
+					Input.SetKey(button, true);
+					UnityEngine.Player.RunFrame();
+					Input.SetKey(button, false);
+					break;
+				case "key":
+					KeyCode key = Key(words[1]);
+					Input.SetKey(key, true);
+					UnityEngine.Player.RunFrame();
+					Input.SetKey(key, false);
+					break;
+				case "hold":
+					Input.SetKey(Key(words[1]), true);
+					break;
+				case "release":
+					Input.SetKey(Key(words[1]), false);
+					break;
+				case "wheel":
+					Input.mouseScrollDelta = new Vector2(0, float.Parse(words[1]));
+					UnityEngine.Player.RunFrame();
+					Input.mouseScrollDelta = Vector2.zero;
+					return true;
+				case "dump":
+					Dump();
+					return true;
+				case "quit":
+					return false;
+				default:
+					Console.Error.WriteLine("player: unknown command " + words[0]);
+					return true;
+			}
+			UnityEngine.Player.RunFrame();
+			return true;
+		}
+
+		private static Vector3 Position(string[] words)
+		{
+			return new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0);
+		}
+
+		private static KeyCode Key(string name)
+		{
+			return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+		}
+
+		/// <summary>The active objects as a tree.</summary>
+		private static void Dump()
+		{
+			StringBuilder text = new StringBuilder();
+			foreach (Transform transform in UnityEngine.Object.FindObjectsOfType<Transform>())
+			{
+				if (transform.parent == null)
+				{
+					Dump(transform, 0, text);
+				}
+			}
+			Console.Write(text.ToString());
+		}
+
+		private static void Dump(Transform transform, int depth, StringBuilder text)
+		{
+			GameObject gameObject = transform.gameObject;
+			if (!gameObject.activeSelf)
+			{
+				return;
+			}
+			Vector3 p = transform.position;
+			text.Append(' ', depth * 2).Append(gameObject.name).Append(" (").Append(p.x).Append(", ").Append(p.y).Append(", ").Append(p.z).Append(')');
+			UnityEngine.UI.Text label = gameObject.GetComponent<UnityEngine.UI.Text>();
+			if (label != null && !string.IsNullOrEmpty(label.text))
+			{
+				text.Append(" text=\"").Append(label.text).Append('"');
+			}
+			MeshRenderer renderer = gameObject.GetComponent<MeshRenderer>();
+			if (renderer != null && renderer.material != null && renderer.material.mainTexture != null)
+			{
+				text.Append(" texture=").Append(renderer.material.mainTexture.name);
+			}
+			UnityEngine.Video.VideoPlayer video = gameObject.GetComponent<UnityEngine.Video.VideoPlayer>();
+			if (video != null)
+			{
+				text.Append(" video=").Append(video.url).Append(video.isPlaying ? " (playing)" : "");
+			}
+			AudioSource source = gameObject.GetComponent<AudioSource>();
+			if (source != null && source.isPlaying && source.clip != null)
+			{
+				text.Append(" sound=").Append(source.clip.name);
+			}
+			text.Append('\n');
+			for (int i = 0; i < transform.childCount; i++)
+			{
+				Dump(transform.GetChild(i), depth + 1, text);
+			}
+		}
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.SerializeField and UnityEngine.ISerializationCallbackReceiver: what
+// JsonUtility reads and writes besides public fields, and the hooks it calls.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    public interface ISerializationCallbackReceiver
+    {
+        void OnBeforeSerialize();
+
+        void OnAfterDeserialize();
+    }
+}

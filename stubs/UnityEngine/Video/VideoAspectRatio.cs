@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Video.VideoAspectRatio (Unity's values).
+namespace UnityEngine.Video
+{
+    public enum VideoAspectRatio
+    {
+        FitInside = 3,
+    }
+}

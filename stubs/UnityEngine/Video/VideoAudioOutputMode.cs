@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.Video.VideoAudioOutputMode (Unity's values).
+namespace UnityEngine.Video
+{
+    public enum VideoAudioOutputMode
+    {
+        Direct = 2,
+    }
+}
