@@ -139,7 +139,7 @@ namespace DalraDor.Config
 			return node.mixer;
 		}
 
-		public string SearchFileTagFromLabel(string label, string name)
+		public string SearchFileTagFromLabel(string label, string name = null)
 		{
 			if (defaultSoundConfigInfo == null)
 			{

@@ -10,7 +10,7 @@ namespace DalraDor.File
     /// Reads data files by tag and name. config/folder.json maps each tag to a folder of the data
     /// root and the extensions tried after the bare name.
     /// </summary>
-    public class FileManager : SingletonClass<FileManager>
+    public partial class FileManager : SingletonClass<FileManager>
     {
         /// <summary>
         /// One folder.json entry.

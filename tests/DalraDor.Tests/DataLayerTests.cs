@@ -48,7 +48,7 @@ namespace DalraDor.Tests
         }
 
         [Fact]
-        public void ConfigLoadsShippedFilesAndUserCopyOverrides()
+        public void ConfigLoadsShippedFilesAndUserCopiesOverrideThem()
         {
             Application.persistentDataPath = temp;
             System.IO.File.WriteAllText(Path.Combine(temp, "TextConfig.json"), "{\"MessageScrollSpeed\":3}");
@@ -63,6 +63,17 @@ namespace DalraDor.Tests
             Assert.Equal("BGM", config.Sound.SearchFileTagFromLabel("bgm", null));
             config.Text.Reset();
             Assert.Equal(10, config.Text.MessageScrollSpeed);
+
+            // Save writes the user copies that the next start reads.
+            config.Text.MessageScrollSpeed = 7;
+            var camera = new GameObject("Main Camera");
+            camera.AddComponent<Camera>();
+            camera.AddComponent<AspectCamera>();
+            config.Save();
+            UnityEngine.Object.Destroy(camera);
+            config.Initialize();
+            Assert.Equal(7, config.Text.MessageScrollSpeed);
+            Assert.True(System.IO.File.Exists(Path.Combine(temp, "SoundConfig.json")));
         }
 
         [Fact]
