@@ -1,9 +1,10 @@
 namespace DalraDor
 {
 	/// <summary>
-	/// Marks the objects that a KeyManager stores under a key name.
+	/// An object that a KeyManager stores under a key name, and that takes that name.
 	/// </summary>
 	public interface IKeyName
 	{
+		void UpdateKeyName(string keyName);
 	}
 }

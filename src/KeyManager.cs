@@ -3,8 +3,9 @@ using System.Collections.Generic;
 namespace DalraDor
 {
 	/// <summary>
-	/// A singleton that keeps objects by key. Add lets the manager handle the object it replaces
-	/// (BeforeOverWrite); the indexer only stores, and answers null for a missing key.
+	/// A singleton that keeps objects by key; a stored IKeyName object takes its key as its name.
+	/// Add lets the manager handle the object it replaces (BeforeOverWrite); the indexer only
+	/// stores, and answers null for a missing key.
 	/// </summary>
 	public class KeyManager<TManager, T> : SingletonClass<TManager>
 		where TManager : KeyManager<TManager, T>, new()
@@ -30,7 +31,7 @@ namespace DalraDor
 				this.objectList.TryGetValue(key, out value);
 				return value;
 			}
-			set { this.objectList[key] = value; }
+			set { this.Store(key, value); }
 		}
 
 		public bool ContainsKey(string key)
@@ -41,7 +42,13 @@ namespace DalraDor
 		public void Add(string key, T value)
 		{
 			this.BeforeOverWrite(key, value);
+			this.Store(key, value);
+		}
+
+		private void Store(string key, T value)
+		{
 			this.objectList[key] = value;
+			(value as IKeyName)?.UpdateKeyName(key);
 		}
 
 		public bool Remove(string key)
