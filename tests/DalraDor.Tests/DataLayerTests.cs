@@ -20,6 +20,8 @@ namespace DalraDor.Tests
     {
         readonly string temp = Path.Combine(Path.GetTempPath(), "dalrador-data-" + Guid.NewGuid().ToString("N"));
 
+        readonly string persistentDataPath = Application.persistentDataPath;
+
         public DataLayerTests()
         {
             Directory.CreateDirectory(temp);
@@ -31,6 +33,7 @@ namespace DalraDor.Tests
 
         public void Dispose()
         {
+            Application.persistentDataPath = persistentDataPath;
             Directory.Delete(temp, true);
         }
 
@@ -60,7 +63,7 @@ namespace DalraDor.Tests
             Assert.Equal(1280, config.systemSetting.ScreenWidth);
             Assert.Equal(10, config.DefaultText.MessageScrollSpeed);
             Assert.Equal(3, config.Text.MessageScrollSpeed);
-            Assert.Equal("BGM", config.Sound.SearchFileTagFromLabel("bgm", null));
+            Assert.Equal("BGM", config.Sound.SearchFileTagFromLabel("bgm"));
             config.Text.Reset();
             Assert.Equal(10, config.Text.MessageScrollSpeed);
 
