@@ -1,0 +1,16 @@
+namespace DalraDor.Script
+{
+	/// <summary>
+	/// Registers the script models with their file tags: FeScript screens ("FeScript", tag FES)
+	/// and CS2 scenes ("DalraDorScene", tag SCENE). The modules that run them set their tasks.
+	/// </summary>
+	public class ScriptSetup
+	{
+		public ScriptSetup()
+		{
+			ScriptModelManager manager = SingletonClass<ScriptModelManager>.Instance;
+			manager.Add(new ScriptModel("FeScript", "FES", new ScriptLoader()));
+			manager.Add(new ScriptModel("DalraDorScene", "SCENE", new ScriptLoaderCs2()));
+		}
+	}
+}
