@@ -199,7 +199,7 @@ namespace DalraDor.Script
 		/// <summary>
 		/// Moves count lines; false when that leaves the block's lines.
 		/// </summary>
-		public bool StepLine(int count)
+		public bool StepLine(int count = 1)
 		{
 			this.CurrentLine += count;
 			return this.CurrentLine >= 0 && this.CurrentLine < this.TextCount;

@@ -50,10 +50,9 @@ namespace DalraDor.Script
 		}
 
 		/// <summary>
-		/// Starts a task on the blocks of a script file; run hands it to ModuleManager, which
-		/// then updates it each frame. Null, with Errors, when the file cannot be read or cut.
+		/// The blocks of a script file; null, with Errors, when it cannot be read or cut.
 		/// </summary>
-		public ScriptTask Load(string fileName, bool run)
+		public LabelBlocks LoadFromLabel(string fileName)
 		{
 			this.Errors.Clear();
 			string text = this.ReadText(fileName);
@@ -63,11 +62,21 @@ namespace DalraDor.Script
 				return null;
 			}
 			LabelBlocks labelBlocks = this.LoaderModel.Cut(text, this.Errors);
-			if (this.TaskModel == null)
+			return this.Errors.Count == 0 ? labelBlocks : null;
+		}
+
+		/// <summary>
+		/// Starts a task on the blocks of a script file; run hands it to ModuleManager, which
+		/// then updates it each frame. Null, with Errors, when the file cannot be read or cut.
+		/// </summary>
+		public ScriptTask Load(string fileName, bool run)
+		{
+			LabelBlocks labelBlocks = this.LoadFromLabel(fileName);
+			if (labelBlocks != null && this.TaskModel == null)
 			{
 				this.Errors.Add($"{this.Name}: no task to run {fileName}");
 			}
-			if (this.Errors.Count > 0)
+			if (labelBlocks == null || this.TaskModel == null)
 			{
 				return null;
 			}

@@ -1,3 +1,5 @@
+using DalraDor.Script;
+
 namespace DalraDor.Wait
 {
 	/// <summary>
@@ -39,6 +41,27 @@ namespace DalraDor.Wait
 			char c = text[0];
 			bool command = (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || "_#$(-*/".IndexOf(c) >= 0;
 			return !command;
+		}
+
+		/// <summary>
+		/// Reads a message line into message: a speaker is 【NAME】 before the text.
+		/// </summary>
+		public bool IsMessageText(string line, MessageTextCsScene message)
+		{
+			if (!this.IsMessageText(line))
+			{
+				return false;
+			}
+			string text = line.Trim(' ', '\t');
+			string name = null;
+			int close = text.IndexOf('】');
+			if (text[0] == '【' && close > 0)
+			{
+				name = text.Substring(1, close - 1);
+				text = text.Substring(close + 1);
+			}
+			message.Add(name, text);
+			return true;
 		}
 	}
 }

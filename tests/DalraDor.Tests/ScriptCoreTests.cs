@@ -5,6 +5,7 @@ using DalraDor.Module;
 using DalraDor.Module.FeScript;
 using DalraDor.Script;
 using DalraDor.Value;
+using DalraDor.Wait;
 using ProtoBuf;
 using Xunit;
 
@@ -204,6 +205,16 @@ namespace DalraDor.Tests
 			Assert.Equal("wait 10", blocks.GetLine());
 			Assert.Equal(new[] { "0_02_06", "3" }, blocks.CurrentLabel);
 			Assert.Null(blocks.GetLabel(1));
+
+			var message = new MessageTextCsScene();
+			var flow = new Flow();
+			Assert.False(flow.IsMessageText("#0 = 1", message));
+			Assert.True(flow.IsMessageText("【card＠shown】Hello.", message));
+			Assert.True(flow.IsMessageText("　More.", message));
+			Assert.Equal("card＠shown", message.NameText);
+			Assert.Equal(2, message.CurrentLine);
+			Assert.Equal("Hello.", message[1]);
+			Assert.Equal("　More.", message.Text(2));
 		}
 
 		[Fact]
