@@ -107,7 +107,7 @@ namespace DalraDor.Value
 					{
 						right = this.Apply(op.ToString(), this.Read(target), right);
 					}
-					return this.Write(target, right);
+					return this.error == null ? this.Write(target, right) : right;
 				}
 			}
 			e.Position = start;
