@@ -1,0 +1,10 @@
+namespace DalraDor
+{
+	/// <summary>
+	/// スクリプトのカメラの種類
+	/// </summary>
+	public enum CameraType
+	{
+		Camera,
+	}
+}

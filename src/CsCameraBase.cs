@@ -1,0 +1,61 @@
+using UnityEngine;
+
+namespace DalraDor
+{
+	/// <summary>
+	/// スクリプトのカメラ: a layer holding a Unity camera; its status moves and turns the camera.
+	/// </summary>
+	public class CsCameraBase : CsLayerBase
+	{
+		public CameraType CameraType { get; protected set; }
+		public Camera Camera { get; private set; }
+
+		public CsCameraBase()
+		{
+			Initialize();
+		}
+
+		protected virtual void Initialize()
+		{
+			BaseGameObject = new GameObject("Camera");
+			Camera = BaseGameObject.AddComponent<Camera>();
+		}
+
+		/// <summary>
+		/// Settings taken from the key the camera is registered under.
+		/// </summary>
+		public virtual void InitialSetting(string key)
+		{
+		}
+
+		public override void Dispose()
+		{
+			if (!isDispose && BaseGameObject != null)
+			{
+				Object.Destroy(BaseGameObject);
+				BaseGameObject = null;
+			}
+			base.Dispose();
+		}
+
+		protected override void OnChangeParent(CsLayerBase parentLayer)
+		{
+			base.OnChangeParent(parentLayer);
+			if (parentLayer.BaseGameObject != null)
+			{
+				BaseGameObject.transform.SetParent(parentLayer.BaseGameObject.transform, false);
+			}
+		}
+
+		public override void UpdateStatus()
+		{
+			if (VisualStatusSet.GetUpdatePosition(out var position) | VisualStatusSet.GetUpdateRotate(out var rotate))
+			{
+				var t = BaseGameObject.transform;
+				t.localPosition = position.FlipY();
+				t.localRotation = Quaternion.Euler(rotate.x, rotate.y, -rotate.z);
+			}
+			base.UpdateStatus();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace DalraDor
+{
+	/// <summary>
+	/// Root of the script-controlled objects.
+	/// </summary>
+	public abstract class CsObjectBase
+	{
+	}
+}

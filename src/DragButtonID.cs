@@ -1,0 +1,11 @@
+namespace DalraDor
+{
+	/// <summary>
+	/// ドラッグに使うボタン
+	/// </summary>
+	public enum DragButtonID
+	{
+		Touch,
+		RightButton,
+	}
+}
