@@ -1,0 +1,89 @@
+using UnityEngine;
+
+namespace DalraDor.Controller
+{
+	/// <summary>
+	/// プレーンのコントローラ
+	/// </summary>
+	public class PlaneController : SingletonClass<PlaneController>
+	{
+		private PlaneManager planeManager = KeyManager<PlaneManager, CsPlaneBase>.Instance;
+
+		/// <summary>
+		/// Creates the game and the system VRAM, each the size of the screen, under the engine's
+		/// "VRAM" object.
+		/// </summary>
+		public void Initialize()
+		{
+			var systemData = SingletonClass<SystemData>.Instance;
+			var size = Vector2Int.RoundToInt(systemData.ScreenResolution);
+			var parent = SingletonMonoBehaviour<DalraDor>.Instance.VramGameObject;
+			var vramManager = KeyManager<VramManager, CsVram>.Instance;
+
+			systemData.CurrentVram = new CsVram("game", Vector2Int.zero, size, parent);
+			vramManager.Add("game", systemData.CurrentVram);
+			systemData.SystemVram = new CsVram("system", new Vector2Int(0, size.y), size, parent);
+			vramManager.Add("system", systemData.SystemVram);
+		}
+
+		public CsPlaneBase GetPlaneFromKey(string key)
+		{
+			return planeManager.ContainsKey(key) ? planeManager[key] : null;
+		}
+
+		/// <summary>
+		/// Planes with a continuation motion are left alone; the others have their motions ended
+		/// and applied.
+		/// </summary>
+		public void TerminateOneshotMotion()
+		{
+			foreach (CsPlaneBase plane in planeManager.Values)
+			{
+				if (plane.IsIncludeContinuation == false && plane.GetMotionList().Count > 0)
+				{
+					plane.UpdateMotion(0.0f);
+					plane.TerminateMotion();
+					plane.UpdateMotion(0.0f);
+					plane.ClearMotion();
+					plane.UpdateStatus();
+				}
+			}
+		}
+
+		public bool IsTerminateOneshotMotion()
+		{
+			foreach (CsPlaneBase plane in planeManager.Values)
+			{
+				if (plane.IsIncludeContinuation == false && plane.IsTerminateMotion == false)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		public void TemporaryHideAll(bool hide)
+		{
+			foreach (CsPlaneBase plane in planeManager.Values)
+			{
+				plane.TemporaryHide(hide);
+			}
+		}
+
+		public void InvalidateAll()
+		{
+			foreach (CsPlaneBase plane in planeManager.Values)
+			{
+				(plane as CsPlane)?.Invalidate();
+			}
+		}
+
+		public void CommandClearAll()
+		{
+			foreach (CsPlaneBase plane in planeManager.Values)
+			{
+				plane.ClearPlane();
+			}
+		}
+	}
+}
