@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using DalraDor.Controller;
 using DalraDor.File;
 using DalraDor.Status;
 
@@ -163,6 +164,12 @@ namespace DalraDor
 		public void SetStatusColor(Color32 color) { Status.Color = color; }
 		public void SetStatusTone(Color tone) { Status.Tone = tone; }
 		public void SetStatusDisplay(bool display) { Status.IsDisplay = display; }
+
+		public void SetStatusPosition(VectorMask position) { Status.Position = position.Apply(Status.Position); }
+		public void SetStatusShift(VectorMask shift) { Status.Shift = shift.Apply(Status.Shift); }
+		public void SetStatusAnchor(VectorMask anchor) { Status.Anchor = anchor.Apply(Status.Anchor); }
+		public void SetStatusRotate(VectorMask rotate) { Status.Rotate = rotate.Apply(Status.Rotate); }
+		public void SetStatusScale(VectorMask scale) { Status.Scale = scale.Apply(Status.Scale); }
 
 		#region セーブ、ロード
 

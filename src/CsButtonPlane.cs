@@ -1,0 +1,60 @@
+using UnityEngine;
+
+namespace DalraDor
+{
+	/// <summary>
+	/// ボタンの当たり判定: a layer holding a BoxCollider that the FeScript buttons are hit-tested by.
+	/// </summary>
+	public class CsButtonPlane : CsLayerBase
+	{
+		private readonly BoxCollider collider;
+
+		public CsButtonPlane()
+		{
+			BaseGameObject = new GameObject("Button");
+			collider = BaseGameObject.AddComponent<BoxCollider>();
+			Status.IsDisplay = true;
+		}
+
+		public BoxCollider GetCollider()
+		{
+			return collider;
+		}
+
+		public void SetName(string name)
+		{
+			BaseGameObject.name = name;
+		}
+
+		public override void Dispose()
+		{
+			if (!isDispose && BaseGameObject != null)
+			{
+				Object.Destroy(BaseGameObject);
+				BaseGameObject = null;
+			}
+			base.Dispose();
+		}
+
+		protected override void OnChangeParent(CsLayerBase parentLayer)
+		{
+			base.OnChangeParent(parentLayer);
+			if (parentLayer.BaseGameObject != null)
+			{
+				BaseGameObject.transform.SetParent(parentLayer.BaseGameObject.transform, false);
+			}
+		}
+
+		/// <summary>
+		/// Position in script coordinates (Y down); Z is the depth.
+		/// </summary>
+		public override void UpdateStatus()
+		{
+			if (VisualStatusSet.GetUpdatePosition(out var position) && BaseGameObject != null)
+			{
+				BaseGameObject.transform.localPosition = position.FlipY();
+			}
+			base.UpdateStatus();
+		}
+	}
+}
