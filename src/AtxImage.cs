@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Text;
 using UnityEngine;
 
 namespace DalraDor
@@ -21,6 +23,42 @@ namespace DalraDor
 				size += t.width * t.height * 4;
 			}
 			DataSize = size;
+		}
+
+		/// <summary>
+		/// Reads "base.atx" (the JSON layout, its textures named relative to it), else "base.png"
+		/// as a one-block image. readFile answers a file name with its bytes, or null.
+		/// </summary>
+		public static AtxImage Read(string baseName, Func<string, byte[]> readFile, bool markNonReadable)
+		{
+			LayoutInfo layout;
+			var atx = readFile(baseName + ".atx");
+			if (atx != null)
+			{
+				layout = LayoutInfo.FromJson(Encoding.UTF8.GetString(atx));
+			}
+			else
+			{
+				layout = LayoutInfo.FromSingleTexture(baseName + ".png", 0, 0);
+			}
+			var textures = new Texture2D[layout.textures.Count];
+			for (int i = 0; i < textures.Length; i++)
+			{
+				var data = readFile(layout.textures[i]);
+				if (data == null)
+				{
+					return null;
+				}
+				textures[i] = new Texture2D(2, 2);
+				textures[i].LoadImage(data, markNonReadable);
+				textures[i].name = layout.textures[i];
+			}
+			if (atx == null)
+			{
+				layout.width = layout.blocks[0].width = textures[0].width;
+				layout.height = layout.blocks[0].height = textures[0].height;
+			}
+			return new AtxImage(layout, textures);
 		}
 
 		/// <summary>
