@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -121,9 +122,16 @@ namespace DalraDor
 					}
 					var rect = new RectInt(posMode ? block.offsetX : 0, posMode ? block.offsetY : 0, block.width, block.height);
 					AddQuad(rect, new Rect(block.sx / tw, block.sy / th, block.width / tw, block.height / th));
-					bounds = RectangleList.Count == 0 ? new Rect(rect.x, rect.y, rect.width, rect.height)
-						: Rect.MinMaxRect(Mathf.Min(bounds.xMin, rect.xMin), Mathf.Min(bounds.yMin, rect.yMin),
-							Mathf.Max(bounds.xMax, rect.xMax), Mathf.Max(bounds.yMax, rect.yMax));
+					if (RectangleList.Count == 0)
+					{
+						bounds = new Rect(rect.x, rect.y, rect.width, rect.height);
+					}
+					else
+					{
+						float xMin = Math.Min(bounds.xMin, rect.xMin), yMin = Math.Min(bounds.yMin, rect.yMin);
+						float xMax = Math.Max(bounds.xMax, rect.xMax), yMax = Math.Max(bounds.yMax, rect.yMax);
+						bounds = new Rect(xMin, yMin, xMax - xMin, yMax - yMin);
+					}
 					RectangleList.Add(rect);
 				}
 			}

@@ -78,7 +78,7 @@ namespace DalraDor
 		{
 			foreach (var t in texture2D)
 			{
-				Object.Destroy(t);
+				UnityEngine.Object.Destroy(t);
 			}
 			texture2D = new Texture2D[0];
 		}

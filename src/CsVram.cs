@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using DalraDor.Script;
 
 namespace DalraDor
 {
@@ -18,7 +19,7 @@ namespace DalraDor
 		/// <summary>
 		/// The area of each plane drawn into this VRAM.
 		/// </summary>
-		public Dictionary<CsPlane, RectInt> PlaneAreas { get; } = new Dictionary<CsPlane, RectInt>();
+		public Dictionary<CsPlaneBase, RectInt> PlaneAreas { get; } = new Dictionary<CsPlaneBase, RectInt>();
 
 		/// <summary>
 		/// Rectangles in VRAM coordinates to draw again at the next Update.
@@ -37,7 +38,6 @@ namespace DalraDor
 			}
 			VramGameObject = go.AddComponent<VramGameObject>();
 			VramGameObject.Initialize(this);
-			SingletonClass<WorldMapManager>.Instance.Vram.Add(this);
 		}
 
 		public void OnChangeWorldMap(WorldMapArea area)
@@ -50,7 +50,7 @@ namespace DalraDor
 			BackgroundColor = color;
 		}
 
-		public void SetPlane(CsPlane plane, Vector2Int position, Vector2Int size)
+		public void SetPlane(CsPlaneBase plane, Vector2Int position, Vector2Int size)
 		{
 			PlaneAreas[plane] = new RectInt(position, size);
 		}
@@ -58,7 +58,7 @@ namespace DalraDor
 		/// <summary>
 		/// The rectangles are in the plane's coordinates; they are moved to the plane's area.
 		/// </summary>
-		public void InvallidateVramRect(CsPlane plane, IList<RectInt> rects)
+		public void InvallidateVramRect(CsPlaneBase plane, IList<RectInt> rects)
 		{
 			PlaneAreas.TryGetValue(plane, out var area);
 			foreach (var rect in rects)

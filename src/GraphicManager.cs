@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using DalraDor.Controller;
 using DalraDor.Develop;
 using DalraDor.File;
 using DalraDor.Status;

@@ -20,3 +20,5 @@ namespace DalraDor.TextDalraDor { }
 namespace DalraDor.Thread { }
 namespace DalraDor.Val { }
 namespace DalraDor.Video { }
+namespace DalraDor.Develop { }
+namespace DalraDor.Text { }

@@ -68,7 +68,7 @@ namespace DalraDor
 				Destroy(entry.RendererObject);
 			}
 			var go = new GameObject("PackingMesh : " + id);
-			go.AddComponent<MeshFilter>().mesh = entry.Mesh.modelMesh;
+			go.AddComponent<MeshFilter>().sharedMesh = entry.Mesh.modelMesh;
 			var meshRenderer = go.AddComponent<MeshRenderer>();
 			var textures = entry.Mesh.Textures ?? new Texture2D[0];
 			var materials = new Material[textures.Length];

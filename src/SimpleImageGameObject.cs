@@ -47,7 +47,7 @@ namespace DalraDor
 			mesh.SetTriangles(new[] { 0, 3, 1, 0, 1, 2 }, 0);
 
 			rendererObject = new GameObject("SimpleImage");
-			rendererObject.AddComponent<MeshFilter>().mesh = mesh;
+			rendererObject.AddComponent<MeshFilter>().sharedMesh = mesh;
 			meshRenderer = rendererObject.AddComponent<MeshRenderer>();
 			var material = new Material(Shader.Find("Unlit/Transparent"));
 			material.mainTexture = texture;

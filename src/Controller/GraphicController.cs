@@ -222,7 +222,7 @@ namespace DalraDor.Controller
         {
             // The keys come from GetTypeKeys as a list, so clearing does not enumerate the manager
             // itself.
-            List<string> keys = this.graphicManager.GetTypeKeys(type);
+            IReadOnlyList<string> keys = this.graphicManager.GetTypeKeys(type);
             foreach (string key in keys)
             {
                 this.CommandClear(key);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalraDor.Script;
 
 namespace DalraDor.Controller
 {
@@ -16,14 +17,17 @@ namespace DalraDor.Controller
 		public void Initialize()
 		{
 			var systemData = SingletonClass<SystemData>.Instance;
-			var size = Vector2Int.RoundToInt(systemData.ScreenResolution);
+			var size = new Vector2Int((int)systemData.ScreenResolution.x, (int)systemData.ScreenResolution.y);
 			var parent = SingletonMonoBehaviour<DalraDor>.Instance.VramGameObject;
 			var vramManager = KeyManager<VramManager, CsVram>.Instance;
 
-			systemData.CurrentVram = new CsVram("game", Vector2Int.zero, size, parent);
-			vramManager.Add("game", systemData.CurrentVram);
+			systemData.CurrentVram = new CsVram(VramManager.strDefault, Vector2Int.zero, size, parent);
+			vramManager.Add(VramManager.strDefault, systemData.CurrentVram);
 			systemData.SystemVram = new CsVram("system", new Vector2Int(0, size.y), size, parent);
 			vramManager.Add("system", systemData.SystemVram);
+			var worldMap = SingletonClass<WorldMapManager>.Instance;
+			worldMap.Vram.Add(systemData.CurrentVram);
+			worldMap.Vram.Add(systemData.SystemVram);
 		}
 
 		public CsPlaneBase GetPlaneFromKey(string key)

@@ -24,14 +24,7 @@ namespace DalraDor.Controller
 
 		public Vector3 Apply(Vector3 current)
 		{
-			for (int i = 0; i < 3; i++)
-			{
-				if (given[i])
-				{
-					current[i] = value[i];
-				}
-			}
-			return current;
+			return new Vector3(given[0] ? value.x : current.x, given[1] ? value.y : current.y, given[2] ? value.z : current.z);
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System.IO;
 using DalraDor.File;
 using DalraDor.Status;
 using ProtoBuf;
-using ProtoBuf.Meta;
 using UnityEngine;
 
 namespace DalraDor.Motion
@@ -33,20 +32,6 @@ namespace DalraDor.Motion
 		protected const string strEndAlpha = "EndAlpha";
 		protected const string strStartColor = "StartColor";
 		protected const string strEndColor = "EndColor";
-
-		static CsMotion()
-		{
-			// Unity's structs are saved by their fields.
-			var model = RuntimeTypeModel.Default;
-			if (!model.IsDefined(typeof(Vector3)))
-			{
-				model.Add(typeof(Vector3), false).Add("x", "y", "z");
-			}
-			if (!model.IsDefined(typeof(Color32)))
-			{
-				model.Add(typeof(Color32), false).Add("r", "g", "b", "a");
-			}
-		}
 
 		[ProtoMember(1)]
 		protected float NowTime;
@@ -184,21 +169,14 @@ namespace DalraDor.Motion
 		{
 			if (TryGetParam(new[] { param }, 0, out float v))
 			{
-				return (byte)Mathf.Clamp(v, 0, 255);
+				return (byte)Math.Clamp(v, 0, 255);
 			}
 			return value;
 		}
 
 		protected Vector3 GetParamVector3(Vector3 value, string[] param, int index, int count)
 		{
-			for (int i = 0; i < count && i < 3; i++)
-			{
-				if (TryGetParam(param, index + i, out float v))
-				{
-					value[i] = v;
-				}
-			}
-			return value;
+			return GetParam3(value, param, index, count, 1.0f);
 		}
 
 		/// <summary>
@@ -206,14 +184,20 @@ namespace DalraDor.Motion
 		/// </summary>
 		protected Vector3 GetParamPercent3(Vector3 value, string[] param, int index, int count)
 		{
+			return GetParam3(value, param, index, count, 0.01f);
+		}
+
+		private static Vector3 GetParam3(Vector3 value, string[] param, int index, int count, float unit)
+		{
+			float[] v = { value.x, value.y, value.z };
 			for (int i = 0; i < count && i < 3; i++)
 			{
-				if (TryGetParam(param, index + i, out float v))
+				if (TryGetParam(param, index + i, out float p))
 				{
-					value[i] = v / 100.0f;
+					v[i] = p * unit;
 				}
 			}
-			return value;
+			return new Vector3(v[0], v[1], v[2]);
 		}
 
 		/// <summary>
@@ -226,7 +210,7 @@ namespace DalraDor.Motion
 			{
 				if (TryGetParam(param, index + i, out float v))
 				{
-					c[i] = (byte)Mathf.Clamp(v, 0, 255);
+					c[i] = (byte)Math.Clamp(v, 0, 255);
 				}
 			}
 			return new Color32(c[0], c[1], c[2], c[3]);
@@ -240,14 +224,9 @@ namespace DalraDor.Motion
 		{
 			if (IsSerializeBuffer)
 			{
-				using (var stream = new MemoryStream())
-				{
-					using (var buffer = new SerializeBuffer(stream))
-					{
-						Serialize(buffer);
-					}
-					return stream.ToArray();
-				}
+				var buffer = new SerializeBuffer();
+				Serialize(buffer);
+				return buffer.ToArray();
 			}
 			using (var stream = new MemoryStream())
 			{
@@ -264,16 +243,13 @@ namespace DalraDor.Motion
 		{
 			try
 			{
+				if (IsSerializeBuffer)
+				{
+					Deserialize(new SerializeBuffer(data));
+					return this;
+				}
 				using (var stream = new MemoryStream(data))
 				{
-					if (IsSerializeBuffer)
-					{
-						using (var buffer = new SerializeBuffer(stream))
-						{
-							Deserialize(buffer);
-						}
-						return this;
-					}
 					return Deserialize(stream);
 				}
 			}
@@ -287,16 +263,13 @@ namespace DalraDor.Motion
 		{
 			try
 			{
+				if (IsSerializeBuffer)
+				{
+					DebugDeserialize(new SerializeBuffer(data), text);
+					return true;
+				}
 				using (var stream = new MemoryStream(data))
 				{
-					if (IsSerializeBuffer)
-					{
-						using (var buffer = new SerializeBuffer(stream))
-						{
-							DebugDeserialize(buffer, text);
-						}
-						return true;
-					}
 					var motion = Deserialize(stream);
 					if (motion == null)
 					{
@@ -331,24 +304,24 @@ namespace DalraDor.Motion
 		{
 			buffer.Write(NowTime);
 			buffer.Write(EndTime);
-			buffer.Write(continuation);
-			buffer.Write(isEnd);
+			buffer.Write(continuation ? 1 : 0);
+			buffer.Write(isEnd ? 1 : 0);
 		}
 
 		protected virtual void Deserialize(SerializeBuffer buffer)
 		{
 			NowTime = buffer.Read<float>();
 			EndTime = buffer.Read<float>();
-			continuation = buffer.Read<bool>();
-			isEnd = buffer.Read<bool>();
+			continuation = buffer.Read<int>() != 0;
+			isEnd = buffer.Read<int>() != 0;
 		}
 
 		protected virtual void DebugDeserialize(SerializeBuffer buffer, SaveDebugText text)
 		{
 			text.Add($"NowTime : {buffer.Read<float>()}");
 			text.Add($"EndTime : {buffer.Read<float>()}");
-			text.Add($"Continuation : {buffer.Read<bool>()}");
-			text.Add($"End : {buffer.Read<bool>()}");
+			text.Add($"Continuation : {buffer.Read<int>() != 0}");
+			text.Add($"End : {buffer.Read<int>() != 0}");
 		}
 
 		#endregion

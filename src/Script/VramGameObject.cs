@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace DalraDor
+namespace DalraDor.Script
 {
 	/// <summary>
 	/// The GameObject of a VRAM: the planes drawn into it hang under it.

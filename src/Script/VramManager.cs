@@ -1,16 +1,19 @@
-namespace DalraDor
+
+namespace DalraDor.Script
 {
 	/// <summary>
 	/// VRAMの管理
 	/// </summary>
 	public class VramManager : KeyManager<VramManager, CsVram>
 	{
+		public const string strDefault = "game";
+
 		/// <summary>
-		/// The VRAM a plane is drawn into when none is given: the current one of the system data.
+		/// The VRAM a plane is drawn into when none is given: the game VRAM.
 		/// </summary>
-		public CsVram GetDefault(CsPlane plane)
+		public CsVram GetDefault(CsPlaneBase plane)
 		{
-			return SingletonClass<SystemData>.Instance.CurrentVram;
+			return this[strDefault];
 		}
 
 		public void Update()
