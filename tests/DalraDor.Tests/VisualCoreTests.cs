@@ -146,8 +146,10 @@ namespace DalraDor.Tests
 			Assert.True(plane.IsTerminateOneshotMotion);
 			Assert.Single(plane.GetMotionList());
 
+			// Terminating sets the continuing scale to its end point (200 %) and clears it.
 			plane.TerminateMotion();
-			Assert.False(plane.UpdateMotion(0f) && plane.GetMotionList().Count > 0);
+			plane.UpdateMotion(0f);
+			Assert.Equal(new Vector3(2, 2, 1), plane.Status.Scale);
 			Assert.Empty(plane.GetMotionList());
 		}
 	}
