@@ -13,6 +13,10 @@ namespace DalraDor
 		public LayoutInfo Layout { get; private set; }
 		public Texture2D[] texture2D { get; private set; }
 
+		public AtxImage() : this(new LayoutInfo(), new Texture2D[0])
+		{
+		}
+
 		public AtxImage(LayoutInfo layout, Texture2D[] textures)
 		{
 			Layout = layout;
