@@ -9,12 +9,13 @@ namespace DalraDor
 	public class CsMeshRenderer : MonoBehaviour
 	{
 		private MeshFilter meshFilter;
-		private MeshRenderer meshRenderer;
+
+		protected MeshRenderer MeshRenderer { get; private set; }
 
 		protected virtual void Awake()
 		{
 			meshFilter = gameObject.GetComponent<MeshFilter>() ?? gameObject.AddComponent<MeshFilter>();
-			meshRenderer = gameObject.GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
+			MeshRenderer = gameObject.GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>();
 		}
 
 		protected virtual void Start()
@@ -30,7 +31,7 @@ namespace DalraDor
 		/// </summary>
 		public void SetMaterials(Material[] materials)
 		{
-			meshRenderer.materials = materials;
+			MeshRenderer.materials = materials;
 			meshFilter.mesh.subMeshCount = materials.Length;
 		}
 
@@ -54,7 +55,7 @@ namespace DalraDor
 		/// </summary>
 		public virtual void SetColor(Color32 color)
 		{
-			foreach (var material in meshRenderer.materials)
+			foreach (var material in MeshRenderer.materials)
 			{
 				material.SetColor("_Color", color);
 			}
