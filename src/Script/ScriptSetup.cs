@@ -9,8 +9,9 @@ namespace DalraDor.Script
 		public ScriptSetup()
 		{
 			ScriptModelManager manager = SingletonClass<ScriptModelManager>.Instance;
-			manager.Add(new ScriptModel("FeScript", "FES", new ScriptLoader()));
-			manager.Add(new ScriptModel("DalraDorScene", "SCENE", new ScriptLoaderCs2()));
+			TextLoader textLoader = new TextLoaderUnity();
+			manager.Add(new ScriptModel("FeScript", "FES", new ScriptLoader()) { TextLoader = textLoader });
+			manager.Add(new ScriptModel("DalraDorScene", "SCENE", new ScriptLoaderCs2()) { TextLoader = textLoader });
 		}
 	}
 }

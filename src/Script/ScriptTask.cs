@@ -120,6 +120,18 @@ namespace DalraDor.Script
 		}
 
 		/// <summary>
+		/// Reads where the task goes back to from its save data; OnAfterLoad goes there.
+		/// </summary>
+		public virtual bool OnLoadData(global::DalraDor.File.SaveBuffer saveBuffer)
+		{
+			this.saveParentModelName = saveBuffer.GetString("parentModel");
+			this.saveParentTaskName = saveBuffer.GetString("parentTask");
+			this.saveCurrentLabel = saveBuffer.GetString("currentLabel");
+			this.saveCurrentLine = saveBuffer.GetInt("currentLine");
+			return true;
+		}
+
+		/// <summary>
 		/// After every task of a save is read: links the saved parent and goes back to the saved
 		/// block and line.
 		/// </summary>

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using System.IO;
 using DalraDor;
+using DalraDor.File;
 using DalraDor.Module;
 using DalraDor.Module.FeScript;
 using DalraDor.Script;
 using DalraDor.Value;
 using DalraDor.Wait;
-using ProtoBuf;
 using Xunit;
 
 namespace DalraDor.Tests
@@ -141,10 +140,7 @@ namespace DalraDor.Tests
 			local.IntVariable[3] = 42;
 			local.StringVariable[2] = "text";
 
-			var stream = new MemoryStream();
-			Serializer.Serialize(stream, local);
-			stream.Position = 0;
-			var copy = Serializer.Deserialize<VariableSet>(stream);
+			var copy = SaveBuffer.ObjectFromByteArray<VariableSet>(SaveBuffer.ObjectToByteArray(local));
 
 			Assert.Equal(512, copy.IntVariable.Count);
 			Assert.Equal(42, copy.intVariable[3]);
