@@ -208,7 +208,7 @@ namespace DalraDor
         void UnionBoundingBox(CsGraphicMeshContainer mesh)
         {
             Rect bounds = mesh.GetBoundingBox();
-            boundingBox.Union(bounds);
+            boundingBox = boundingBox.Union(bounds);
         }
 
         /// <summary>

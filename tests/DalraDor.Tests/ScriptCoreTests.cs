@@ -59,7 +59,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void Expressions_follow_precedence_and_assign()
+		public void ExpressionsFollowPrecedenceAndAssign()
 		{
 			var (local, _) = BindVariables();
 
@@ -86,7 +86,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void Named_ints_share_the_int_table_and_high_numbers_fall_to_the_parent()
+		public void NamedIntsShareTheIntTableAndHighNumbersFallToTheParent()
 		{
 			var (local, global) = BindVariables();
 
@@ -107,7 +107,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void Faulty_expressions_fail_and_an_unmatched_parenthesis_ends_one()
+		public void FaultyExpressionsFailAndAnUnmatchedParenthesisEndsOne()
 		{
 			var (local, _) = BindVariables();
 
@@ -134,7 +134,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void Variables_survive_a_protobuf_round_trip()
+		public void VariablesSurviveAProtobufRoundTrip()
 		{
 			var (local, _) = BindVariables();
 			local.IntVariable[3] = 42;
@@ -153,7 +153,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void FeScript_text_is_cut_into_blocks_with_attributes()
+		public void FeScriptTextIsCutIntoBlocksWithAttributes()
 		{
 			var errors = new List<string>();
 			LabelBlocks blocks = new ScriptLoader().Cut(FeScriptText, errors);
@@ -185,7 +185,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void Scene_text_is_cut_into_a_header_and_pages_that_end_after_messages()
+		public void SceneTextIsCutIntoAHeaderAndPagesThatEndAfterMessages()
 		{
 			LabelBlocks blocks = new ScriptLoaderCs2().Cut(SceneText, new List<string>());
 
@@ -214,7 +214,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void If_else_endif_lines_map_to_the_line_control_moves_to()
+		public void IfElseEndifLinesMapToTheLineControlMovesTo()
 		{
 			LabelBlocks blocks = new ScriptLoader().Cut(FeScriptText, new List<string>());
 			blocks.SetCurrentBlock("OBJECT.0");
@@ -267,7 +267,7 @@ namespace DalraDor.Tests
 		}
 
 		[Fact]
-		public void A_loaded_task_runs_each_frame_until_its_exit_code()
+		public void ALoadedTaskRunsEachFrameUntilItsExitCode()
 		{
 			var model = new ScriptModel("Test", "FES", new ScriptLoader()) { TextLoader = new MemoryLoader() };
 			Assert.Null(model.Load("flow", true));
