@@ -43,7 +43,7 @@ namespace DalraDor
 			}
 			else
 			{
-				layout = LayoutInfo.FromSingleTexture(baseName + ".png", 0, 0);
+				layout = LayoutInfo.FromSingleTexture(baseName + ".png");
 			}
 			var textures = new Texture2D[layout.textures.Count];
 			for (int i = 0; i < textures.Length; i++)

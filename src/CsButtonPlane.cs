@@ -5,7 +5,7 @@ namespace DalraDor
 	/// <summary>
 	/// ボタンの当たり判定: a layer holding a BoxCollider that the FeScript buttons are hit-tested by.
 	/// </summary>
-	public class CsButtonPlane : CsLayerBase
+	public class CsButtonPlane : CsGameObjectLayer
 	{
 		private readonly BoxCollider collider;
 
@@ -24,25 +24,6 @@ namespace DalraDor
 		public void SetName(string name)
 		{
 			BaseGameObject.name = name;
-		}
-
-		public override void Dispose()
-		{
-			if (!isDispose && BaseGameObject != null)
-			{
-				Object.Destroy(BaseGameObject);
-				BaseGameObject = null;
-			}
-			base.Dispose();
-		}
-
-		protected override void OnChangeParent(CsLayerBase parentLayer)
-		{
-			base.OnChangeParent(parentLayer);
-			if (parentLayer.BaseGameObject != null)
-			{
-				BaseGameObject.transform.SetParent(parentLayer.BaseGameObject.transform, false);
-			}
 		}
 
 		/// <summary>

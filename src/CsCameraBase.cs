@@ -5,7 +5,7 @@ namespace DalraDor
 	/// <summary>
 	/// スクリプトのカメラ: a layer holding a Unity camera; its status moves and turns the camera.
 	/// </summary>
-	public class CsCameraBase : CsLayerBase
+	public class CsCameraBase : CsGameObjectLayer
 	{
 		public CameraType CameraType { get; protected set; }
 		public Camera Camera { get; private set; }
@@ -26,25 +26,6 @@ namespace DalraDor
 		/// </summary>
 		public virtual void InitialSetting(string key)
 		{
-		}
-
-		public override void Dispose()
-		{
-			if (!isDispose && BaseGameObject != null)
-			{
-				Object.Destroy(BaseGameObject);
-				BaseGameObject = null;
-			}
-			base.Dispose();
-		}
-
-		protected override void OnChangeParent(CsLayerBase parentLayer)
-		{
-			base.OnChangeParent(parentLayer);
-			if (parentLayer.BaseGameObject != null)
-			{
-				BaseGameObject.transform.SetParent(parentLayer.BaseGameObject.transform, false);
-			}
 		}
 
 		public override void UpdateStatus()

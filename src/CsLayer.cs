@@ -6,7 +6,7 @@ namespace DalraDor
 	/// 入れ物のレイヤー: a layer that only holds other layers, such as the root layer of a layer
 	/// set. Its GameObject is the parent of the inner layers' objects.
 	/// </summary>
-	public class CsLayer : CsLayerBase
+	public class CsLayer : CsGameObjectLayer
 	{
 		public LayerGameObject LayerGameObject { get; private set; }
 
@@ -18,17 +18,6 @@ namespace DalraDor
 			LayerGameObject.Initialize(this);
 		}
 
-		public override void Dispose()
-		{
-			if (!isDispose && BaseGameObject != null)
-			{
-				Object.Destroy(BaseGameObject);
-				BaseGameObject = null;
-				LayerGameObject = null;
-			}
-			base.Dispose();
-		}
-
 		/// <summary>
 		/// Makes this layer the root of the layer set: its object goes under the set's object.
 		/// </summary>
@@ -37,15 +26,6 @@ namespace DalraDor
 			LayerName = layerSet.Name;
 			BaseGameObject.name = "RootLayer : " + layerSet.Name;
 			BaseGameObject.transform.SetParent(layerSet.transform, false);
-		}
-
-		protected override void OnChangeParent(CsLayerBase parentLayer)
-		{
-			base.OnChangeParent(parentLayer);
-			if (parentLayer.BaseGameObject != null)
-			{
-				BaseGameObject.transform.SetParent(parentLayer.BaseGameObject.transform, false);
-			}
 		}
 	}
 }

@@ -20,23 +20,9 @@ namespace DalraDor
 
 		private int flags;
 
-		public ImageFlipAttribute()
-		{
-		}
-
-		public ImageFlipAttribute(int flags)
-		{
-			this.flags = flags;
-		}
-
 		public bool HasAttribute(AttributeType type)
 		{
 			return (flags & (int)type) != 0;
-		}
-
-		public void SetAttribute(AttributeType type, bool on)
-		{
-			flags = on ? flags | (int)type : flags & ~(int)type;
 		}
 
 		public int Export()

@@ -59,13 +59,13 @@ namespace DalraDor
 		}
 
 		/// <summary>
-		/// The layout of a plain picture: one block covering it.
+		/// The layout of a plain picture: one block, which the reader sizes to the picture.
 		/// </summary>
-		public static LayoutInfo FromSingleTexture(string texture, int width, int height)
+		public static LayoutInfo FromSingleTexture(string texture)
 		{
-			var layout = new LayoutInfo { width = width, height = height };
+			var layout = new LayoutInfo();
 			layout.textures.Add(texture);
-			layout.blocks.Add(new BlockInfo { width = width, height = height });
+			layout.blocks.Add(new BlockInfo());
 			return layout;
 		}
 	}

@@ -70,7 +70,7 @@ namespace DalraDor.File
             return new CacheFileInfo(fileMem.Name, fileMem.Data.Length);
         }
 
-        protected virtual FileMem ReadFile(string fileName)
+        FileMem ReadFile(string fileName)
         {
             byte[] data = SingletonClass<FileManager>.Instance.ReadBytes(TagName, fileName);
             return data == null ? null : new FileMem(fileName, data);

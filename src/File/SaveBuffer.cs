@@ -232,16 +232,6 @@ namespace DalraDor.File
                 writer.Flush();
                 this[PackEntryKey] = stream.ToArray();
             }
-            if (isDebug)
-            {
-                foreach (string key in DataBuffer.Keys)
-                {
-                    if (key != PackEntryKey)
-                    {
-                        AddError($"{key} : not a pack key");
-                    }
-                }
-            }
         }
 
         /// <summary>

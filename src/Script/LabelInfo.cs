@@ -1,20 +1,18 @@
 namespace DalraDor.Script
 {
 	/// <summary>
-	/// A label of a scene file: the block name after "*" and the file that holds it.
+	/// A label of a scene file: the file that holds it (the label's name is its key in
+	/// LabelManager.GetLabels).
 	/// </summary>
 	public class LabelInfo
 	{
-		public string LabelName { get; private set; }
-
 		/// <summary>
 		/// The scene file, the name a scene is loaded by.
 		/// </summary>
 		public string SceneName { get; private set; }
 
-		public LabelInfo(string labelName, string sceneName)
+		public LabelInfo(string sceneName)
 		{
-			this.LabelName = labelName;
 			this.SceneName = sceneName;
 		}
 	}

@@ -71,7 +71,7 @@ namespace DalraDor.Script
 						string name = head.Substring(1).Split(' ', '\t')[0];
 						if (name.Length > 0)
 						{
-							found.Add(new KeyValuePair<string, LabelInfo>(name, new LabelInfo(name, fileName)));
+							found.Add(new KeyValuePair<string, LabelInfo>(name, new LabelInfo(fileName)));
 						}
 					}
 				}

@@ -83,34 +83,16 @@ namespace DalraDor.Status
 			isForcedUpdate = true;
 		}
 
-		public bool GetUpdatePosition(out Vector3 value)
-		{
-			value = newVisualStatus.Position;
-			return IsForcedUpdate || value != oldVisualStatus.Position;
-		}
+		public bool GetUpdatePosition(out Vector3 value) { return GetUpdate(newVisualStatus.Position, oldVisualStatus.Position, out value); }
+		public bool GetUpdateShift(out Vector3 value) { return GetUpdate(newVisualStatus.Shift, oldVisualStatus.Shift, out value); }
+		public bool GetUpdateAnchor(out Vector3 value) { return GetUpdate(newVisualStatus.Anchor, oldVisualStatus.Anchor, out value); }
+		public bool GetUpdateRotate(out Vector3 value) { return GetUpdate(newVisualStatus.Rotate, oldVisualStatus.Rotate, out value); }
+		public bool GetUpdateScale(out Vector3 value) { return GetUpdate(newVisualStatus.Scale, oldVisualStatus.Scale, out value); }
 
-		public bool GetUpdateShift(out Vector3 value)
+		private bool GetUpdate(Vector3 now, Vector3 old, out Vector3 value)
 		{
-			value = newVisualStatus.Shift;
-			return IsForcedUpdate || value != oldVisualStatus.Shift;
-		}
-
-		public bool GetUpdateAnchor(out Vector3 value)
-		{
-			value = newVisualStatus.Anchor;
-			return IsForcedUpdate || value != oldVisualStatus.Anchor;
-		}
-
-		public bool GetUpdateRotate(out Vector3 value)
-		{
-			value = newVisualStatus.Rotate;
-			return IsForcedUpdate || value != oldVisualStatus.Rotate;
-		}
-
-		public bool GetUpdateScale(out Vector3 value)
-		{
-			value = newVisualStatus.Scale;
-			return IsForcedUpdate || value != oldVisualStatus.Scale;
+			value = now;
+			return IsForcedUpdate || now != old;
 		}
 
 		public bool GetUpdateColor(out Color32 value)

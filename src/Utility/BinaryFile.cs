@@ -5,8 +5,7 @@ using System.Security.Cryptography;
 namespace DalraDor.Utility
 {
     /// <summary>
-    /// A file holding a payload and its SHA-256 (an HMAC-SHA-256 when a key is given), the hash
-    /// first.
+    /// A file holding a payload and its SHA-256, the hash first. The callers pass no key.
     /// </summary>
     public class BinaryFile
     {
@@ -17,11 +16,6 @@ namespace DalraDor.Utility
         public BinaryFile(string path)
         {
             Path = path;
-        }
-
-        static byte[] Hash(byte[] payload, byte[] key)
-        {
-            return key == null ? SHA256.HashData(payload) : HMACSHA256.HashData(key, payload);
         }
 
         /// <summary>
@@ -38,7 +32,7 @@ namespace DalraDor.Utility
             }
             using (var file = new FileStream(Path, FileMode.Create, FileAccess.Write))
             {
-                file.Write(Hash(payload, key), 0, HashSize);
+                file.Write(SHA256.HashData(payload), 0, HashSize);
                 file.Write(payload, 0, payload.Length);
             }
         }
@@ -58,7 +52,7 @@ namespace DalraDor.Utility
                 return null;
             }
             byte[] payload = bytes.Skip(HashSize).ToArray();
-            if (!Hash(payload, key).SequenceEqual(bytes.Take(HashSize)))
+            if (!SHA256.HashData(payload).SequenceEqual(bytes.Take(HashSize)))
             {
                 return null;
             }

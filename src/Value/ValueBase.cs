@@ -61,12 +61,6 @@ namespace DalraDor.Value
 			return this.Type == ValueType.Bool;
 		}
 
-		public bool GetString(out string value)
-		{
-			value = this.Type == ValueType.String ? this.stringValue : null;
-			return this.Type == ValueType.String;
-		}
-
 		public override string ToString()
 		{
 			switch (this.Type)

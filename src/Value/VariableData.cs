@@ -75,8 +75,7 @@ namespace DalraDor.Value
 		}
 
 		/// <summary>
-		/// Records the first error; exec false parses without reading, writing or checking, for
-		/// the side of || and &amp;&amp; that is not evaluated.
+		/// Records the first error.
 		/// </summary>
 		private ValueBase Fail(string message)
 		{
@@ -87,6 +86,10 @@ namespace DalraDor.Value
 			return new ValueBase();
 		}
 
+		/// <summary>
+		/// exec false parses without reading, writing or checking, for the side of || and
+		/// &amp;&amp; that is not evaluated.
+		/// </summary>
 		private ValueBase ParseAssign(StringEnumerator e, bool exec)
 		{
 			e.SkipSpace();
@@ -172,14 +175,14 @@ namespace DalraDor.Value
 		}
 
 		/// <summary>
-		/// Reads one of ops; an arithmetic character followed by '=' is an assignment and is left.
+		/// Reads one of ops.
 		/// </summary>
 		private string NextOperator(StringEnumerator e, string[] ops)
 		{
 			e.SkipSpace();
 			foreach (string op in ops)
 			{
-				if (!e.Compare(op) || (op.Length == 1 && "+-*/%".Contains(op) && e.Compare(op + "=")))
+				if (!e.Compare(op))
 				{
 					continue;
 				}
@@ -384,11 +387,6 @@ namespace DalraDor.Value
 					}
 					break;
 			}
-			if (text && op.Length <= 2 && (op[0] == '<' || op[0] == '>'))
-			{
-				int order = string.CompareOrdinal(left.ToString(), right.ToString());
-				return this.Compare(op, order, 0);
-			}
 			int a = this.ToInt(left);
 			int b = this.ToInt(right);
 			if (this.error != null)
@@ -410,14 +408,6 @@ namespace DalraDor.Value
 						return this.Fail("division by zero");
 					}
 					return new ValueBase(op == "/" ? a / b : a % b);
-			}
-			return this.Compare(op, a, b);
-		}
-
-		private ValueBase Compare(string op, int a, int b)
-		{
-			switch (op)
-			{
 				case "<":
 					return new ValueBase(a < b);
 				case "<=":

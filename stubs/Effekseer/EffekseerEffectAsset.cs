@@ -26,7 +26,8 @@ namespace Effekseer
         /// Reads the resource paths at the head of .efk data: "SKFE", the format version, then
         /// lists of paths (a count, then per path its UTF-16 length with the terminator and its
         /// characters): colour textures, normal and distortion textures (version 9 on), sounds
-        /// (1 on), models (6 on), materials (1500 on). False when the data is not an effect.
+        /// (1 on), models (6 on), materials (1500 on), each added to its list in resourcePath.
+        /// False when the data is not an effect.
         /// </summary>
         public static bool ReadResourcePath(byte[] data, ref EffekseerResourcePath resourcePath)
         {
@@ -39,15 +40,24 @@ namespace Effekseer
             pos += 4;
             try
             {
-                resourcePath.TexturePathList = ReadPaths(data, ref pos);
+                ReadPaths(data, ref pos, resourcePath.TexturePathList);
                 if (version >= 9)
                 {
-                    resourcePath.TexturePathList.AddRange(ReadPaths(data, ref pos));
-                    resourcePath.TexturePathList.AddRange(ReadPaths(data, ref pos));
+                    ReadPaths(data, ref pos, resourcePath.TexturePathList);
+                    ReadPaths(data, ref pos, resourcePath.TexturePathList);
                 }
-                resourcePath.SoundPathList = version >= 1 ? ReadPaths(data, ref pos) : new List<string>();
-                resourcePath.ModelPathList = version >= 6 ? ReadPaths(data, ref pos) : new List<string>();
-                resourcePath.MaterialPathList = version >= 1500 ? ReadPaths(data, ref pos) : new List<string>();
+                if (version >= 1)
+                {
+                    ReadPaths(data, ref pos, resourcePath.SoundPathList);
+                }
+                if (version >= 6)
+                {
+                    ReadPaths(data, ref pos, resourcePath.ModelPathList);
+                }
+                if (version >= 1500)
+                {
+                    ReadPaths(data, ref pos, resourcePath.MaterialPathList);
+                }
             }
             catch (ArgumentException)
             {
@@ -56,11 +66,10 @@ namespace Effekseer
             return true;
         }
 
-        private static List<string> ReadPaths(byte[] data, ref int pos)
+        private static void ReadPaths(byte[] data, ref int pos, List<string> paths)
         {
             int count = BitConverter.ToInt32(data, pos);
             pos += 4;
-            List<string> paths = new List<string>();
             for (int i = 0; i < count; i++)
             {
                 int length = BitConverter.ToInt32(data, pos);
@@ -68,7 +77,6 @@ namespace Effekseer
                 paths.Add(Encoding.Unicode.GetString(data, pos, (length - 1) * 2));
                 pos += length * 2;
             }
-            return paths;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Effekseer.EffekseerHandle (the Effekseer plug-in): a handle to a playing effect. It
-// exists from EffekseerSystem.PlayEffect until Stop; a default handle exists never and ignores calls.
-// The settings are kept for the effect; nothing renders it.
+// exists from EffekseerSystem.PlayEffect until Stop; a default handle exists never. Nothing renders
+// the effect, so its settings have nothing to reach.
 using UnityEngine;
 
 namespace Effekseer
@@ -10,13 +10,6 @@ namespace Effekseer
         internal class Instance
         {
             public bool alive = true;
-            public int layer;
-            public bool paused;
-            public float speed = 1f;
-            public Color color = Color.white;
-            public Vector3 location;
-            public Quaternion rotation;
-            public Vector3 scale = Vector3.one;
         }
 
         private readonly Instance instance;
@@ -33,37 +26,33 @@ namespace Effekseer
 
         public int layer
         {
-            set { if (this.exists) this.instance.layer = value; }
+            set { }
         }
 
         public bool paused
         {
-            set { if (this.exists) this.instance.paused = value; }
+            set { }
         }
 
         public float speed
         {
-            set { if (this.exists) this.instance.speed = value; }
+            set { }
         }
 
         public void SetAllColor(Color color)
         {
-            if (this.exists) this.instance.color = color;
         }
 
         public void SetLocation(Vector3 location)
         {
-            if (this.exists) this.instance.location = location;
         }
 
         public void SetRotation(Quaternion rotation)
         {
-            if (this.exists) this.instance.rotation = rotation;
         }
 
         public void SetScale(Vector3 scale)
         {
-            if (this.exists) this.instance.scale = scale;
         }
 
         public void Stop()

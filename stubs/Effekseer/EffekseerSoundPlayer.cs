@@ -1,5 +1,5 @@
 // Stand-in for Effekseer.Internal.EffekseerSoundPlayer (the Effekseer plug-in): plays effect sounds
-// through a mixer group. No effect sound is played here; it keeps the group.
+// through a mixer group. No effect sound is played here, so the group has nothing to reach.
 using UnityEngine.Audio;
 
 namespace Effekseer.Internal
@@ -7,8 +7,6 @@ namespace Effekseer.Internal
     public class EffekseerSoundPlayer
     {
         private static EffekseerSoundPlayer instance;
-
-        private AudioMixerGroup mixerGroup;
 
         public static EffekseerSoundPlayer Instance
         {
@@ -24,7 +22,6 @@ namespace Effekseer.Internal
 
         public void SetMixer(AudioMixerGroup mixerGroup)
         {
-            this.mixerGroup = mixerGroup;
         }
     }
 }

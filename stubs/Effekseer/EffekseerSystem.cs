@@ -12,9 +12,7 @@ namespace Effekseer
             {
                 return default(EffekseerHandle);
             }
-            EffekseerHandle handle = new EffekseerHandle(new EffekseerHandle.Instance());
-            handle.SetLocation(location);
-            return handle;
+            return new EffekseerHandle(new EffekseerHandle.Instance());
         }
     }
 }

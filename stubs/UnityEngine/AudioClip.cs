@@ -14,12 +14,6 @@ namespace UnityEngine
         public int channels { get; private set; }
         public int frequency { get; private set; }
 
-        /// <summary>Seconds.</summary>
-        public float length
-        {
-            get { return this.frequency > 0 ? (float)this.samples / this.frequency : 0f; }
-        }
-
         private AudioClip()
         {
         }

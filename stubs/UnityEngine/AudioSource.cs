@@ -17,12 +17,6 @@ namespace UnityEngine
         public float spatialBlend { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
-        /// <summary>Playback position in seconds.</summary>
-        public float time
-        {
-            get { return this.clip != null && this.clip.frequency > 0 ? (float)this.position / this.clip.frequency : 0f; }
-        }
-
         /// <summary>Resumes a paused source, otherwise starts the clip from its beginning.</summary>
         public void Play()
         {

@@ -25,8 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
-
         internal override Component CloneFor(GameObject owner)
         {
             Behaviour copy = (Behaviour)base.CloneFor(owner);

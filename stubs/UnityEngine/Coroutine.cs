@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.YieldInstruction, WaitForSeconds, WaitForEndOfFrame and Coroutine:
 // what a coroutine may yield, and the running coroutine that Player steps each frame.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -26,8 +25,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        // The running enumerator and the ones it waits on (yield return IEnumerator).
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal readonly IEnumerator routine;
         internal object waitingOn;
         internal float resumeTime;
         internal int lastStepFrame = -1;
@@ -37,7 +35,7 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
+            this.routine = routine;
         }
     }
 }

@@ -10,11 +10,6 @@ namespace UnityEngine
             Console.WriteLine(message?.ToString() ?? "Null");
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + (message?.ToString() ?? "Null"));
-        }
-
         public static void LogError(object message)
         {
             Console.WriteLine("Error: " + (message?.ToString() ?? "Null"));

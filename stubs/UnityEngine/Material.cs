@@ -22,16 +22,6 @@ namespace UnityEngine
             this.name = shader != null ? shader.name : "";
         }
 
-        public Material(Material source)
-        {
-            this.shader = source.shader;
-            this.name = source.name;
-            this.colors = new Dictionary<string, Color>(source.colors);
-            this.floats = new Dictionary<string, float>(source.floats);
-            this.textures = new Dictionary<string, Texture>(source.textures);
-            this.vectors = new Dictionary<string, Vector4>(source.vectors);
-        }
-
         public Texture mainTexture
         {
             get { return this.textures.TryGetValue("_MainTex", out Texture t) ? t : null; }

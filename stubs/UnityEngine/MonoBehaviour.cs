@@ -14,18 +14,5 @@ namespace UnityEngine
             }
             return Player.StartCoroutine(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Player.StopCoroutines(this);
-        }
     }
 }

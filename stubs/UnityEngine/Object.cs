@@ -113,8 +113,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object x, Object y) => !(x == y);
 
-        public static implicit operator bool(Object exists) => !IsNull(exists);
-
         public override bool Equals(object other)
         {
             return other is Object o ? this == o : other is null && destroyed;

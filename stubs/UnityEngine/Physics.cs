@@ -66,7 +66,7 @@ namespace UnityEngine
                 if (distance.HasValue && distance.Value < best)
                 {
                     best = distance.Value;
-                    hitInfo = new RaycastHit { collider = collider, distance = best, point = ray.GetPoint(best) };
+                    hitInfo = new RaycastHit { collider = collider };
                 }
             }
             return hitInfo.collider != null;

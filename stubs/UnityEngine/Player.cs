@@ -44,10 +44,7 @@ namespace UnityEngine
                 if (Runs(b) && !b.startSent)
                 {
                     b.startSent = true;
-                    if (Send(b, "Start") is IEnumerator routine && b is MonoBehaviour mb)
-                    {
-                        mb.StartCoroutine(routine);
-                    }
+                    Send(b, "Start");
                 }
             }
             SendStarted(live, "FixedUpdate");
@@ -306,10 +303,6 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (co.waitingOn is Coroutine other && !other.done)
-                {
-                    continue;
-                }
                 Step(co, endOfFrame);
             }
             coroutines.RemoveAll(co => co.done);
@@ -320,42 +313,27 @@ namespace UnityEngine
             co.lastStepFrame = Time.frameCount;
             co.lastStepAtEnd = endOfFrame;
             co.waitingOn = null;
-            while (!co.done)
+            try
             {
-                IEnumerator top = co.stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogError(e.ToString());
-                    co.done = true;
-                    return;
-                }
-                if (!more)
-                {
-                    co.stack.Pop();
-                    co.done = co.stack.Count == 0;
-                    continue;
-                }
-                object yielded = top.Current;
-                if (yielded is IEnumerator nested)
-                {
-                    co.stack.Push(nested);
-                    continue;
-                }
-                co.waitingOn = yielded;
-                if (yielded is WaitForSeconds wait)
+                co.done = !co.routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e.ToString());
+                co.done = true;
+                return;
+            }
+            if (!co.done)
+            {
+                co.waitingOn = co.routine.Current;
+                if (co.waitingOn is WaitForSeconds wait)
                 {
                     co.resumeTime = Time.time + wait.seconds;
                 }
-                return;
             }
         }
 
-        private static object Send(Behaviour b, string message, params object[] args)
+        private static void Send(Behaviour b, string message, params object[] args)
         {
             Type type = b.GetType();
             if (!messages.TryGetValue((type, message), out MethodInfo method))
@@ -369,16 +347,15 @@ namespace UnityEngine
             }
             if (method == null)
             {
-                return null;
+                return;
             }
             try
             {
-                return method.Invoke(b, args);
+                method.Invoke(b, args);
             }
             catch (TargetInvocationException e)
             {
                 Debug.LogError(e.InnerException?.ToString() ?? e.ToString());
-                return null;
             }
         }
     }

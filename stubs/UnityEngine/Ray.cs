@@ -12,10 +12,8 @@ namespace UnityEngine
             m_Direction = direction.normalized;
         }
 
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+        public Vector3 origin => m_Origin;
+        public Vector3 direction => m_Direction;
 
         public override string ToString() => $"Origin: {m_Origin}, Dir: {m_Direction}";
     }
@@ -23,7 +21,5 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 }

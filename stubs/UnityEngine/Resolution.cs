@@ -1,12 +1,9 @@
-// Stand-in for UnityEngine.Resolution: a display mode (size and refresh rate).
+// Stand-in for UnityEngine.Resolution: a display mode's size.
 namespace UnityEngine
 {
     public struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 }

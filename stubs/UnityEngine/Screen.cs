@@ -11,7 +11,7 @@ namespace UnityEngine
         public static bool fullScreen { get; set; }
 
         // The display the window stands on.
-        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080 };
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {

@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine.Vector3Int: a 3D int vector.
-using System;
-
 namespace UnityEngine
 {
-    public struct Vector3Int : IEquatable<Vector3Int>
+    public struct Vector3Int
     {
         public int x;
         public int y;
@@ -16,14 +14,8 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static bool operator ==(Vector3Int a, Vector3Int b) => a.x == b.x && a.y == b.y && a.z == b.z;
-        public static bool operator !=(Vector3Int a, Vector3Int b) => !(a == b);
-
         public static implicit operator Vector3(Vector3Int v) => new Vector3(v.x, v.y, v.z);
 
-        public bool Equals(Vector3Int other) => this == other;
-        public override bool Equals(object obj) => obj is Vector3Int v && this == v;
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => $"({x}, {y}, {z})";
     }
 }

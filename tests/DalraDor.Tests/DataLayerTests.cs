@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using DalraDor;
 using DalraDor.Config;
@@ -110,54 +109,25 @@ namespace DalraDor.Tests
             Assert.Null(new WndInfo("missing.xml").GetCurrentSet());
         }
 
-        /// <summary>
-        /// Saves two values, one of them packed.
-        /// </summary>
-        class Saved : ISaveData
-        {
-            public int Number;
-            public string Name;
-
-            public void OnSaveData(SaveBuffer saveBuffer)
-            {
-                saveBuffer.SetInt("number", Number);
-                saveBuffer.SetString("name", Name);
-            }
-
-            public bool OnLoadData(SaveBuffer saveBuffer)
-            {
-                Number = saveBuffer.GetInt("number");
-                Name = saveBuffer.GetString("name");
-                return saveBuffer.DataBuffer.Count == 2;
-            }
-
-            public void OnDebugData(SaveBuffer saveBuffer, SaveDebugText text)
-            {
-            }
-
-            public List<string> GetSavePackKeys() => new List<string> { "number" };
-
-            public bool OnAfterLoad() => true;
-        }
-
         [Fact]
         public void SaveRoundTripsThroughBinaryFileAndTamperedFileIsRefused()
         {
-            var saved = new Saved { Number = 42, Name = "scene" };
+            var plane = new CsPlaneBase();
+            Assert.True(plane.SetMotion("move 1000 100 200"));
             var manager = new SaveLoadManager();
-            manager.AddSaveObject(SaveLoadManager.strSaveTypeGame, "object", saved);
+            manager.AddSaveObject(SaveLoadManager.strSaveTypeGame, "plane", plane);
             var file = new BinaryFile(Path.Combine(temp, "save.dat"));
             using (var stream = new MemoryStream(manager.GetSaveData(SaveLoadManager.strSaveTypeGame)))
             {
                 stream.Position = stream.Length;
                 file.SaveWithHash(stream, null);
             }
-            saved.Number = 0;
-            saved.Name = null;
+            // The name registered again loads into the new plane.
+            var restored = new CsPlaneBase();
+            manager.AddSaveObject(SaveLoadManager.strSaveTypeGame, "plane", restored);
 
             Assert.True(manager.Load(SaveLoadManager.strSaveTypeGame, file.LoadWithHash(null)));
-            Assert.Equal(42, saved.Number);
-            Assert.Equal("scene", saved.Name);
+            Assert.Single(restored.GetMotionList());
 
             byte[] bytes = System.IO.File.ReadAllBytes(file.Path);
             bytes[bytes.Length - 1] ^= 1;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Video.VideoPlayer. There is no decoder: Play marks it playing and fires
 // `started`; after defaultLength seconds (set by the host) it fires `loopPointReached` and stops,
-// or starts over when looping. A prepared video reports defaultWidth × defaultHeight.
+// or starts over when looping. A prepared video reports a 1280 × 720 frame.
 namespace UnityEngine.Video
 {
     public class VideoPlayer : Behaviour
@@ -10,9 +10,6 @@ namespace UnityEngine.Video
 
         /// <summary>Length of every video in seconds.</summary>
         public static float defaultLength = 2f;
-        /// <summary>Frame size of every video in pixels.</summary>
-        public static uint defaultWidth = 1280;
-        public static uint defaultHeight = 720;
 
         private float playTime;
 
@@ -34,12 +31,12 @@ namespace UnityEngine.Video
 
         public uint width
         {
-            get { return this.isPrepared ? defaultWidth : 0; }
+            get { return this.isPrepared ? 1280u : 0; }
         }
 
         public uint height
         {
-            get { return this.isPrepared ? defaultHeight : 0; }
+            get { return this.isPrepared ? 720u : 0; }
         }
 
         public void Prepare()
