@@ -12,6 +12,7 @@ namespace DalraDor.KeyInput { }
 namespace DalraDor.Media { }
 namespace DalraDor.Platform.Unity { }
 namespace DalraDor.Rendering { }
+namespace DalraDor.SaveData { }
 namespace DalraDor.ScreenEffect { }
 namespace DalraDor.ScriptModels.Objects { }
 namespace DalraDor.Sort { }

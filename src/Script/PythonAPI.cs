@@ -54,6 +54,10 @@ namespace DalraDor.Script
             Clear();
         }
 
+        protected virtual void ReleaseObject(T obj)
+        {
+        }
+
         public virtual bool ReleaseID(int id)
         {
             PyObjectBase<T> pyObj;

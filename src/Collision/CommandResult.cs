@@ -1,0 +1,6 @@
+namespace DalraDor.Collision
+{
+	public class CommandResult
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace DalraDor.Command
+{
+	public class CommandQueue
+	{
+	}
+}

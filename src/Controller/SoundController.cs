@@ -1,0 +1,6 @@
+namespace DalraDor.Controller
+{
+	public class SoundController : SingletonClass<SoundController>
+	{
+	}
+}

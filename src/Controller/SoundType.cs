@@ -1,0 +1,9 @@
+namespace DalraDor.Controller
+{
+	public enum SoundType
+	{
+		Bgm,
+		Se,
+		Pcm,
+	}
+}

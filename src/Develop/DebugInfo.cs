@@ -1,0 +1,6 @@
+namespace DalraDor.Develop
+{
+	public class DebugInfo
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace DalraDor.Develop
+{
+	public enum LogMessageType
+	{
+		Normal,
+		Error,
+	}
+}

@@ -1,0 +1,6 @@
+namespace DalraDor.File
+{
+	public class CommandModel
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace DalraDor.Module.DalraDor2
+{
+	public enum KeySkipStatus
+	{
+		On,
+		Control,
+		Off,
+	}
+}

@@ -1,0 +1,6 @@
+namespace DalraDor.Module.FeScript
+{
+	public class FeScriptObjectCommand
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace DalraDor.Module.FeScript
+{
+	public class FeScriptObjectManager
+	{
+		public FeScriptPlayer scriptPlayer { get; private set; }
+
+		public FeScriptObjectManager(FeScriptPlayer player)
+		{
+			this.scriptPlayer = player;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace DalraDor.Module
+{
+	public class ModuleDalraDor2 : ModuleBase
+	{
+		public static class DalraDor2
+		{
+		}
+	}
+}

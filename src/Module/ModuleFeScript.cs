@@ -1,0 +1,9 @@
+namespace DalraDor.Module
+{
+	public class ModuleFeScript : ModuleBase
+	{
+		public static class FeScript
+		{
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace DalraDor.Particle.Cs2Particle
+{
+	public class Cs2Particle : Cs2ParticleBase
+	{
+	}
+}

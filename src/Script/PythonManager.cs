@@ -1,0 +1,6 @@
+namespace DalraDor.Script
+{
+	public class PythonManager : SingletonClass<PythonManager>
+	{
+	}
+}

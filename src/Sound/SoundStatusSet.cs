@@ -1,0 +1,6 @@
+namespace DalraDor.Sound
+{
+	public class SoundStatusSet
+	{
+	}
+}

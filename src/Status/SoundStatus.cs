@@ -1,0 +1,6 @@
+namespace DalraDor.Status
+{
+	public class SoundStatus
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace DalraDor.Text
+{
+	public class FontText
+	{
+	}
+}

@@ -1,0 +1,17 @@
+namespace DalraDor.Text
+{
+	public class LayoutTextChar
+	{
+		public LayoutTextChar(string text)
+		{
+		}
+
+		public LayoutTextChar(string text, float fontSize)
+		{
+		}
+
+		public virtual void Dispose()
+		{
+		}
+	}
+}

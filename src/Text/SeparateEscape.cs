@@ -1,0 +1,7 @@
+namespace DalraDor.Text
+{
+	public class SeparateEscape : SeparateBase
+	{
+		public string EscapeText { get; set; }
+	}
+}

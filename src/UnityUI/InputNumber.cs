@@ -1,0 +1,6 @@
+namespace DalraDor.UnityUI
+{
+	public class InputNumber
+	{
+	}
+}

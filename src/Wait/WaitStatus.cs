@@ -1,0 +1,6 @@
+namespace DalraDor.Wait
+{
+	public class WaitStatus
+	{
+	}
+}
