@@ -107,8 +107,15 @@ namespace Player
 					KeyCode button = words[0] == "click" ? KeyCode.Mouse0 : KeyCode.Mouse1;
 					Input.mousePosition = Position(words);
 					Input.SetKey(button, true);
+					if (button == KeyCode.Mouse0)
+					{
+						ClickButton(Input.mousePosition);
+					}
 					UnityEngine.Player.RunFrame();
 					Input.SetKey(button, false);
+					break;
+				case "type":
+					TypeText(words[1], line.Substring(line.IndexOf(words[1]) + words[1].Length).Trim());
 					break;
 				case "key":
 					KeyCode key = Key(words[1]);
@@ -138,6 +145,50 @@ namespace Player
 			}
 			UnityEngine.Player.RunFrame();
 			return true;
+		}
+
+		/// <summary>
+		/// As the event system does for an overlay canvas: the topmost active, interactable uGUI
+		/// button whose screen rectangle holds the point is clicked.
+		/// </summary>
+		private static void ClickButton(Vector3 point)
+		{
+			UnityEngine.UI.Button hit = null;
+			foreach (UnityEngine.UI.Button button in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>())
+			{
+				RectTransform rect = button.transform as RectTransform;
+				if (rect == null || !button.gameObject.activeInHierarchy || !button.interactable)
+				{
+					continue;
+				}
+				Vector3 centre = rect.position;
+				Vector2 size = new Vector2(rect.sizeDelta.x * rect.lossyScale.x, rect.sizeDelta.y * rect.lossyScale.y);
+				if (Mathf.Abs(point.x - centre.x) <= size.x / 2 && Mathf.Abs(point.y - centre.y) <= size.y / 2)
+				{
+					hit = button;
+				}
+			}
+			if (hit != null)
+			{
+				hit.onClick.Invoke();
+			}
+		}
+
+		/// <summary>
+		/// Puts text into the active uGUI input field of that name, as typing and leaving it would.
+		/// </summary>
+		private static void TypeText(string name, string text)
+		{
+			foreach (UnityEngine.UI.InputField field in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>())
+			{
+				if (field.gameObject.name == name && field.gameObject.activeInHierarchy)
+				{
+					field.text = text;
+					field.onEndEdit.Invoke(text);
+					return;
+				}
+			}
+			Console.Error.WriteLine("player: no input field " + name);
 		}
 
 		private static Vector3 Position(string[] words)
@@ -177,6 +228,11 @@ namespace Player
 			if (label != null && !string.IsNullOrEmpty(label.text))
 			{
 				text.Append(" text=\"").Append(label.text).Append('"');
+			}
+			TMPro.TextMeshPro textMesh = gameObject.GetComponent<TMPro.TextMeshPro>();
+			if (textMesh != null && !string.IsNullOrEmpty(textMesh.text))
+			{
+				text.Append(" text=\"").Append(textMesh.text).Append('"');
 			}
 			MeshRenderer renderer = gameObject.GetComponent<MeshRenderer>();
 			if (renderer != null && renderer.material != null && renderer.material.mainTexture != null)

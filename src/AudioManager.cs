@@ -79,7 +79,7 @@ namespace DalraDor
         /// <param name="loop">ループ再生</param>
         /// <param name="label">波形素材ラベル。</param>
         /// <returns>再生ID。エラーの場合は0を返す</returns>
-        public int Open(string label, string name, string mixerId, bool loop)
+        public int Open(string label, string name, string mixerId, bool loop = false)
         {
             // IDs start at 1 and only increase, so 0 stays free to signal failure. The ID is used
             // up even when opening fails.

@@ -27,13 +27,14 @@ namespace DalraDor
 		}
 
 		/// <summary>
-		/// Position in script coordinates (Y down); Z is the depth.
+		/// Position in layer coordinates (Y up: FeScriptButtonManager has flipped the script's Y);
+		/// Z is the depth.
 		/// </summary>
 		public override void UpdateStatus()
 		{
 			if (VisualStatusSet.GetUpdatePosition(out var position) && BaseGameObject != null)
 			{
-				BaseGameObject.transform.localPosition = position.FlipY();
+				BaseGameObject.transform.localPosition = position;
 			}
 			base.UpdateStatus();
 		}

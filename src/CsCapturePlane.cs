@@ -33,11 +33,11 @@ namespace DalraDor
 
 		public CsCapturePlane()
 		{
-			BaseGameObject = new GameObject();
+			BaseGameObject = new GameObject("CapturePlane");
 			PlaneBaseGameObject = BaseGameObject.AddComponent<PlaneBaseGameObject>();
 			PlaneBaseGameObject.Initialize(this);
 
-			var captureObject = new GameObject();
+			var captureObject = new GameObject("PlaneCapture");
 			captureObject.AddComponent<MeshFilter>();
 			captureObject.AddComponent<MeshRenderer>();
 			captureObject.transform.SetParent(BaseGameObject.transform, false);
@@ -73,9 +73,13 @@ namespace DalraDor
 			PlaneBaseGameObject.SetHierarchy();
 		}
 
-		public void SetTexture(RenderMode mode, RenderTexture texture, Texture2D mask)
+		/// <summary>
+		/// Shows the render target of a capture or render texture through the material of mode;
+		/// mask is the wipe mask of Rwipe.
+		/// </summary>
+		public void SetTexture(RenderMode mode, CsGraphicRenderTexture texture, Texture2D mask)
 		{
-			PlaneCaptureGameObject.SetTexture(mode, texture, mask);
+			PlaneCaptureGameObject.SetTexture(mode, texture.renderTexture, mask);
 		}
 
 		/// <summary>

@@ -146,6 +146,11 @@ namespace DalraDor
 			cameraObj.transform.localPosition = new Vector3( 0f, 0f, -5000f );
 		}
 
+		protected override void UpdateObjectName( string name )
+		{
+			PlaneEfkGameObject?.SetName();
+		}
+
 		protected override void OnChangeParent( CsLayerBase parentLayer )
 		{
 			base.OnChangeParent( parentLayer );

@@ -47,6 +47,7 @@ namespace DalraDor
 			EfkRender2		=  27,	// EffekseerのレンダリングテクスチャPlane用
 			EfkRender3		=  28,	// EffekseerのレンダリングテクスチャPlane用
 			EfkRender4		=  29,	// EffekseerのレンダリングテクスチャPlane用
+			FXLayer0		=  EfkRender1,	// the first effect layer: FXLayer0 + n is EfkRender(n+1)
 
 		}
 

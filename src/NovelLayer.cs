@@ -157,6 +157,7 @@ namespace DalraDor
             t.localPosition = position;
             t.rotation = rotation;
             t.localScale = scale;
+            BaseGameObject.SetActive(Status.IsDisplay && !temporaryHide);
 
             base.UpdateStatus();
         }

@@ -14,6 +14,17 @@ namespace DalraDor
 			return string.Format("pl {0}", index);
 		}
 
+		/// <summary>
+		/// Has every VRAM plane draw its area again.
+		/// </summary>
+		public void Invalidate()
+		{
+			foreach (CsPlaneBase plane in Values)
+			{
+				(plane as CsPlane)?.Invalidate();
+			}
+		}
+
 		public override bool OnAfterLoad()
 		{
 			bool result = true;

@@ -211,7 +211,7 @@ namespace DalraDor {
         }
         // 動画音量調整
         public void SetVolume(float vol) {
-            float globalVol = SingletonClass<global::DalraDor.Config.ConfigData>.Instance.Sound.GetVolume("master");
+            float globalVol = SingletonClass<global::DalraDor.Config.ConfigData>.Instance.Sound.GetVolume("master", null);
             vol = vol * globalVol;
             videoPlayer.SetDirectAudioVolume(0, vol);
 

@@ -155,7 +155,7 @@ namespace DalraDor
 		{
 			ConfigData.Instance.Save();
 
-			if (ModuleDalraDor2.DalraDor2 != null)
+			if (ModuleDalraDor2.DalraDor2.SaveManager != null)
 			{
 				ModuleDalraDor2.DalraDor2.SaveGlobalData();
 			}

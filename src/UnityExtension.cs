@@ -90,6 +90,12 @@ namespace DalraDor
 			return new Color32(array[0], array[1], array[2], array[3]);
 		}
 
+		/// <summary>Whether the character is an ASCII letter or digit.</summary>
+		public static bool IsAsciiLetterOrDigit(this char c)
+		{
+			return char.IsAsciiLetterOrDigit(c);
+		}
+
 		/// <summary>A copy of the bytes; null stays null.</summary>
 		public static byte[] Copy(this byte[] bytes)
 		{

@@ -106,5 +106,11 @@ namespace DalraDor.Config
 		}
 
 		public List<string> ExtraButton;
+
+		/// <summary>
+		/// The named pipe the develop tool serves; DevelopManager connects to it at start. Empty:
+		/// no develop tool.
+		/// </summary>
+		public string DevelopPipeName = "";
 	}
 }

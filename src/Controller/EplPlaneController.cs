@@ -258,7 +258,7 @@ namespace DalraDor.Controller
                 CsEfkPlane tmp1 = plane as CsEfkPlane;
                 if (tmp1 != null)
                 {
-                    this.planeManager.Remove(tmp1);
+                    this.planeManager.Remove(tmp1.KeyName);
                 }
 
                 plane.Dispose();
@@ -279,7 +279,7 @@ namespace DalraDor.Controller
                 CsEfkPlane tmp1 = plane as CsEfkPlane;
                 if (tmp1 != null)
                 {
-                    this.planeManager.Remove(tmp1);
+                    this.planeManager.Remove(tmp1.KeyName);
                 }
                 plane.Dispose();
             }

@@ -76,10 +76,7 @@ namespace DalraDor.Controller
 
 		public void InvalidateAll()
 		{
-			foreach (CsPlaneBase plane in planeManager.Values)
-			{
-				(plane as CsPlane)?.Invalidate();
-			}
+			planeManager.Invalidate();
 		}
 
 		public void CommandClearAll()

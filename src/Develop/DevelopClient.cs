@@ -78,7 +78,8 @@ namespace DalraDor.Develop
 					this.pipeClient.Flush();
 					pipedData = this.SendWithReadProcess(pipedData);
 					base.WritePipedData(pipedData);
-					this.pipeClient.WaitForPipeDrain();
+					// Draining is Windows-only; elsewhere it throws, which would end the loop.
+					if (System.OperatingSystem.IsWindows()) this.pipeClient.WaitForPipeDrain();
 					break;
 				default:
 					this.IsListen = false;

@@ -43,16 +43,34 @@ namespace DalraDor.Develop
 			this.TestInit();
 		}
 
+		/// <summary>
+		/// Connects to the develop tool when SystemSetting names its pipe; with no name no client
+		/// starts.
+		/// </summary>
 		private void WindowsInitialize()
 		{
+			string pipeName = SingletonClass<global::DalraDor.Config.ConfigData>.Instance.systemSetting.DevelopPipeName;
+			if (!string.IsNullOrEmpty(pipeName))
+			{
+				this.developClient = new DevelopClient(pipeName);
+			}
 		}
 
 		public void End()
 		{
+			this.developClient?.End();
 		}
 
+		/// <summary>
+		/// The scene list cannot watch its own toggle key while it is hidden, so it is asked here
+		/// each frame.
+		/// </summary>
 		public void Update()
 		{
+			if (this.sceneSelectView != null)
+			{
+				this.sceneSelectView.CheckToggleDisplay();
+			}
 		}
 
 		/// <summary>

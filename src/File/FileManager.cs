@@ -90,6 +90,30 @@ namespace DalraDor.File
         }
 
         /// <summary>
+        /// The names, without extension, of the loose files in the tag's folder that have one of
+        /// its extensions.
+        /// </summary>
+        public List<string> GetFileNames(string tagName)
+        {
+            var names = new List<string>();
+            FolderInfo info = null;
+            string folder = tagName != null && folders.TryGetValue(tagName, out info) ? System.IO.Path.Combine(PackageManager.CurrentDataPath, info.path ?? "") : null;
+            if (folder == null || !System.IO.Directory.Exists(folder))
+            {
+                return names;
+            }
+            foreach (string path in System.IO.Directory.GetFiles(folder))
+            {
+                if (info.ext == null || info.ext.Contains(System.IO.Path.GetExtension(path)))
+                {
+                    names.Add(System.IO.Path.GetFileNameWithoutExtension(path));
+                }
+            }
+            names.Sort(System.StringComparer.Ordinal);
+            return names;
+        }
+
+        /// <summary>
         /// The file as text, or null.
         /// </summary>
         public string ReadString(string tagName, string fileName)

@@ -105,6 +105,15 @@ namespace DalraDor.Motion
 			return AddMotion(status, param, false);
 		}
 
+		/// <summary>
+		/// Every motion of the table works on a visual status; none works on a sound's status, so
+		/// a sound takes no motion.
+		/// </summary>
+		public bool SetSoundMotion(global::DalraDor.Sound.SoundStatusSet status, string[] param)
+		{
+			return false;
+		}
+
 		public bool InsertTopGraphicMotion(CommonVisualStatusSet status, string[] param)
 		{
 			return AddMotion(status, param, true);

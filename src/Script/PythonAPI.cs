@@ -235,7 +235,7 @@ namespace DalraDor.Script
             {
                 var num = param.Length;
                 var end = string.Join(" ", param, startIndex, num - startIndex);
-                PyObject.SetMotion(param);
+                PyObject.SetMotion(end);
             }
             catch (System.Exception e)
             {

@@ -11,7 +11,7 @@ namespace DalraDor.Script
 			ScriptModelManager manager = SingletonClass<ScriptModelManager>.Instance;
 			TextLoader textLoader = new TextLoaderUnity();
 			manager.Add(new ScriptModel("FeScript", "FES", new ScriptLoader()) { TextLoader = textLoader });
-			manager.Add(new ScriptModel("DalraDorScene", "SCENE", new ScriptLoaderCs2()) { TextLoader = textLoader });
+			manager.Add(new ScriptModelCs2Scene("DalraDorScene", "SCENE", new ScriptLoaderCs2()) { TextLoader = textLoader });
 		}
 	}
 }

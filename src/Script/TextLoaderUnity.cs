@@ -18,5 +18,10 @@ namespace DalraDor.Script
         {
             return fileManager.ReadString(tagName, fileName);
         }
+
+        public override System.Collections.Generic.IEnumerable<string> GetFileNames(string tagName)
+        {
+            return fileManager.GetFileNames(tagName);
+        }
     }
 }

@@ -266,11 +266,12 @@ namespace DalraDor.Sound
 		void PositionCallback(int position)
 		{
 			// A clip position maps straight to a decoder sample. The skip flag holds for only one
-			// call.
+			// call. The decoder is not moved to where it already is: NVorbis cannot seek before it
+			// has read a data page, as at the first Play.
 			if (!skipSetPosition)
 			{
 				// 再生カーソルを書き換えます
-				if (vorbisReader != null)
+				if (vorbisReader != null && vorbisReader.DecodedPosition != position)
 				{
 					vorbisReader.DecodedPosition = position;
 				}

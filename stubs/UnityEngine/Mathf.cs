@@ -16,6 +16,7 @@ namespace UnityEngine
         public static float Log(float f) => (float)Math.Log(f);
         public static float Round(float f) => (float)Math.Round(f);
         public static float Min(float a, float b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
 
         public static float Clamp01(float value) => value < 0f ? 0f : (value > 1f ? 1f : value);
 

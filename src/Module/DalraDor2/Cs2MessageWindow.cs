@@ -270,13 +270,13 @@ namespace DalraDor.Module.DalraDor2
             }
         }
 
-        public void Show(bool show)
+        public void Show(bool display)
         {
             if (fesPlayer != null)
             {
                 int[] args = new int[1];
 
-                // ForceMesWndDel keeps the box hidden in the script even when show is true, while
+                // ForceMesWndDel keeps the box hidden in the script even when display is true, while
                 // isDisplay and the flow message still follow the requested value.
                 if(cs2Data.ForceMesWndDel)
                 {
@@ -284,12 +284,12 @@ namespace DalraDor.Module.DalraDor2
                 }
                 else
                 {
-                    args[0] = show ? 1 : 0;
+                    args[0] = display ? 1 : 0;
                 }
 
                 fesPlayer.CallHandler("MES_SHOW", null, 0, args);
 
-                if (show)
+                if (display)
                 {
                     cs2Player.flowManager.Message(Cs2FlowManager.FlowMessage.ShowWindow);
                 }
@@ -298,7 +298,7 @@ namespace DalraDor.Module.DalraDor2
                     cs2Player.flowManager.Message(Cs2FlowManager.FlowMessage.HideWindow);
                 }
             }
-            isDisplay = show;
+            isDisplay = display;
         }
 
         public void PreShow(bool show)
@@ -554,9 +554,9 @@ namespace DalraDor.Module.DalraDor2
         /// <summary>
         /// Requires a loaded player, since fesPlayer is used without a check.
         /// </summary>
-        public void Pause(bool pause)
+        public void Pause(bool enable)
         {
-            fesPlayer.Pause(pause);
+            fesPlayer.Pause(enable);
         }
     }
 }

@@ -126,10 +126,12 @@ namespace DalraDor.Module.DalraDor2
                 cs2Data = new Cs2Data(this);
             }
 
-            cs2Data.SetPlayer(this);
-
             this.novelCommand = cs2Data.novelCommand;
             this.flowManager = cs2Data.flowManager;
+
+            // Bound after the player holds the flow manager, which the command player reads when it
+            // takes the new blocks.
+            cs2Data.SetPlayer(this);
 
             DalraDor2.cs2Player = this;
         }

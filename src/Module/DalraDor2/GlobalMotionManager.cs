@@ -233,13 +233,13 @@ namespace DalraDor.Module.DalraDor2
 			}
 		}
 
-		public void Active(bool active)
+		public void Active(bool enable)
 		{
 			for(int i = 0; i < motParticle.Length; ++i)
 			{
 				if(motParticle[i] != null)
 				{
-					motParticle[i].Active(active);
+					motParticle[i].Active(enable);
 				}
 			}
 		}

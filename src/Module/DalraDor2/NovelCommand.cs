@@ -84,7 +84,7 @@ namespace DalraDor.Module.DalraDor2
 		//======================================================
 		// プロパティ定義
 		//======================================================
-		public	CommandQueue	CommandQueue	{ get; private set; }					// コマンドキュー
+		public	CommandQueue	CommandQueue	{ get; private set; } = new CommandQueue();					// コマンドキュー
 		public	CommandResult	CommandResult	{ get; private set; }					// 再生するコマンドの実行結果
 		public	NovelCommandModel	PlayingModel	{ get; private set; }
 

@@ -83,7 +83,7 @@ namespace DalraDor.Module.DalraDor2
         /// </summary>
         public void StartScript()
         {
-            cs2Player.StartScript();
+            cs2Player.StartScript(null);
         }
 
         /// <summary>

@@ -1,6 +1,285 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using DalraDor.Config;
+using DalraDor.Script;
+using DalraDor.Value;
+
 namespace DalraDor.Module.FeScript
 {
-	public class FeScriptMainCommand
+	/// <summary>
+	/// The main commands of a screen script, each a line "name args...": the player's flow
+	/// (branches, jumps, calls, waits, the exit code), its children (a screen script, a CS2 scene,
+	/// an add-on), the gallery registry and the player's other script entries. A number argument
+	/// is an expression; a text argument is taken as written unless it starts with $ or ", when
+	/// it is an expression too.
+	/// </summary>
+	public class FeScriptMainCommand : Dictionary<string, Func<FeScriptPlayer, List<FeScriptObject>, string[], WaitStatus>>
 	{
+		/// <summary>
+		/// Where the add-on prefabs are found: "AddOn/" + the add-on's name.
+		/// </summary>
+		public const string AddOnPath = "AddOn/";
+
+		public FeScriptMainCommand()
+		{
+			Add("if", If);
+			Add("else", Else);
+			Add("endif", (player, objects, param) => { player.ResetIfElseCondition(); return null; });
+			Add("jumpcurrenttag", (player, objects, param) => { player.JumpCurrentTag(Text(param, 1)); return null; });
+			Add("calltag", (player, objects, param) => { player.CallTag(Text(param, 1), Ints(param, 2)); return null; });
+			Add("exitcode", ExitCode);
+
+			Add("waittime", (player, objects, param) => new WaitStatus((float)Int(param, 1)));
+			Add("effect", (player, objects, param) => new WaitStatus(WaitStatus.StatusType.Effect));
+			Add("object", WaitObject);
+			Add("break", (player, objects, param) => new WaitStatus(WaitStatus.StatusType.Break));
+
+			Add("execfes", (player, objects, param) => { player.BoolChildFeScript(Text(param, 1), Ints(param, 2)); return null; });
+			Add("loadscene", LoadScene);
+			Add("addon", StartAddOn);
+			Add("exit", ExitAddOn);
+			Add("exitchildtask", (player, objects, param) => { player.ExitChildTask(); return null; });
+			Add("exitchildfestask", (player, objects, param) => { player.ExitChildFesTask(); return null; });
+			Add("exitchildkcstask", (player, objects, param) => { player.ExitChildKcsTask(); return null; });
+
+			Add("resetframecounter", (player, objects, param) => { player.ResetFrameCounter(); return null; });
+			Add("movecursor", (player, objects, param) => { player.MoveCursor(new Vector2(Int(param, 1), Int(param, 2))); return null; });
+			Add("restorecursorposition", (player, objects, param) => { player.RestoreCursorPosition(); return null; });
+			Add("messagebox", (player, objects, param) => { player.MessageBox(Int(param, 1), Int(param, 2), Text(param, 3), Text(param, 4)); return null; });
+			Add("updateconfig", (player, objects, param) => { player.UpdateConfig(); return null; });
+			Add("bgbuttonpriority", (player, objects, param) => { player.SetBGButtonPriority(Int(param, 1)); return null; });
+
+			Add("loadtable", (player, objects, param) => { player.imageRegistTable.LoadTable(Text(param, 1)); return null; });
+			Add("registfile", (player, objects, param) => { player.imageRegistTable.RegistFile(Text(param, 1)); return null; });
+			Add("registtag", (player, objects, param) => { player.imageRegistTable.RegistTag(Text(param, 1)); return null; });
+			Add("isregist", (player, objects, param) => { Store(param, 1, player.imageRegistTable.IsRegist(Text(param, 2)) ? 1 : 0); return null; });
+			Add("getregistcount", GetRegistCount);
+			Add("getfile", (player, objects, param) => { Store(param, 1, player.imageRegistTable.GetFile(Int(param, 2), Int(param, 3), Int(param, 4)) ?? ""); return null; });
+		}
+
+		/// <summary>
+		/// "if cond" opens a block up to else or endif; "if cond command..." runs the command when
+		/// cond holds.
+		/// </summary>
+		private static WaitStatus If(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			bool condition = IsTrue(Text(param, 1, false));
+			player.SeekIf(condition);
+			if (condition && param.Length >= 3)
+			{
+				player.PlayCommand(string.Join(" ", param, 2, param.Length - 2));
+				return player.WaitStatus;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// "else" goes past its block when the if's branch ran; "else command..." runs the command
+		/// when it did not.
+		/// </summary>
+		private static WaitStatus Else(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			if (player.SeekElse() == false && param.Length >= 2)
+			{
+				player.PlayCommand(string.Join(" ", param, 1, param.Length - 1));
+				return player.WaitStatus;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Ends the script with the code its task reports as ExitCode; the rest of the frame is
+		/// not run.
+		/// </summary>
+		private static WaitStatus ExitCode(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			player.scriptTask.SetExitCode(Int(param, 1));
+			return new WaitStatus(WaitStatus.StatusType.Break);
+		}
+
+		/// <summary>
+		/// Waits while any of the named objects moves (or, for a sound, plays).
+		/// </summary>
+		private static WaitStatus WaitObject(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			var list = new List<FeScriptObject>();
+			for (int n = 1; n < param.Length; n++)
+			{
+				var found = player.FindObjects(param[n]);
+				if (found != null)
+				{
+					list.AddRange(found);
+				}
+			}
+			return new WaitStatus(list);
+		}
+
+		/// <summary>
+		/// Starts the CS2 scene as the player's child; _EXITCODE_ shows its exit code once it
+		/// ends. Refused while a child runs.
+		/// </summary>
+		private static WaitStatus LoadScene(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			if (player.childScriptTask != null)
+			{
+				return null;
+			}
+			string name = Text(param, 1);
+			var task = ModuleDalraDor2.DalraDor2.LoadScene(name) as DalraDor2.TaskCs2Scene;
+			if (task == null)
+			{
+				Debug.LogError("loadscene: cannot load " + name);
+				return null;
+			}
+			task.GetPlayer().StartScript(player.scriptTask);
+			player.ChangeSceneTask(task);
+			return null;
+		}
+
+		/// <summary>
+		/// "addon name params...": instantiates the add-on's prefab, starts it with the params and
+		/// makes it the player's child, whose exit code _EXITCODE_ shows. An add-on still held is
+		/// ended first.
+		/// </summary>
+		private static WaitStatus StartAddOn(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			ExitAddOn(player, objects, param);
+
+			string name = Text(param, 1);
+			var prefab = Resources.Load<GameObject>(AddOnPath + name);
+			var addOn = prefab != null ? UnityEngine.Object.Instantiate(prefab).GetComponent<AddOnGameObject>() : null;
+			if (addOn == null)
+			{
+				Debug.LogError("addon: no add-on " + name);
+				return null;
+			}
+			var addOnParam = new string[Math.Max(0, param.Length - 2)];
+			for (int n = 0; n < addOnParam.Length; n++)
+			{
+				addOnParam[n] = Text(param, n + 2);
+			}
+			addOn.Initialize(addOnParam);
+			player.childGameObject = addOn;
+			return null;
+		}
+
+		/// <summary>
+		/// Ends the add-on child and destroys it; _EXITCODE_ goes back to -1.
+		/// </summary>
+		private static WaitStatus ExitAddOn(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			if (player.childGameObject != null)
+			{
+				player.childGameObject.Exit();
+				UnityEngine.Object.Destroy(player.childGameObject.gameObject);
+				player.childGameObject = null;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// "getregistcount var tag": a number takes the tag by its index in the table.
+		/// </summary>
+		private static WaitStatus GetRegistCount(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			string tag = Text(param, 2);
+			int index;
+			Store(param, 1, int.TryParse(tag, out index) ? player.imageRegistTable.GetRegistCount(index) : player.imageRegistTable.GetRegistCount(tag));
+			return null;
+		}
+
+		/// <summary>
+		/// The value of the expression: a bool, a non-zero number or a non-empty text holds.
+		/// </summary>
+		internal static bool IsTrue(string expression)
+		{
+			string result;
+			if (string.IsNullOrEmpty(expression) || SingletonClass<VariableData>.Instance.CalcExpression(expression, out result) == false)
+			{
+				return false;
+			}
+			var value = SingletonClass<VariableData>.Instance.ResultValue;
+			bool b;
+			int i;
+			if (value.GetBool(out b))
+			{
+				return b;
+			}
+			if (value.GetInt(out i))
+			{
+				return i != 0;
+			}
+			return value.Type == ValueBase.ValueType.String && value.ToString().Length > 0;
+		}
+
+		/// <summary>
+		/// The number argument at index (0 when it is missing).
+		/// </summary>
+		internal static int Int(string[] param, int index)
+		{
+			return index < param.Length ? FeScriptObjectManager.ToInt(param[index]) : 0;
+		}
+
+		/// <summary>
+		/// The number arguments from index on; null when there are none.
+		/// </summary>
+		internal static int[] Ints(string[] param, int index)
+		{
+			if (index >= param.Length)
+			{
+				return null;
+			}
+			var values = new int[param.Length - index];
+			for (int n = 0; n < values.Length; n++)
+			{
+				values[n] = Int(param, index + n);
+			}
+			return values;
+		}
+
+		/// <summary>
+		/// The text argument at index ("" when missing); one starting with $ or " is evaluated.
+		/// </summary>
+		internal static string Text(string[] param, int index, bool evaluate = true)
+		{
+			if (index >= param.Length)
+			{
+				return "";
+			}
+			string text = param[index];
+			string result;
+			if (evaluate && (text.StartsWith("$") || text.StartsWith("\"")) && SingletonClass<VariableData>.Instance.CalcExpression(text, out result))
+			{
+				return result;
+			}
+			return text;
+		}
+
+		internal static bool Bool(string[] param, int index)
+		{
+			return index < param.Length && IsTrue(param[index]);
+		}
+
+		/// <summary>
+		/// Writes a result into the variable the argument at index names (#N, $N or _NAME_).
+		/// </summary>
+		internal static void Store(string[] param, int index, int value)
+		{
+			string result;
+			if (index < param.Length)
+			{
+				SingletonClass<VariableData>.Instance.CalcExpression(param[index] + "=" + value, out result);
+			}
+		}
+
+		internal static void Store(string[] param, int index, string value)
+		{
+			string result;
+			if (index < param.Length)
+			{
+				SingletonClass<VariableData>.Instance.CalcExpression(param[index] + "=\"" + value + "\"", out result);
+			}
+		}
 	}
 }

@@ -262,7 +262,7 @@ namespace DalraDor.Module.FeScript
                     }
 
                     // Stop at the first command that starts a wait; the rest run on later frames.
-                    if(WaitStatus.Status != WaitStatus.StatusType.Non)
+                    if(WaitStatus.Status != WaitStatus.StatusType.None)
                     {
                         break;
                     }
@@ -489,7 +489,7 @@ namespace DalraDor.Module.FeScript
                 dontStepLine = true;
             }
 
-            if (backup.Status != WaitStatus.StatusType.Non)
+            if (backup.Status != WaitStatus.StatusType.None)
             {
                 WaitStatus.Restore(backup);
             }
@@ -500,7 +500,7 @@ namespace DalraDor.Module.FeScript
         /// variable set, default value, wait status and position. atObj becomes "@" and atNum the
         /// default value for the handler's duration.
         /// </summary>
-        public void CallHandler(string tag, FeScriptObject atObj, int atNum, int[] param=null)
+        public void CallHandler(string tag, FeScriptObject atObj = null, int atNum = 0, int[] param = null)
         {
             WaitStatus backup = WaitStatus.Backup();
             WaitStatus.Clear();
@@ -555,7 +555,7 @@ namespace DalraDor.Module.FeScript
             }
             SingletonClass<VariableData>.Instance.Data.SetVariable(tempSet);
 
-            if (backup.Status != WaitStatus.StatusType.Non)
+            if (backup.Status != WaitStatus.StatusType.None)
             {
                 WaitStatus.Restore(backup);
             }

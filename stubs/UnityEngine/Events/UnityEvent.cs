@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events.UnityEvent: a list of listeners that Invoke calls in order.
+// Stand-in for UnityEngine.Events.UnityEvent: a list of listeners that Invoke calls in order
+// (UnityEvent<T0>: with one argument).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -17,6 +18,24 @@ namespace UnityEngine.Events
             foreach (UnityAction call in this.listeners.ToArray())
             {
                 call();
+            }
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            this.listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in this.listeners.ToArray())
+            {
+                call(arg0);
             }
         }
     }
