@@ -52,11 +52,21 @@ namespace Player
 		/// </summary>
 		private static void BuildScene(string boot)
 		{
+			// The camera looks at the 2D layer sets, which the engine places at (-2000, -4000).
 			GameObject camera = new GameObject("Main Camera");
-			camera.AddComponent<Camera>();
+			Camera mainCamera = camera.AddComponent<Camera>();
+			mainCamera.orthographic = true;
+			mainCamera.farClipPlane = 20000f;
+			camera.transform.position = new Vector3(-2000f, -4000f, -1000f);
 			AddEngineComponent(camera, "DalraDor.AspectCamera");
 			AddEngineComponent(new GameObject("System"), "DalraDor.SystemResource");
-			AddEngineComponent(new GameObject("DalraDor"), "DalraDor.DalraDor");
+			GameObject engine = new GameObject("DalraDor");
+			// The root's scene references are set before it wakes, as a Unity scene holds them.
+			engine.SetActive(false);
+			AddEngineComponent(engine, "DalraDor.DalraDor");
+			ScenePanels.Build(engine);
+			engine.SetActive(true);
+			AddEngineComponent(new GameObject("Cs2InputManager"), "DalraDor.Cs2InputManager");
 
 			GameObject bootObject = new GameObject(boot);
 			if (boot == "CsScrollViewTest")

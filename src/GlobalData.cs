@@ -17,7 +17,7 @@ namespace DalraDor
 
         public AlreadyReadInformation alreadyReadInformation = new AlreadyReadInformation();
         public AlreadyViewedImageList alreadyViewedImageList = new AlreadyViewedImageList();
-        public StringVariable stringVariable = new StringVariable();
+        public StringVariable stringVariable = SingletonClass<StringVariable>.Instance;
         public VariableSet globalVariableSet = new VariableSet(1024, 2048);
         public IntMap intMap { get; set; } = new IntMap();
         public BaseImage baseImage = new BaseImage();

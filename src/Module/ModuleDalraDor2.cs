@@ -54,12 +54,17 @@ namespace DalraDor.Module
 			}
 
 			/// <summary>
-			/// Starts a task on a scene file; the caller starts its player (StartScript). Null when
-			/// the file cannot be read.
+			/// Starts a task on a scene file at its first page (block 0 is the scene's header);
+			/// the caller starts its player (StartScript). Null when the file cannot be read.
 			/// </summary>
 			public static ScriptTask LoadScene(string name)
 			{
-				return ScriptModelScene.Load(name, true);
+				ScriptTask task = ScriptModelScene.Load(name, true);
+				if (task != null)
+				{
+					task.LabelBlocks.StepLabel(1);
+				}
+				return task;
 			}
 
 			public static bool SaveData(int no)

@@ -282,6 +282,8 @@ namespace DalraDor.Module.DalraDor2
             if (this.flowManager.GetFlowStackCount() == 0)
             {
                 this.flowManager.PushFlow(Cs2FlowManager.Flow.Scene);
+                // A click on the scene reaches it through the scene button.
+                Cs2InputManager.Instance.EnableSceneButton(true);
             }
         }
 

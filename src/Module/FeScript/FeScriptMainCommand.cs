@@ -27,7 +27,7 @@ namespace DalraDor.Module.FeScript
 			Add("else", Else);
 			Add("endif", (player, objects, param) => { player.ResetIfElseCondition(); return null; });
 			Add("jumpcurrenttag", (player, objects, param) => { player.JumpCurrentTag(Text(param, 1)); return null; });
-			Add("calltag", (player, objects, param) => { player.CallTag(Text(param, 1), Ints(param, 2)); return null; });
+			Add("calltag", (player, objects, param) => { player.CallTag(Text(param, 1), Ints(param, 2)); return player.WaitStatus; });
 			Add("exitcode", ExitCode);
 
 			Add("waittime", (player, objects, param) => new WaitStatus((float)Int(param, 1)));
@@ -148,9 +148,14 @@ namespace DalraDor.Module.FeScript
 
 			string name = Text(param, 1);
 			var prefab = Resources.Load<GameObject>(AddOnPath + name);
-			var addOn = prefab != null ? UnityEngine.Object.Instantiate(prefab).GetComponent<AddOnGameObject>() : null;
+			var instance = prefab != null ? UnityEngine.Object.Instantiate(prefab) : null;
+			var addOn = instance != null ? instance.GetComponent<AddOnGameObject>() : null;
 			if (addOn == null)
 			{
+				if (instance != null)
+				{
+					UnityEngine.Object.Destroy(instance);
+				}
 				Debug.LogError("addon: no add-on " + name);
 				return null;
 			}

@@ -115,7 +115,8 @@ namespace DalraDor.Module.FeScript
 
 		/// <summary>
 		/// Links the graphic to the plane object's plane, or to the script's layer set when there
-		/// is none and the graphic has an object of its own.
+		/// is none and the graphic has an object of its own (a mesh container has none: only a
+		/// plane that packs it draws it).
 		/// </summary>
 		protected virtual void ChangePlane()
 		{
@@ -147,20 +148,6 @@ namespace DalraDor.Module.FeScript
 			if (csGraphic != null)
 			{
 				csGraphic.SetRenderingOrder((int)Priority);
-			}
-		}
-
-		/// <summary>
-		/// Pushes the status to the graphic; a graphic with no plane that is not on a layer yet is
-		/// put on the script's layer set (a mesh container has no object of its own and is drawn
-		/// only by a plane that packs it).
-		/// </summary>
-		public override void ApplyStatus()
-		{
-			base.ApplyStatus();
-			if (csGraphic != null && csGraphic.GraphicBaseGameObject != null && Plane == null && csGraphic.ParentLayer == null)
-			{
-				csGraphic.SetLinkLayer(scriptPlayer.fesLayerSet.RootLayer);
 			}
 		}
 

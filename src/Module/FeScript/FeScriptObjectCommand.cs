@@ -86,13 +86,13 @@ namespace DalraDor.Module.FeScript
 		/// <summary>
 		/// The rest of the line from index as one text; a single $ or " argument is evaluated.
 		/// </summary>
+		/// <summary>
+		/// The words from index on as one text; "$strN" in it stands for string variable N.
+		/// </summary>
 		private static string JoinText(string[] param, int index)
 		{
-			if (index == param.Length - 1)
-			{
-				return Text(param, index);
-			}
-			return index < param.Length ? string.Join(" ", param, index, param.Length - index) : "";
+			string text = index == param.Length - 1 ? Text(param, index) : index < param.Length ? string.Join(" ", param, index, param.Length - index) : "";
+			return SingletonClass<StringVariable>.Instance.Convert(text);
 		}
 
 		private static FeScriptObject FindObject(FeScriptPlayer player, string[] param, int index)
