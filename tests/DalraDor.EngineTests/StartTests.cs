@@ -1,0 +1,90 @@
+using System.Diagnostics;
+using System.IO;
+using DalraDor.Module;
+using DalraDor.Module.DalraDor2;
+using DalraDor.Module.FeScript;
+using DalraDor.Script;
+using UnityEngine;
+using Xunit;
+
+namespace DalraDor.EngineTests
+{
+	/// <summary>
+	/// The start (DalraDor): what Awake and Start set up, the resolution event, and the quit.
+	/// </summary>
+	public class StartTests
+	{
+		[Fact]
+		public void StartBuildsTheLayerSetsBothVramsAndBothModules()
+		{
+			Engine.Start();
+
+			LayerSetManager layerSets = LayerSetManager.Instance;
+			Assert.NotNull(layerSets.DefaultVisual2DLayerSet);
+			Assert.NotNull(layerSets.DefaultVisual3DLayerSet);
+			Assert.NotNull(layerSets.DefaultNovelLayerSet);
+			Assert.NotNull(layerSets.DefaultUILayerSet);
+			Assert.NotNull(layerSets.DefaultFesLayerSet);
+			Assert.Same(SystemData.Instance.CurrentVram, VramManager.Instance["game"]);
+			Assert.Same(SystemData.Instance.SystemVram, VramManager.Instance["system"]);
+			Assert.True(DalraDor.Instance.isModuleInitialized);
+			Assert.NotNull(ModuleManager.Instance.GetModule<ModuleDalraDor2>());
+			Assert.NotNull(ModuleManager.Instance.GetModule<ModuleFeScript>());
+			Assert.IsType<TaskCs2Scene>(ScriptModelManager.Instance["DalraDorScene"].TaskModel);
+			Assert.IsType<TaskFeScript>(ScriptModelManager.Instance["FeScript"].TaskModel);
+		}
+
+		[Fact]
+		public void AChangeOfScreenSizeFiresTheResolutionEventWithBothSizes()
+		{
+			Engine.Start();
+			ResolutionEventArgs fired = null;
+			System.EventHandler<ResolutionEventArgs> handler = (sender, e) => fired = e;
+			DalraDorEvent.Instance.AddResolutionEvent(handler);
+			try
+			{
+				Screen.SetResolution(1920, 1080, false);
+				Engine.Frames(1);
+				Assert.Equal(new Vector2Int(1920, 1080), fired.newScreenSize);
+				Assert.Equal(new Vector2Int(1280, 720), fired.oldScreenSize);
+				Assert.Equal(new Vector2Int(1920, 1080), SystemData.Instance.WindowResolution);
+			}
+			finally
+			{
+				Screen.SetResolution(1280, 720, false);
+				Engine.Frames(1);
+				DalraDorEvent.Instance.RemoveResolutionEvent(handler);
+			}
+		}
+
+		/// <summary>
+		/// Through the host example: quit runs OnApplicationQuit, which writes the user copies of
+		/// the config and the global save into the save folder.
+		/// </summary>
+		[Fact]
+		public void QuitWritesTheConfigCopiesAndTheGlobalSave()
+		{
+			Engine.Start();
+			string game = Path.GetDirectoryName(Engine.PersistentFolder);
+			string persistent = Path.Combine(game, "persistent");
+			Assert.False(System.IO.File.Exists(Path.Combine(persistent, "savedatageneral.dat")));
+			var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(System.AppContext.BaseDirectory, "Player.dll")}\" \"{game}\" TestObject")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+			};
+			using (Process player = Process.Start(start))
+			{
+				player.StandardInput.Write("frames 3\nquit\n");
+				player.StandardInput.Close();
+				player.StandardOutput.ReadToEnd();
+				Assert.True(player.WaitForExit(60000));
+			}
+
+			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "SoundConfig.json")));
+			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "TextConfig.json")));
+			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "savedatageneral.dat")));
+		}
+	}
+}
