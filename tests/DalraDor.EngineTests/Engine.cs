@@ -55,7 +55,7 @@ namespace DalraDor.EngineTests
 			Frames(1);
 		}
 
-		private static void CopyFolder(string from, string to)
+		internal static void CopyFolder(string from, string to)
 		{
 			Directory.CreateDirectory(to);
 			foreach (string file in Directory.GetFiles(from))

@@ -65,9 +65,9 @@ namespace DalraDor.EngineTests
 		public void QuitWritesTheConfigCopiesAndTheGlobalSave()
 		{
 			Engine.Start();
-			string game = Path.GetDirectoryName(Engine.PersistentFolder);
+			string game = Path.Combine(Path.GetTempPath(), "dalrador-quit-" + System.Guid.NewGuid().ToString("N"));
+			Engine.CopyFolder(Path.Combine(Engine.GameFolder, "DalraDor"), Path.Combine(game, "DalraDor"));
 			string persistent = Path.Combine(game, "persistent");
-			Assert.False(System.IO.File.Exists(Path.Combine(persistent, "savedatageneral.dat")));
 			var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(System.AppContext.BaseDirectory, "Player.dll")}\" \"{game}\" TestObject")
 			{
 				RedirectStandardInput = true,
