@@ -47,9 +47,9 @@ namespace DalraDor.Particle.Cs2Particle
 			material.mainTexture = texture;
 
 			// Particle positions are pixels from the screen's top-left corner, which sits here in
-			// the world of the centred 2D camera; z -650 turns the mesh's depth priority/100 into
-			// the planes' depth -(65000 - priority)/100.
-			var parent = new Vector3(-screen.x / 2f, screen.y / 2f, -650f);
+			// the world of the 2D layer sets; z -650 turns the mesh's depth priority/100 into the
+			// planes' depth -(65000 - priority)/100.
+			var parent = SingletonClass<SystemData>.Instance.PositionOffset2D + new Vector3(-screen.x / 2f, screen.y / 2f, -650f);
 			meshes = new Cs2ParticleMesh[particleCount];
 			var list = new PARTICLE[particleCount];
 			for (int i = 0; i < particleCount; i++)

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.IO;
+using DalraDor.Controller;
+using UnityEngine;
+using Xunit;
+
+namespace DalraDor.EngineTests
+{
+	/// <summary>
+	/// The visual core as the running engine drives it: graphics by script key, layer input.
+	/// </summary>
+	public class VisualTests
+	{
+		private static void Png(string path, int width, int height)
+		{
+			System.IO.File.WriteAllBytes(path, new Texture2D(width, height).EncodeToPNG());
+		}
+
+		/// <summary>
+		/// A two-part image loaded into "cg 2" as a scene line does: the dif draws body variant 1
+		/// and face variant 0, and the attribute rectangle is read back by id.
+		/// </summary>
+		[Fact]
+		public void GraphicControllerLoadsATwoPartDifWithItsBlocksAndAttributes()
+		{
+			Engine.Start();
+			string image = Path.Combine(Engine.GameFolder, "DalraDor", "image");
+			System.IO.File.WriteAllText(Path.Combine(image, "chara.atx"), @"{""width"":64,""height"":32,""textures"":[""chara_body.png"",""chara_face.png""],
+				""blocks"":[
+				{""id"":0,""part"":0,""variant"":0,""tex"":0,""sx"":0,""sy"":0,""w"":32,""h"":32,""ox"":0,""oy"":0},
+				{""id"":1,""part"":0,""variant"":1,""tex"":0,""sx"":32,""sy"":0,""w"":32,""h"":32,""ox"":0,""oy"":0},
+				{""id"":2,""part"":1,""variant"":0,""tex"":1,""sx"":0,""sy"":0,""w"":16,""h"":8,""ox"":40,""oy"":4},
+				{""id"":3,""part"":1,""variant"":1,""tex"":1,""sx"":0,""sy"":8,""w"":16,""h"":8,""ox"":40,""oy"":4}],
+				""attributes"":[{""id"":7,""x"":48,""y"":20,""width"":4,""height"":2,""color"":255}]}");
+			Png(Path.Combine(image, "chara_body.png"), 64, 32);
+			Png(Path.Combine(image, "chara_face.png"), 16, 16);
+			GraphicController graphic = GraphicController.Instance;
+
+			graphic.CommandLoad("cg 2", "chara,1,0");
+			var loaded = (CsGraphicAtrasTexture)GraphicManager.Instance["cg 2"];
+			Assert.Equal(new Rect(0, 0, 56, 32), loaded.GetBoundingBox());
+			graphic.CommandAttr("cg 2", 7, out int x, out int y, out int width, out int height, out int color);
+			Assert.Equal((48, 20, 4, 2, 255), (x, y, width, height, color));
+			graphic.CommandAttr("cg 2", 8, out x, out y, out width, out height, out color);
+			Assert.Equal((0, 0, 0, 0, 0), (x, y, width, height, color));
+
+			graphic.CommandRemove("cg 2");
+			Engine.Frames(1);
+		}
+
+		/// <summary>
+		/// A click goes to the first layer in input order (system layers before user-interface
+		/// ones, then by priority) whose area holds it; outside that area the next layer gets it.
+		/// </summary>
+		[Fact]
+		public void AClickReachesTheFirstLayerInputWhoseAreaHoldsIt()
+		{
+			Engine.Start();
+			var panel = new LayerInput(InputLayerType.System, 20, new Rect(0, 0, 200, 200));
+			var scene = new LayerInput(InputLayerType.UserInterface, 1);
+			try
+			{
+				// Game coordinates have y down: Unity's (100, 620) is (100, 99) in the game.
+				Input.mousePosition = new Vector3(100, 620, 0);
+				Input.SetKey(KeyCode.Mouse0, true);
+				Engine.Frames(1);
+				Assert.True(panel.Touch.Down());
+				Assert.Equal(InputState.None, scene.Touch);
+				Input.SetKey(KeyCode.Mouse0, false);
+				Engine.Frames(1);
+
+				Input.mousePosition = new Vector3(600, 300, 0);
+				Input.SetKey(KeyCode.Mouse0, true);
+				Engine.Frames(1);
+				Assert.Equal(InputState.None, panel.Touch);
+				Assert.True(scene.Touch.Down());
+			}
+			finally
+			{
+				Input.SetKey(KeyCode.Mouse0, false);
+				SingletonClass<LayerInputManager>.Instance.RemoveLayer(panel);
+				SingletonClass<LayerInputManager>.Instance.RemoveLayer(scene);
+				Engine.Frames(1);
+			}
+		}
+	}
+}
