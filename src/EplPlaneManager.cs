@@ -20,7 +20,6 @@ namespace DalraDor
 		{
 			{ LayerType.EplPlane , "epl" },
 			{ LayerType.EfkPlane , "efk" },
-			{ LayerType.EfkPlane3D , "efk3d" },
 		};
 
 		//------------------------------------------------------
@@ -118,9 +117,6 @@ namespace DalraDor
 						break;
 					case LayerType.EfkPlane:
 						newPlane = new CsEfkPlane();
-						break;
-					case LayerType.EfkPlane3D:
-						newPlane = new CsEfkPlane3D();
 						break;
 					default: break;
 				}

@@ -65,10 +65,10 @@ namespace DalraDor
             }
             dir += folders[0];
             // The first segment is never created here; only each deeper level is made when
-            // missing, joined with backslashes.
+            // missing, joined with the platform's separator.
             for (int i = 1; i < folders.Length; i++)
             {
-                dir += ("\\" + folders[i]);
+                dir += (Path.DirectorySeparatorChar + folders[i]);
                 if (!Directory.Exists(dir))
                 {
                     Directory.CreateDirectory(dir);

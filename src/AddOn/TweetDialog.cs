@@ -57,6 +57,8 @@ namespace DalraDor.AddOn
 
         AccessToken accessToken;
 
+        void OnDisable() { Debug.Log("DBG OnDisable " + System.Environment.StackTrace); }
+        void OnDestroy() { Debug.Log("DBG OnDestroy " + System.Environment.StackTrace); }
         void Start()
         {
             saveFolder = SingletonClass<ConfigData>.Instance.SaveFolder;
@@ -66,6 +68,7 @@ namespace DalraDor.AddOn
         {
             // Once exitCode is set, the state machine stops, so a callback arriving after that has
             // no visible effect.
+            Debug.Log("DBG flow " + flow + " exit " + exitCode);
             if (exitCode != -1) return;
 
             switch (flow)
@@ -179,6 +182,7 @@ namespace DalraDor.AddOn
         /// </summary>
         public override void Exit()
         {
+            Debug.Log("DBG Exit " + System.Environment.StackTrace);
             SingletonMonoBehaviour<Cs2InputManager>.Instance.Enable(true);
             SingletonMonoBehaviour<Cs2InputManager>.Instance.EnableHideCursor(enableHideCursor);
 

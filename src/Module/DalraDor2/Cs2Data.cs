@@ -159,9 +159,9 @@ namespace DalraDor.Module.DalraDor2
 		}
 
 		/// <summary>
-		/// Sets up the scene's planes as vram.xml lays them out on the game VRAM ("pl N"), and the
-		/// bg, cg, eg and fg graphics on the planes vram.xml binds them to; a plane or graphic
-		/// that exists is cleared and laid out again.
+		/// Sets up the scene's planes as vram.xml lays them out on the game VRAM ("pl N"), the
+		/// bg, cg, eg and fg graphics on the planes vram.xml binds them to, and the empty effect
+		/// planes ("epl N"); a plane or graphic that exists is cleared and laid out again.
 		/// </summary>
 		public void ResetPlane()
 		{
@@ -209,6 +209,16 @@ namespace DalraDor.Module.DalraDor2
 				}
 			}
 			graphicController.CommandCreate(graphicManager.GetKeyString(GraphicType.Fw, 0));
+			EplPlaneManager eplPlaneManager = KeyManager<EplPlaneManager, CsEplPlane>.Instance;
+			for (int i = 0; i < GraphicType.Epl.MaxCount(); i++)
+			{
+				string key = eplPlaneManager.GetKeyString(i);
+				if (!eplPlaneManager.ContainsKey(key))
+				{
+					SingletonClass<EplPlaneController>.Instance.CommandCreateEmpty(key);
+					eplPlaneManager[key].SetParentLayer(rootLayer);
+				}
+			}
 		}
 
 		private void CreateTopMask()
@@ -246,6 +256,7 @@ namespace DalraDor.Module.DalraDor2
 			this.globalMotionManager.Dispose();
 			this.planeTopMask.Dispose();
 			SingletonClass<GraphicController>.Instance.CommandRemoveAll();
+			SingletonClass<EplPlaneController>.Instance.CommandRemoveAll();
 			PlaneManager planeManager = KeyManager<PlaneManager, CsPlaneBase>.Instance;
 			for (int i = 0; i < ModuleDalraDor2.DalraDor2.vramInfo.listPlane.Count; i++)
 			{

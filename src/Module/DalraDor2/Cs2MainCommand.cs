@@ -86,6 +86,16 @@ namespace DalraDor.Module.DalraDor2
 				Data.wndInfo.SetCurrentSetName(Word(model, 1));
 				Data.messageWindow.ChangeWindow(Player.GetCurrentMode(Data));
 			});
+			Cs2CommandTable eplCommand = CreateEplCommand();
+			table.Add(GraphicType.Epl.NameString(), model => eplCommand.Play(model, 2));
+			// Screen transitions: "rwipe frames near mask", "rdraw frames near",
+			// "rfmos|rwmos frames size mode near"; frames at 60 fps, near a plane priority.
+			table.Add("rwipe", model => (Data.globalMotionManager.CreateMotion(GlobalMotionManager.MotionType.RWIPE) as GlobalMotionRwipe)?.Start(Int(model, 1), Int(model, 2), Word(model, 3)));
+			table.Add("rdraw", model => (Data.globalMotionManager.CreateMotion(GlobalMotionManager.MotionType.RDRAW) as GlobalMotionRdraw)?.Start(Int(model, 1), Int(model, 2)));
+			table.Add("rfmos", model => (Data.globalMotionManager.CreateMotion(GlobalMotionManager.MotionType.RFMOS) as GlobalMotionFMosaic)?.Start(Int(model, 1), Int(model, 2), Int(model, 3), Int(model, 4)));
+			table.Add("rwmos", model => (Data.globalMotionManager.CreateMotion(GlobalMotionManager.MotionType.RWMOS) as GlobalMotionWMosaic)?.Start(Int(model, 1), Int(model, 2), Int(model, 3), Int(model, 4)));
+			// "particle index name texture count priority plane [param …]", "particle index stop".
+			table.Add("particle", Particle);
 			table.Add("python", model => SingletonClass<PythonManager>.Instance.Run(Word(model, 1), Word(model, 2, "")));
 			table.Add("frameon", model => PushFlow(model, Cs2FlowManager.Flow.FrameOn));
 			table.Add("frameoff", model => PushFlow(model, Cs2FlowManager.Flow.FrameOff));
@@ -144,6 +154,23 @@ namespace DalraDor.Module.DalraDor2
 			Data.playMovieFileName = Word(model, 1);
 			Data.playMovieCancelFlag = Int(model, 2, 3);
 			PushFlow(model, Cs2FlowManager.Flow.Movie);
+		}
+
+		private static void Particle(NovelCommandModel model)
+		{
+			GlobalMotionManager manager = Data.globalMotionManager;
+			int index = Int(model, 1);
+			if (Word(model, 2) == "stop")
+			{
+				manager.TerminateParticle(index);
+				return;
+			}
+			var param = new float[Math.Max(0, model.Param.Length - 8)];
+			for (int i = 0; i < param.Length; i++)
+			{
+				param[i] = Int(model, i + 8);
+			}
+			(manager.CreateMotion(GlobalMotionManager.MotionType.PARTICLE, index) as GlobalMotionParticle)?.Start(Word(model, 2), Word(model, 3), Int(model, 4), Int(model, 5), Int(model, 6, -1), param);
 		}
 
 		private static string GraphicKey(NovelCommandModel model)
@@ -227,6 +254,37 @@ namespace DalraDor.Module.DalraDor2
 				graphic.CommandAttpos(GraphicKey(model), Int(model, 3), out x, out y);
 				SetVariables(Int(model, 4), x, y);
 			});
+			return table;
+		}
+
+		/// <summary>
+		/// "epl index command args…": the Effekseer effect planes.
+		/// </summary>
+		private static Cs2CommandTable CreateEplCommand()
+		{
+			EplPlaneController epl = SingletonClass<EplPlaneController>.Instance;
+			var table = new Cs2CommandTable();
+			table.Add("load", model => epl.CommandLoad(GraphicKey(model), Word(model, 3), Int(model, 4) != 0, Int(model, 5)));
+			table.Add("preload", model => epl.CommandPreLoad(GraphicKey(model), Word(model, 3), Int(model, 4) != 0, Int(model, 5)));
+			table.Add("createempty", model => epl.CommandCreateEmpty(GraphicKey(model)));
+			table.Add("remove", model => epl.CommandRemove(GraphicKey(model)));
+			table.Add("clear", model => epl.CommandClear(GraphicKey(model)));
+			table.Add("base", model => SetVector(model, epl.CommandBase, epl.CommandBase));
+			table.Add("position", model => SetVector(model, epl.CommandPosition, epl.CommandPosition));
+			table.Add("scale", model => SetVector(model, epl.CommandScale, epl.CommandScale, 0.01f));
+			table.Add("shift", model => SetVector(model, epl.CommandShift, epl.CommandShift));
+			table.Add("rotate", model => SetVector(model, epl.CommandRotate, epl.CommandRotate));
+			table.Add("blend", model => epl.CommandBlend(GraphicKey(model), Int(model, 3, 100) / 100f));
+			table.Add("disp", model => epl.CommandDisp(GraphicKey(model), Int(model, 3, 1) != 0));
+			table.Add("delay", model => epl.CommandDelay(GraphicKey(model), Int(model, 3) / 1000f));
+			table.Add("get", model => epl.CommandGet(GraphicKey(model), Word(model, 3)));
+			table.Add("clone", model => epl.CommandClone(GraphicKey(model), Word(model, 3) + " " + Int(model, 4)));
+			table.Add("motion", model => epl.CommandMotion(GraphicKey(model), string.Join(" ", model.Param, 3, Math.Max(0, model.Param.Length - 3))));
+			table.Add("stop", model => epl.CommandStop(GraphicKey(model)));
+			table.Add("speed", model => epl.CommandSpeed(GraphicKey(model), Int(model, 3, 100) / 100f));
+			table.Add("priority", model => epl.CommandPriority(GraphicKey(model)));
+			table.Add("color", model => epl.CommandColor(GraphicKey(model)));
+			table.Add("blendmode", model => epl.CommandBlendMode(GraphicKey(model), (CsPlaneBase.BlendMode)Int(model, 3)));
 			return table;
 		}
 

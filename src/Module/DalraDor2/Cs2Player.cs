@@ -170,6 +170,8 @@ namespace DalraDor.Module.DalraDor2
             }
 
             DalraDor2.cs2Player = null;
+            // The scene's click area goes with the scene, so the screen under it takes clicks again.
+            Cs2InputManager.Instance.EnableSceneButton(false);
 
             this.taskScene.EndTask();
         }

@@ -94,6 +94,8 @@ namespace DalraDor.Module.FeScript
 		{
 			if( listButton.ContainsKey( id ) ){
 				var info = listButton[ id ];
+				// Taken off the plane it was attached to first: a plane is destroyed with its children.
+				info.buttonPlane.SetParentLayer( parentObject.RootLayer );
 				ModuleFeScript.FeScript.ReturnReserveButton( info.buttonPlane );
 				// The collider entry stays in listGameObject, so a plane borrowed again later can
 				// still resolve to this info.

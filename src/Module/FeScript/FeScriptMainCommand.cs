@@ -10,9 +10,10 @@ namespace DalraDor.Module.FeScript
 	/// <summary>
 	/// The main commands of a screen script, each a line "name args...": the player's flow
 	/// (branches, jumps, calls, waits, the exit code), its children (a screen script, a CS2 scene,
-	/// an add-on), the gallery registry and the player's other script entries. A number argument
-	/// is an expression; a text argument is taken as written unless it starts with $ or ", when
-	/// it is an expression too.
+	/// an add-on), the gallery registry, the running scene's system messages, backlog and saves,
+	/// the sound volumes and the player's other script entries. A number argument is an
+	/// expression; a text argument is taken as written unless it starts with $ or ", when it is
+	/// an expression too.
 	/// </summary>
 	public class FeScriptMainCommand : Dictionary<string, Func<FeScriptPlayer, List<FeScriptObject>, string[], WaitStatus>>
 	{
@@ -56,6 +57,22 @@ namespace DalraDor.Module.FeScript
 			Add("isregist", (player, objects, param) => { Store(param, 1, player.imageRegistTable.IsRegist(Text(param, 2)) ? 1 : 0); return null; });
 			Add("getregistcount", GetRegistCount);
 			Add("getfile", (player, objects, param) => { Store(param, 1, player.imageRegistTable.GetFile(Int(param, 2), Int(param, 3), Int(param, 4)) ?? ""); return null; });
+
+			Add("receivemessage", (player, objects, param) => { ModuleDalraDor2.DalraDor2.cs2Player?.ReceiveMessage(UInt(param, 1), Int(param, 2), Int(param, 3)); return null; });
+			Add("getlogcount", (player, objects, param) => { Store(param, 1, LogInfo()?.Log.Count ?? 0); return null; });
+			Add("getlog", GetLog);
+			Add("save", (player, objects, param) => { ModuleDalraDor2.DalraDor2.cs2Player?.Save(Int(param, 1)); return null; });
+			Add("loaddata", LoadData);
+			Add("issavedata", (player, objects, param) => { Store(param, 1, SaveData.IsExistSaveData(Int(param, 2)) ? 1 : 0); return null; });
+			Add("getsavedata", GetSaveData);
+			Add("getthumbnail", GetThumbnail);
+			Add("volume", (player, objects, param) =>
+			{
+				SingletonClass<ConfigData>.Instance.Sound.SetVolume(Text(param, 1), null, Int(param, 2) / 100f);
+				player.updateSoundConfig = true;
+				return null;
+			});
+			Add("getvolume", (player, objects, param) => { Store(param, 1, (int)Math.Round(SingletonClass<ConfigData>.Instance.Sound.GetVolume(Text(param, 2), null) * 100)); return null; });
 		}
 
 		/// <summary>
@@ -184,6 +201,87 @@ namespace DalraDor.Module.FeScript
 		}
 
 		/// <summary>
+		/// The running scene's backlog while its log screen is open; null otherwise.
+		/// </summary>
+		private static DalraDor2.Cs2LogInfo LogInfo()
+		{
+			return ModuleDalraDor2.DalraDor2.cs2Player?.GetCs2Data()?.logInfo;
+		}
+
+		/// <summary>
+		/// "getlog $var index": the text of a backlog line, counted as Cs2Player.GetLogName, the
+		/// log voice (0xFFFE0000) and the log return count it: from the last node.
+		/// </summary>
+		private static WaitStatus GetLog(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			var log = LogInfo();
+			var node = log != null ? log.GetNode(log.Log.Count - Int(param, 2) - 1) : null;
+			Store(param, 1, node != null ? node.message : "");
+			return null;
+		}
+
+		/// <summary>
+		/// "loaddata no" on a title: reads the save into the engine and makes its scene the
+		/// player's child, started at its saved page; _EXITCODE_ shows its exit code once it ends.
+		/// Refused while a child runs.
+		/// </summary>
+		private static WaitStatus LoadData(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			if (player.childScriptTask != null)
+			{
+				return null;
+			}
+			int no = Int(param, 1);
+			var task = ModuleDalraDor2.DalraDor2.LoadData(no) ? GlobalData.Instance.loadedSceneTask as DalraDor2.TaskCs2Scene : null;
+			if (task == null)
+			{
+				Debug.LogError("loaddata: cannot load " + no);
+				return null;
+			}
+			task.GetPlayer().StartLoadScript(player.scriptTask);
+			player.ChangeSceneTask(task);
+			return null;
+		}
+
+		/// <summary>
+		/// "getsavedata $time $message no": a slot's save time ("yyyy/MM/dd HH:mm") and message;
+		/// both empty for an empty slot.
+		/// </summary>
+		private static WaitStatus GetSaveData(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			var data = new SaveData();
+			bool open = data.Open(Int(param, 3));
+			Store(param, 1, open ? data.GetFileTime().ToString("yyyy/MM/dd HH:mm") : "");
+			Store(param, 2, data.GetMessage());
+			return null;
+		}
+
+		/// <summary>
+		/// "getthumbnail image no width height": a slot's thumbnail takes the place of the image
+		/// object on its plane, at its position and priority, until the image is loaded again.
+		/// </summary>
+		private static WaitStatus GetThumbnail(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			var found = param.Length > 1 ? player.FindObjects(param[1]) : null;
+			var image = (found != null && found.Count > 0) ? found[0] as FeScriptObjectCImage : null;
+			var plane = image != null ? image.Plane as FeScriptObjectPlane : null;
+			var data = new SaveData();
+			var thumbnail = (plane != null && data.Open(Int(param, 2))) ? data.GetThumbnail(Int(param, 3), Int(param, 4)) : null;
+			if (thumbnail == null)
+			{
+				return null;
+			}
+			thumbnail.referenceId = image.objectID;
+			thumbnail.SetStatusAnchor(image.Status.Anchor);
+			thumbnail.SetStatusPosition(image.Status.Position);
+			thumbnail.SetStatusColor(image.Status.Color);
+			thumbnail.SetStatusDisplay(image.Status.IsDisplay);
+			thumbnail.UpdateStatus();
+			plane.LinkGraphic(thumbnail, image.Priority);
+			return null;
+		}
+
+		/// <summary>
 		/// "getregistcount var tag": a number takes the tag by its index in the table.
 		/// </summary>
 		private static WaitStatus GetRegistCount(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
@@ -241,6 +339,21 @@ namespace DalraDor.Module.FeScript
 				values[n] = Int(param, index + n);
 			}
 			return values;
+		}
+
+		/// <summary>
+		/// An unsigned number argument, written in decimal, as 0x and hex digits, or as an
+		/// expression.
+		/// </summary>
+		internal static uint UInt(string[] param, int index)
+		{
+			uint value;
+			string text = index < param.Length ? param[index] : "0";
+			if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase) && uint.TryParse(text.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out value))
+			{
+				return value;
+			}
+			return uint.TryParse(text, out value) ? value : (uint)Int(param, index);
 		}
 
 		/// <summary>

@@ -14,12 +14,13 @@ namespace DalraDor.Module.FeScript
 	{
 		public FeScriptObjectCommand()
 		{
-			Add("motionparam", Each((player, obj, param) => obj.SetMotionParam(string.Join(" ", param, 1, param.Length - 1))));
+			Add("motionparam", Each((player, obj, param) => obj.SetMotionParam(MotionText(param))));
 			Add("resetmotionframe", Each((player, obj, param) => obj.ResetMotionFrame(Int(param, 1))));
 			Add("clearmotion", Each((player, obj, param) => obj.ClearMotion()));
 			Add("motiondelay", Each((player, obj, param) => obj.SetMotionDelay(Int(param, 1))));
 			Add("parentobject", Each((player, obj, param) => obj.SetParentObject(FindObject(player, param, 1))));
 			Add("applystatus", Each((player, obj, param) => obj.ApplyStatus()));
+			Add("disp", Each((player, obj, param) => { obj.Status.IsDisplay = FeScriptMainCommand.Bool(param, 1); obj.ApplyStatus(); }));
 
 			Add("loadimage", Each(LoadImage));
 			Add("currentid", Each(SetCurrentID));
@@ -84,8 +85,19 @@ namespace DalraDor.Module.FeScript
 		}
 
 		/// <summary>
-		/// The rest of the line from index as one text; a single $ or " argument is evaluated.
+		/// A motion line from the motion's name on; a value written #N (or an expression starting
+		/// with #) is replaced by its number.
 		/// </summary>
+		private static string MotionText(string[] param)
+		{
+			var words = new string[Math.Max(0, param.Length - 1)];
+			for (int n = 0; n < words.Length; n++)
+			{
+				words[n] = param[n + 1].StartsWith("#") ? Int(param, n + 1).ToString() : param[n + 1];
+			}
+			return string.Join(" ", words);
+		}
+
 		/// <summary>
 		/// The words from index on as one text; "$strN" in it stands for string variable N.
 		/// </summary>
