@@ -445,7 +445,7 @@ namespace DalraDor
                     {
                         sn.fade = true;
                         sn.fadeStartVolume = GetCurrentVolume(sn);
-                        sn.fadeTargeVolume = sn.volume;
+                        sn.fadeTargeVolume = sn.volume * sn.configVolume;
                         // When play is true the channel fades down to volume * newRatio; when
                         // false it fades back to its plain volume. Each fade lasts 0.25 seconds
                         // from the current real volume.

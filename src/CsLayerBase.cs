@@ -110,7 +110,9 @@ namespace DalraDor
 		}
 
 		/// <summary>
-		/// 毎フレームの更新
+		/// 毎フレームの更新: the layer's motion, status and inner layers, once a frame. A layer
+		/// whose owner (a FeScript object) has already updated it or run its motion this frame is
+		/// not stepped again.
 		/// </summary>
 		public virtual void Update()
 		{
@@ -118,12 +120,28 @@ namespace DalraDor
 			{
 				return;
 			}
-			UpdateMotion(Time.deltaTime);
+			updateFrame = Time.frameCount;
+			if (motionFrame != Time.frameCount)
+			{
+				UpdateMotion(Time.deltaTime);
+			}
 			UpdateStatus();
 			foreach (var layer in InnerLayers.ToArray())
 			{
-				layer.Update();
+				if (layer.updateFrame != Time.frameCount)
+				{
+					layer.Update();
+				}
 			}
+		}
+
+		private int updateFrame = -1;
+		private int motionFrame = -1;
+
+		public override bool UpdateMotion(float timeSecond)
+		{
+			motionFrame = Time.frameCount;
+			return base.UpdateMotion(timeSecond);
 		}
 
 		/// <summary>

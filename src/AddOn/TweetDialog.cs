@@ -57,8 +57,6 @@ namespace DalraDor.AddOn
 
         AccessToken accessToken;
 
-        void OnDisable() { Debug.Log("DBG OnDisable " + System.Environment.StackTrace); }
-        void OnDestroy() { Debug.Log("DBG OnDestroy " + System.Environment.StackTrace); }
         void Start()
         {
             saveFolder = SingletonClass<ConfigData>.Instance.SaveFolder;
@@ -68,7 +66,6 @@ namespace DalraDor.AddOn
         {
             // Once exitCode is set, the state machine stops, so a callback arriving after that has
             // no visible effect.
-            Debug.Log("DBG flow " + flow + " exit " + exitCode);
             if (exitCode != -1) return;
 
             switch (flow)
@@ -182,7 +179,6 @@ namespace DalraDor.AddOn
         /// </summary>
         public override void Exit()
         {
-            Debug.Log("DBG Exit " + System.Environment.StackTrace);
             SingletonMonoBehaviour<Cs2InputManager>.Instance.Enable(true);
             SingletonMonoBehaviour<Cs2InputManager>.Instance.EnableHideCursor(enableHideCursor);
 
@@ -484,7 +480,7 @@ namespace DalraDor.AddOn
         {
             // Code page 932 byte length decides the width. A character that takes two or more
             // bytes counts as wide.
-            var sjis = Encoding.GetEncoding(932);
+            var sjis = CodePagesEncodingProvider.Instance.GetEncoding(932);
             if (null == sjis) return false;
 
             var c = str.Substring(idx, 1);

@@ -193,8 +193,8 @@ namespace DalraDor.Sound
 					int bufferSamples = buffer.Length;		// チャンネル数込み
 					while(bufferSamples > 0 && IsLoadedAllData == false)
 					{
-						// 読み込むデータサイズ
-						int requestSize = buffer.Length;
+						// 読み込むデータサイズ: the space left in the buffer, up to the loop end
+						int requestSize = bufferSamples;
 						if (requestSize > nonReadSize)
 						{
 							requestSize = nonReadSize;
@@ -202,7 +202,7 @@ namespace DalraDor.Sound
 						int readSize = 0;
 						if (nonReadSize > 0)
 						{
-							readSize = vorbisReader.ReadSamples(buffer, 0, requestSize);
+							readSize = vorbisReader.ReadSamples(buffer, readOffset, requestSize);
 						}
 						long position = vorbisReader.DecodedPosition;
 
@@ -233,9 +233,9 @@ namespace DalraDor.Sound
 						else
 						{
 							currentSamples += readSize / vorbisReader.Channels;
+							nonReadSize -= readSize;
 						}
 
-						nonReadSize -= readSize;
 						bufferSamples -= readSize;
 						readOffset += readSize;
 

@@ -121,7 +121,7 @@ namespace UnityEngine
         }
 
         // Instantiate: copies this object, its components and its children; references
-        // between them point at the copies. The copy stands at the root.
+        // between them, event listeners included, point at the copies. The copy stands at the root.
         internal GameObject CloneTree()
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -135,9 +135,14 @@ namespace UnityEngine
                     {
                         foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         {
-                            if (field.GetValue(c) is Object target && map.TryGetValue(target, out Object replacement))
+                            object value = field.GetValue(c);
+                            if (value is Object target && map.TryGetValue(target, out Object replacement))
                             {
                                 field.SetValue(c, replacement);
+                            }
+                            else if (value is Events.UnityEventBase unityEvent)
+                            {
+                                field.SetValue(c, unityEvent.CopyFor(map));
                             }
                         }
                     }

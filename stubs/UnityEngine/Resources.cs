@@ -28,6 +28,14 @@ namespace UnityEngine
             return Placeholder(type, path);
         }
 
+        /// <summary>
+        /// The host's part of the build: a prefab it made (an add-on dialog) loads under its path.
+        /// </summary>
+        public static void Register(string path, Object asset)
+        {
+            loaded[(asset.GetType(), path)] = asset;
+        }
+
         /// <summary>Nothing to unload: the placeholders stay for their paths.</summary>
         public static void UnloadUnusedAssets()
         {

@@ -6,7 +6,7 @@ namespace UnityEngine
         public static float deltaTime => 1f / 60f;
 
         // Frames run so far (the current one included) and the time they span.
-        internal static int frameCount;
+        public static int frameCount { get; internal set; }
 
         internal static float time => frameCount * deltaTime;
     }

@@ -23,12 +23,19 @@ namespace DalraDor.EngineTests
 
 		/// <summary>
 		/// Builds the scene (camera, system resources, engine root, input manager) and runs its
-		/// first frame; later calls do nothing.
+		/// first frame; a later call ends a scene an earlier test left running.
 		/// </summary>
 		public static void Start()
 		{
 			if (GameFolder != null)
 			{
+				var player = global::DalraDor.Module.ModuleDalraDor2.DalraDor2.cs2Player;
+				if (player != null)
+				{
+					player.Quit();
+					player.Dispose();
+					Frames(1);
+				}
 				return;
 			}
 			var repo = new DirectoryInfo(AppContext.BaseDirectory);

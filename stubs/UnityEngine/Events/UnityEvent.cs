@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public class UnityEvent
+    public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
@@ -20,9 +20,19 @@ namespace UnityEngine.Events
                 call();
             }
         }
+
+        internal override UnityEventBase CopyFor(Dictionary<Object, Object> map)
+        {
+            UnityEvent copy = new UnityEvent();
+            foreach (UnityAction call in this.listeners)
+            {
+                copy.listeners.Add(Rebind(call, map));
+            }
+            return copy;
+        }
     }
 
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
@@ -37,6 +47,16 @@ namespace UnityEngine.Events
             {
                 call(arg0);
             }
+        }
+
+        internal override UnityEventBase CopyFor(Dictionary<Object, Object> map)
+        {
+            UnityEvent<T0> copy = new UnityEvent<T0>();
+            foreach (UnityAction<T0> call in this.listeners)
+            {
+                copy.listeners.Add(Rebind(call, map));
+            }
+            return copy;
         }
     }
 }
