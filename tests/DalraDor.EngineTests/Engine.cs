@@ -67,7 +67,7 @@ namespace DalraDor.EngineTests
 			Directory.CreateDirectory(to);
 			foreach (string file in Directory.GetFiles(from))
 			{
-				System.IO.File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+				System.IO.File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
 			}
 			foreach (string folder in Directory.GetDirectories(from))
 			{

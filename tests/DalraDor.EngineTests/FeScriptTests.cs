@@ -54,6 +54,9 @@ namespace DalraDor.EngineTests
 				// btn[1] is at 100,200 (240x60) from the top left: its centre in Unity's screen
 				// coordinates is 220, 720 - 230.
 				Engine.Click(220, 490);
+				// The input manager, which updates after the scripts, holds the press one frame
+				// and takes the release the next, so the button sees the release two frames on.
+				Engine.Frames(2);
 
 				Assert.Equal(6, task.ExitCode);
 				Assert.Equal(10, Globals[600]);

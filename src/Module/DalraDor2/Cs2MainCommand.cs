@@ -165,10 +165,10 @@ namespace DalraDor.Module.DalraDor2
 				manager.TerminateParticle(index);
 				return;
 			}
-			var param = new float[Math.Max(0, model.Param.Length - 8)];
+			var param = new float[Math.Max(0, model.Param.Length - 7)];
 			for (int i = 0; i < param.Length; i++)
 			{
-				param[i] = Int(model, i + 8);
+				param[i] = Int(model, i + 7);
 			}
 			(manager.CreateMotion(GlobalMotionManager.MotionType.PARTICLE, index) as GlobalMotionParticle)?.Start(Word(model, 2), Word(model, 3), Int(model, 4), Int(model, 5), Int(model, 6, -1), param);
 		}
