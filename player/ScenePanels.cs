@@ -40,11 +40,12 @@ namespace Player
 		}
 
 		/// <summary>
-		/// The visual-status inspector, hidden until the "Inspector" button beside it shows it.
-		/// The view places its top left corner; its children stand right of and below it: the
-		/// target buttons, the bank buttons, the header and file name, the four vectors (anchor,
-		/// position, scale, rotate; fields named "PositionX" and so on, as the host's type command takes one word) and the colour, tone
-		/// and display lines.
+		/// The visual-status inspector, hidden until the "Inspector" button beside it shows it
+		/// (ToggleView: each show, which saves the statuses, is matched by a hide, which puts them
+		/// back). The view places its top left corner; its children stand right of and below it:
+		/// the target buttons, the bank buttons, the header and file name, the four vectors
+		/// (anchor, position, scale, rotate; fields named "PositionX" and so on, one word as the
+		/// host's type command takes) and the colour, tone and display lines.
 		/// </summary>
 		public static VisualStatusView BuildInspector(Transform canvas)
 		{

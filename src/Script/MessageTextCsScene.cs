@@ -13,7 +13,8 @@ namespace DalraDor.Script
 		public string NameText { get; private set; } = "";
 
 		/// <summary>
-		/// True once a line of the page has named a speaker (【NAME】).
+		/// True when the line added last named a speaker (【NAME】): the window shows the name
+		/// once for it.
 		/// </summary>
 		public bool IsSetName { get; private set; }
 
@@ -47,10 +48,10 @@ namespace DalraDor.Script
 		/// </summary>
 		public void Add(string name, string text)
 		{
+			this.IsSetName = name != null;
 			if (name != null)
 			{
 				this.NameText = name;
-				this.IsSetName = true;
 			}
 			this.lines.Add(text);
 		}
