@@ -88,5 +88,90 @@ namespace DalraDor.EngineTests
 			Assert.Equal(8, Globals[600]);
 			EndScene(loaded);
 		}
+
+		private static string SaveFile(int no)
+		{
+			return ModuleDalraDor2.DalraDor2.SaveManager.SaveFolderPath + string.Format("savedata{0:D4}.dat", no);
+		}
+
+		/// <summary>
+		/// A save whose bytes were altered, or whose game data no longer matches its checksum, is
+		/// refused.
+		/// </summary>
+		[Fact]
+		public void AnAlteredSaveOrAChecksumMismatchIsRefused()
+		{
+			TaskCs2Scene task = StartScene("0_02_06");
+			Assert.True(task.GetPlayer().Save(2));
+			Assert.True(task.GetPlayer().Save(3));
+			EndScene(task);
+			Assert.NotNull(ModuleDalraDor2.DalraDor2.SaveManager.PreviewLoad(2));
+
+			byte[] bytes = System.IO.File.ReadAllBytes(SaveFile(2));
+			bytes[bytes.Length - 1] ^= 0xFF;
+			System.IO.File.WriteAllBytes(SaveFile(2), bytes);
+			Assert.Null(ModuleDalraDor2.DalraDor2.SaveManager.PreviewLoad(2));
+			Assert.False(ModuleDalraDor2.DalraDor2.LoadData(2));
+
+			// A well-formed file whose game data was changed after its checksum was taken.
+			var file = new global::DalraDor.Utility.BinaryFile(SaveFile(3));
+			SaveDataCS2 data;
+			using (var stream = new MemoryStream(file.LoadWithHash(null)))
+			{
+				data = ProtoBuf.Serializer.Deserialize<SaveDataCS2>(stream);
+			}
+			data.GameSaveData[0] ^= 0xFF;
+			using (var stream = new MemoryStream())
+			{
+				ProtoBuf.Serializer.Serialize(stream, data);
+				file.SaveWithHash(stream, null);
+			}
+			Assert.Null(ModuleDalraDor2.DalraDor2.SaveManager.PreviewLoad(3));
+		}
+
+		/// <summary>
+		/// Quick save writes the next quick slot; quick load goes back to it from a later page.
+		/// </summary>
+		[Fact]
+		public void QuickLoadReturnsToTheQuickSavedPage()
+		{
+			TaskCs2Scene task = StartScene("0_02_06");
+			NextPage();
+			int slot = ModuleDalraDor2.DalraDor2.saveInformation.nextQuickNo;
+			task.GetPlayer().ReceiveMessage(0xFFFF0003u, 0, (int)Cs2Player.CommandMessageID.QSAVE);
+			Assert.True(ModuleDalraDor2.DalraDor2.SaveManager.IsExistSaveFile(slot));
+			Assert.True(task.GetPlayer().GetCs2Data().canQLoad);
+
+			NextPage();
+			Assert.Equal("0_02_06.3", task.LabelBlocks.CurrentBlockName);
+			task.GetPlayer().ReceiveMessage(0xFFFF0003u, 0, (int)Cs2Player.CommandMessageID.QLOAD);
+			Engine.Frames(90);
+			Cs2Player player = ModuleDalraDor2.DalraDor2.cs2Player;
+			Assert.Equal(Cs2FlowManager.Flow.Scene, player.flowManager.GetCurrentFlow());
+			Assert.Equal("0_02_06.2", player.GetTask().LabelBlocks.CurrentBlockName);
+			EndScene(player.GetTask());
+		}
+
+		/// <summary>
+		/// Read pages and viewed pictures go into the global save and come back from it.
+		/// </summary>
+		[Fact]
+		public void GlobalDataKeepsReadPagesAndViewedPicturesAcrossARestart()
+		{
+			TaskCs2Scene task = StartScene("0_02_06_a");
+			NextPage();
+			EndScene(ModuleDalraDor2.DalraDor2.cs2Player.GetTask());
+			Assert.True(ModuleDalraDor2.DalraDor2.SaveGlobalData());
+
+			GlobalData global = GlobalData.Instance;
+			global.alreadyReadInformation.Import(new System.Collections.Generic.Dictionary<string, int>());
+			global.alreadyViewedImageList.Import(new System.Collections.Generic.List<string>());
+			Assert.False(global.alreadyReadInformation.IsAlreadyRead("0_02_06_a", 1));
+			Assert.False(global.alreadyViewedImageList.IsRegist("ev01"));
+
+			Assert.True(ModuleDalraDor2.DalraDor2.SaveManager.LoadGlobal());
+			Assert.True(global.alreadyReadInformation.IsAlreadyRead("0_02_06_a", 1));
+			Assert.True(global.alreadyViewedImageList.IsRegist("ev01"));
+		}
 	}
 }
