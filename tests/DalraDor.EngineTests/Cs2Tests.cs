@@ -110,6 +110,7 @@ namespace DalraDor.EngineTests
 		[Fact]
 		public void SkipStopsAtUnreadTextAndAJumpStopsAtAChoice()
 		{
+			GlobalData.Instance.alreadyReadInformation.Import(new System.Collections.Generic.Dictionary<string, int>());
 			SaveLoadTests.StartScene("0_02_06");
 			SaveLoadTests.NextPage();
 			SaveLoadTests.NextPage();

@@ -253,7 +253,9 @@ namespace DalraDor.Module.DalraDor2
 				fes.Initialize(this);
 			}
 			this.flowManager.Dispose();
+			// A running transition is only marked finished; the update after releases its planes.
 			this.globalMotionManager.Dispose();
+			this.globalMotionManager.Update(0f);
 			this.planeTopMask.Dispose();
 			SingletonClass<GraphicController>.Instance.CommandRemoveAll();
 			SingletonClass<EplPlaneController>.Instance.CommandRemoveAll();
