@@ -21,5 +21,3 @@ namespace DalraDor.TextDalraDor { }
 namespace DalraDor.Thread { }
 namespace DalraDor.Val { }
 namespace DalraDor.Video { }
-namespace DalraDor.Develop { }
-namespace DalraDor.Text { }
