@@ -141,9 +141,9 @@ namespace DalraDor.EngineTests
 		}
 
 		/// <summary>
-		/// A channel plays at its label's config volume (pcm set to 0.5); while a voice plays, the
-		/// BGM fades in 0.25 s to its vpratio 0.5, the voice itself (vpratio 1) stays, and the BGM
-		/// comes back once the voice has ended.
+		/// A channel plays at its label's config volume (bgm set to 0.8, pcm to 0.5); while a voice
+		/// plays, the BGM fades in 0.25 s to its vpratio 0.5, the voice itself (vpratio 1) stays,
+		/// and the BGM comes back to its config volume once the voice has ended.
 		/// </summary>
 		[Fact]
 		public void AChannelPlaysAtItsConfigVolumeAndAVoiceLowersTheBgmByItsRatio()
@@ -152,44 +152,8 @@ namespace DalraDor.EngineTests
 			var audio = AudioManager.Instance;
 			SoundConfig config = ConfigData.Instance.Sound;
 			float volume = config.GetVolume("pcm", null);
+			float bgmVolume = config.GetVolume("bgm", null);
 			config.SetVolume("pcm", null, 0.5f);
-			int bgm = audio.Open("bgm", "bgm01", "bgm", true);
-			int voice = audio.Open("pcm", "v0001", "pcm");
-			try
-			{
-				audio.Play(bgm);
-				Engine.Frames(1);
-				Assert.Equal(1, Mixer("bgm"), 3);
-
-				audio.Play(voice);
-				Assert.Equal(0.5, Mixer("pcm"), 3);
-				Engine.Frames(15);
-				Assert.Equal(0.5, Mixer("bgm"), 3);
-				Assert.Equal(0.5, Mixer("pcm"), 3);
-
-				FramesWhile(() => audio.IsPlay(voice));
-				Engine.Frames(15);
-				Assert.Equal(1, Mixer("bgm"), 3);
-			}
-			finally
-			{
-				config.SetVolume("pcm", null, volume);
-				audio.Close(bgm);
-				audio.Close(voice);
-				Engine.Frames(1);
-			}
-		}
-
-		/// <summary>
-		/// With the BGM's config volume at 0.8, a voice that plays and ends leaves the BGM at 0.8.
-		/// </summary>
-		[Fact]
-		public void TheBgmIsBackAtItsConfigVolumeOnceAVoiceHasEnded()
-		{
-			Engine.Start();
-			var audio = AudioManager.Instance;
-			SoundConfig config = ConfigData.Instance.Sound;
-			float volume = config.GetVolume("bgm", null);
 			config.SetVolume("bgm", null, 0.8f);
 			int bgm = audio.Open("bgm", "bgm01", "bgm", true);
 			int voice = audio.Open("pcm", "v0001", "pcm");
@@ -200,13 +164,19 @@ namespace DalraDor.EngineTests
 				Assert.Equal(0.8, Mixer("bgm"), 3);
 
 				audio.Play(voice);
+				Assert.Equal(0.5, Mixer("pcm"), 3);
+				Engine.Frames(15);
+				Assert.Equal(0.5, Mixer("bgm"), 3);
+				Assert.Equal(0.5, Mixer("pcm"), 3);
+
 				FramesWhile(() => audio.IsPlay(voice));
 				Engine.Frames(15);
 				Assert.Equal(0.8, Mixer("bgm"), 3);
 			}
 			finally
 			{
-				config.SetVolume("bgm", null, volume);
+				config.SetVolume("pcm", null, volume);
+				config.SetVolume("bgm", null, bgmVolume);
 				audio.Close(bgm);
 				audio.Close(voice);
 				Engine.Frames(1);
