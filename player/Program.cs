@@ -71,7 +71,8 @@ namespace Player
 			GameObject bootObject = new GameObject(boot);
 			if (boot == "CsScrollViewTest")
 			{
-				bootObject.AddComponent<RectTransform>();
+				// On an overlay canvas, its rows from (640, 590) down, clear of the scene list.
+				bootObject.AddComponent<RectTransform>().position = new Vector3(540, 600, 0);
 				GameObject viewport = new GameObject("Viewport");
 				viewport.transform.SetParent(bootObject.transform, false);
 				GameObject content = new GameObject("Content");
