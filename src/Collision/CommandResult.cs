@@ -7,7 +7,6 @@ namespace DalraDor.Collision
 	public class CommandResult
 	{
 		public static readonly CommandResult Continue = new CommandResult(false);
-		public static readonly CommandResult End = new CommandResult(true);
 
 		public bool IsEnd { get; private set; }
 

@@ -25,7 +25,7 @@ namespace DalraDor.EngineTests
 
 		private static string Outbox
 		{
-			get { return Path.Combine(Engine.PersistentFolder, "twity-outbox.txt"); }
+			get { return Path.Combine(Application.persistentDataPath, "twity-outbox.txt"); }
 		}
 
 		/// <summary>

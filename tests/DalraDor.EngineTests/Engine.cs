@@ -16,11 +16,6 @@ namespace DalraDor.EngineTests
 	{
 		public static string GameFolder { get; private set; }
 
-		public static string PersistentFolder
-		{
-			get { return Application.persistentDataPath; }
-		}
-
 		/// <summary>
 		/// Builds the scene (camera, system resources, engine root, input manager) and runs its
 		/// first frame; a later call ends a scene an earlier test left running.

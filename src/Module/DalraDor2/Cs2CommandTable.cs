@@ -75,12 +75,5 @@ namespace DalraDor.Module.DalraDor2
 			return defaultValue;
 		}
 
-		/// <summary>
-		/// Words index.. as x y [z]; a missing or "@" part keeps current's.
-		/// </summary>
-		public static Vector3 Vector(NovelCommandModel model, int index, Vector3 current)
-		{
-			return new Vector3(Int(model, index, (int)current.x), Int(model, index + 1, (int)current.y), Int(model, index + 2, (int)current.z));
-		}
 	}
 }

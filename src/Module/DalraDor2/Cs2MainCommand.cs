@@ -183,7 +183,7 @@ namespace DalraDor.Module.DalraDor2
 		/// </summary>
 		private static void SetVector(NovelCommandModel model, Action<string, Vector3> set, Action<string, VectorMask> setMask, float scale = 1f)
 		{
-			Vector3 value = Vector(model, 3, Vector3.zero) * scale;
+			Vector3 value = new Vector3(Int(model, 3), Int(model, 4), Int(model, 5)) * scale;
 			if (model.Param.Length >= 6)
 			{
 				set(GraphicKey(model), value);
