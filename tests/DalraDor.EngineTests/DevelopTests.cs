@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
@@ -127,6 +128,38 @@ namespace DalraDor.EngineTests
 				UnityEngine.Object.Destroy(canvas);
 				Engine.Frames(1);
 			}
+		}
+
+		/// <summary>
+		/// Through the host example's title boot (TestHappiness2), in a process of its own: a row
+		/// of the scene list plays its scene from the title, and the scene's end brings the title
+		/// back, whose Start plays the game's scene.
+		/// </summary>
+		[Fact]
+		public void ASceneListRowPlaysItsSceneFromTheTitleWhoseEndBringsTheTitleBack()
+		{
+			Engine.Start();
+			string game = Path.Combine(Path.GetTempPath(), "dalrador-select-" + Guid.NewGuid().ToString("N"));
+			Engine.CopyFolder(Path.Combine(Engine.GameFolder, "DalraDor"), Path.Combine(game, "DalraDor"));
+			var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Player.dll")}\" \"{game}\"")
+			{
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+			};
+			string log;
+			using (Process player = Process.Start(start))
+			{
+				// The row 0_02_06_end at (70, 650); a click past each of its two pages (a movie
+				// between them); then the title's Start at (640, 290).
+				player.StandardInput.Write("frames 10\nclick 70 650\nframes 120\nclick 640 400\nframes 300\nclick 640 400\nframes 60\nclick 640 290\nframes 60\nquit\n");
+				player.StandardInput.Close();
+				log = player.StandardOutput.ReadToEnd();
+				Assert.True(player.WaitForExit(60000));
+			}
+
+			int end = log.IndexOf("これでおしまいです。");
+			Assert.True(log.IndexOf("雪が降ってきました。") >= 0 && end > 0);
+			Assert.True(log.IndexOf("こんにちは。ここから物語が始まります。") > end);
 		}
 
 		/// <summary>

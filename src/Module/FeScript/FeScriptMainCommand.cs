@@ -133,8 +133,9 @@ namespace DalraDor.Module.FeScript
 		}
 
 		/// <summary>
-		/// Starts the CS2 scene as the player's child; _EXITCODE_ shows its exit code once it
-		/// ends. Refused while a child runs.
+		/// Starts the CS2 scene as the player's child (with no name, the scene the develop tool
+		/// selected, GlobalData.sceneSelectFile); _EXITCODE_ shows its exit code once it ends.
+		/// Refused while a child runs.
 		/// </summary>
 		private static WaitStatus LoadScene(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
 		{
@@ -142,7 +143,7 @@ namespace DalraDor.Module.FeScript
 			{
 				return null;
 			}
-			string name = Text(param, 1);
+			string name = param.Length > 1 ? Text(param, 1) : GlobalData.Instance.sceneSelectFile;
 			var task = ModuleDalraDor2.DalraDor2.LoadScene(name) as DalraDor2.TaskCs2Scene;
 			if (task == null)
 			{
