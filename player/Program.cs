@@ -160,18 +160,36 @@ namespace Player
 
 		/// <summary>
 		/// As the event system does for an overlay canvas: the topmost active, interactable uGUI
-		/// button whose screen rectangle holds the point is clicked.
+		/// button whose screen rectangle holds the point is clicked, topmost by the hierarchy (a
+		/// later sibling draws over an earlier one, a child over its parent).
 		/// </summary>
 		private static void ClickButton(Vector3 point)
 		{
 			UnityEngine.UI.Button hit = null;
-			foreach (UnityEngine.UI.Button button in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>())
+			foreach (Transform transform in UnityEngine.Object.FindObjectsOfType<Transform>())
 			{
-				RectTransform rect = button.transform as RectTransform;
-				if (rect == null || !button.gameObject.activeInHierarchy || !button.interactable)
+				if (transform.parent == null)
 				{
-					continue;
+					hit = TopButton(transform, point, hit);
 				}
+			}
+			if (hit != null)
+			{
+				hit.onClick.Invoke();
+			}
+		}
+
+		/// <summary>The last button holding the point in the tree's drawing order, else hit.</summary>
+		private static UnityEngine.UI.Button TopButton(Transform transform, Vector3 point, UnityEngine.UI.Button hit)
+		{
+			if (!transform.gameObject.activeSelf)
+			{
+				return hit;
+			}
+			UnityEngine.UI.Button button = transform.GetComponent<UnityEngine.UI.Button>();
+			RectTransform rect = transform as RectTransform;
+			if (button != null && rect != null && button.interactable)
+			{
 				Vector3 centre = rect.position;
 				Vector2 size = new Vector2(rect.sizeDelta.x * rect.lossyScale.x, rect.sizeDelta.y * rect.lossyScale.y);
 				if (Mathf.Abs(point.x - centre.x) <= size.x / 2 && Mathf.Abs(point.y - centre.y) <= size.y / 2)
@@ -179,10 +197,11 @@ namespace Player
 					hit = button;
 				}
 			}
-			if (hit != null)
+			for (int i = 0; i < transform.childCount; i++)
 			{
-				hit.onClick.Invoke();
+				hit = TopButton(transform.GetChild(i), point, hit);
 			}
+			return hit;
 		}
 
 		/// <summary>
