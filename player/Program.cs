@@ -64,8 +64,10 @@ namespace Player
 			// The root's scene references are set before it wakes, as a Unity scene holds them.
 			engine.SetActive(false);
 			AddEngineComponent(engine, "DalraDor.DalraDor");
-			ScenePanels.Build(engine);
+			GameObject canvas = ScenePanels.Build(engine);
 			engine.SetActive(true);
+			// The engine sets the resolution as it wakes (GraphicConfig's window size).
+			ScenePanels.FitScreen(canvas);
 			AddEngineComponent(new GameObject("Cs2InputManager"), "DalraDor.Cs2InputManager");
 
 			GameObject bootObject = new GameObject(boot);

@@ -16,15 +16,17 @@ namespace Player
 	{
 		/// <summary>
 		/// Builds the scene's panels and registers the prefabs; engine is the root object, still
-		/// inactive, whose references are set here.
+		/// inactive, whose references are set here. Returns the panels' canvas, which the host
+		/// fits to the screen again once the engine has set the resolution.
 		/// </summary>
-		public static void Build(GameObject engine)
+		public static GameObject Build(GameObject engine)
 		{
 			GameObject canvas = Canvas("Canvas");
 			DalraDor.DalraDor root = engine.GetComponent<DalraDor.DalraDor>();
 			root.SceneSelectObject = BuildSceneList(canvas.transform).gameObject;
 			root.VisualStatusViewObject = BuildInspector(canvas.transform).gameObject;
 			Resources.Register("AddOn/TweetDialog", BuildTweetDialog());
+			return canvas;
 		}
 
 		/// <summary>
@@ -128,10 +130,20 @@ namespace Player
 		private static GameObject Canvas(string name)
 		{
 			GameObject canvas = new GameObject(name);
-			RectTransform rect = canvas.AddComponent<RectTransform>();
+			canvas.AddComponent<RectTransform>();
+			FitScreen(canvas);
+			return canvas;
+		}
+
+		/// <summary>
+		/// Sizes an overlay canvas to the screen, its centre at the screen's, as a screen-space
+		/// canvas follows the screen.
+		/// </summary>
+		public static void FitScreen(GameObject canvas)
+		{
+			RectTransform rect = canvas.GetComponent<RectTransform>();
 			rect.sizeDelta = new Vector2(Screen.width, Screen.height);
 			rect.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-			return canvas;
 		}
 
 		/// <summary>A UI object at (x, y) from its parent's pivot, of that size.</summary>
