@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DalraDor.File;
 using DalraDor.Module;
+using DalraDor.Value;
 
 namespace DalraDor.Script
 {
@@ -19,27 +20,59 @@ namespace DalraDor.Script
 		private ScriptTask saveTask;
 		private ScriptTask loadedTask;
 
+		/// <summary>
+		/// The variables and the string table as they stood when the current page began, and the
+		/// live ones while a save is made.
+		/// </summary>
+		private byte[] stepVariable;
+		private Dictionary<int, string> stepStringTable;
+		private byte[] liveVariable;
+		private Dictionary<int, string> liveStringTable;
+
 		public ScriptModelCs2Scene(string name, string fileTag, ScriptLoader loaderModel) : base(name, fileTag, loaderModel)
 		{
 		}
 
+		/// <summary>
+		/// Takes the step data of the page that begins, with the variables and the string table
+		/// as they stand.
+		/// </summary>
 		public void SetStepSaveData(byte[] data)
 		{
 			this.StepSaveData = data;
+			this.stepVariable = SaveBuffer.ObjectToByteArray(GlobalData.Instance.globalVariableSet);
+			this.stepStringTable = GlobalData.Instance.stringVariable.Export();
 		}
 
 		/// <summary>
-		/// Takes the scene task that runs now as the one the save holds.
+		/// Takes the scene task that runs now as the one the save holds, and puts back the
+		/// variables and the string table its page began with, since a load plays the page again.
 		/// </summary>
 		public void BeforeSave()
 		{
 			var player = ModuleDalraDor2.DalraDor2.cs2Player;
 			this.saveTask = player != null ? player.GetTask() : null;
+			this.liveVariable = SaveBuffer.ObjectToByteArray(GlobalData.Instance.globalVariableSet);
+			this.liveStringTable = GlobalData.Instance.stringVariable.Export();
+			if (this.stepVariable != null)
+			{
+				SetVariable(this.stepVariable, this.stepStringTable);
+			}
 		}
 
+		/// <summary>
+		/// Puts the live variables and string table back.
+		/// </summary>
 		public void AfterSave()
 		{
 			this.saveTask = null;
+			SetVariable(this.liveVariable, this.liveStringTable);
+		}
+
+		private static void SetVariable(byte[] variable, Dictionary<int, string> stringTable)
+		{
+			GlobalData.Instance.globalVariableSet.CopyValue(SaveBuffer.ObjectFromByteArray<VariableSet>(variable));
+			GlobalData.Instance.stringVariable.Import(stringTable);
 		}
 
 		public void OnSaveData(SaveBuffer saveBuffer)

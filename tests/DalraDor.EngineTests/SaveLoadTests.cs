@@ -56,15 +56,23 @@ namespace DalraDor.EngineTests
 			return GraphicManager.Instance[key];
 		}
 
+		/// <summary>
+		/// The page plays again from where it began, so the variables and string table saved are
+		/// those it began with, not a change made on it.
+		/// </summary>
 		[Fact]
 		public void ALoadRestoresTheSavedScenePagePictureMusicAndVariables()
 		{
 			TaskCs2Scene task = StartScene("0_02_06");
+			Globals[100] = 5;
+			GlobalData.Instance.stringVariable.SetVariable(1, "a");
 			NextPage();
 			Assert.Equal("0_02_06.2", task.LabelBlocks.CurrentBlockName);
-			Globals[100] = 5;
+			Globals[100] = 6;
+			GlobalData.Instance.stringVariable.SetVariable(1, "b");
 			Globals[600] = 7;
 			Assert.True(task.GetPlayer().Save(1));
+			Assert.Equal(6, Globals[100]);
 
 			NextPage();
 			Engine.Frames(30);
@@ -84,6 +92,7 @@ namespace DalraDor.EngineTests
 			Assert.Equal(400f, Graphic("cg 1").Status.Position.x);
 			Assert.True(SoundController.Instance.CommandIsPlay("bgm 0"));
 			Assert.Equal(5, Globals[100]);
+			Assert.Equal("a", GlobalData.Instance.stringVariable.GetVariable(1));
 			// Ints from 512 up are global data: a load keeps them.
 			Assert.Equal(8, Globals[600]);
 			EndScene(loaded);
@@ -130,7 +139,8 @@ namespace DalraDor.EngineTests
 		}
 
 		/// <summary>
-		/// Quick save writes the next quick slot; quick load goes back to it from a later page.
+		/// Quick save writes the next quick slot; quick load goes back to it from a later page,
+		/// with a picture removed since then.
 		/// </summary>
 		[Fact]
 		public void QuickLoadReturnsToTheQuickSavedPage()
@@ -144,11 +154,13 @@ namespace DalraDor.EngineTests
 
 			NextPage();
 			Assert.Equal("0_02_06.3", task.LabelBlocks.CurrentBlockName);
+			GraphicController.Instance.CommandRemove("cg 1");
 			task.GetPlayer().ReceiveMessage(0xFFFF0003u, 0, (int)Cs2Player.CommandMessageID.QLOAD);
 			Engine.Frames(90);
 			Cs2Player player = ModuleDalraDor2.DalraDor2.cs2Player;
 			Assert.Equal(Cs2FlowManager.Flow.Scene, player.flowManager.GetCurrentFlow());
 			Assert.Equal("0_02_06.2", player.GetTask().LabelBlocks.CurrentBlockName);
+			Assert.Equal("ch01", ((CsGraphicAtrasTexture)Graphic("cg 1")).FileName);
 			EndScene(player.GetTask());
 		}
 

@@ -536,6 +536,10 @@ namespace DalraDor.Module.DalraDor2
                     VariableSet variable = SaveBuffer.ObjectFromByteArray<VariableSet>(buffer);
                     SetGlobalVariable(variable);
 
+                    // The planes and graphics cleared above are laid out again, so the step data
+                    // finds a graphic removed after the save.
+                    ModuleDalraDor2.DalraDor2.cs2Player.GetCs2Data().ResetPlane();
+
                     // ステップデータ展開
                     buffer = saveData.StepSaveData.Copy();
                     // Step data can be absent when no label change stored it; then the step
