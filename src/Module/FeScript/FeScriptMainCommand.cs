@@ -150,6 +150,8 @@ namespace DalraDor.Module.FeScript
 				Debug.LogError("loadscene: cannot load " + name);
 				return null;
 			}
+			// The first page's step data, as a scene loaded by the novel commands takes it.
+			task.OnLabelChanged();
 			task.GetPlayer().StartScript(player.scriptTask);
 			player.ChangeSceneTask(task);
 			return null;
