@@ -101,6 +101,8 @@ namespace DalraDor
                 Destroy(customMaterial);
                 customMaterial = null;
             }
+            // The blur or mask objects lie under the plane's VRAM object and go with the picture.
+            subRenderer?.Dispose();
         }
 
         public void Initialize(CsGraphic cg)
@@ -622,6 +624,7 @@ namespace DalraDor
 
         public void Enable(bool enable)
         {
+            gameObject.SetActive(enable);
             if (subRenderer != null)
             {
                 subRenderer.Enable(enable);

@@ -106,6 +106,7 @@ namespace DalraDor
 
             if (PackingImageGameObject != null)
             {
+                PackingImageGameObject.ApplyStatus();
                 // Both the previous and the current status are invalidated, and each call also
                 // sets updateMesh.
                 Invalidate(oldVisualStatus);

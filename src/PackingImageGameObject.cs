@@ -83,6 +83,31 @@ namespace DalraDor
 			go.transform.localPosition = new Vector3(0, 0, -entry.Priority);
 			entry.RendererObject = go;
 			SetRenderingOrder(renderingOrder);
+			ApplyStatus(entry);
+		}
+
+		/// <summary>
+		/// The owner's colour (times its tone, alpha from the colour) and display, on every mesh, as
+		/// an atlas picture takes them.
+		/// </summary>
+		public void ApplyStatus()
+		{
+			foreach (var entry in entries.Values)
+			{
+				ApplyStatus(entry);
+			}
+		}
+
+		private void ApplyStatus(Entry entry)
+		{
+			var status = OwnerGraphic.Status;
+			Color32 color = status.Color;
+			var mix = new Color(color.r * status.Tone.r / 255.0f, color.g * status.Tone.g / 255.0f, color.b * status.Tone.b / 255.0f, color.a / 255.0f);
+			foreach (var material in entry.RendererObject.GetComponent<MeshRenderer>().materials)
+			{
+				material.SetColor("_Color", mix);
+			}
+			entry.RendererObject.SetActive(status.IsDisplay);
 		}
 
 		public void EraseMeshContainer(int id)

@@ -10,7 +10,8 @@ namespace DalraDor.Status
 	{
 		public string FileName { get; set; } = "";
 		public ImageFlipAttribute Attribute { get; set; }
-		public Color32 Color { get; set; }
+		/// <summary>The colour box's colour: the status colour, which its material takes.</summary>
+		public Color32 Color { get { return newVisualStatus.Color; } set { newVisualStatus.Color = value; } }
 		public Vector2 BoxSize { get; set; }
 		/// <summary>A file read is requested.</summary>
 		public bool IsLoaded { get; set; }

@@ -246,13 +246,13 @@ namespace DalraDor.Module.DalraDor2
 			{
 				int x, y, width, height, color;
 				graphic.CommandAttr(GraphicKey(model), Int(model, 3), out x, out y, out width, out height, out color);
-				SetVariables(Int(model, 4), x, y, width, height, color);
+				SetVariables(int.Parse(Word(model, 4).TrimStart('#')), x, y, width, height, color);
 			});
 			table.Add("attpos", model =>
 			{
 				int x, y;
 				graphic.CommandAttpos(GraphicKey(model), Int(model, 3), out x, out y);
-				SetVariables(Int(model, 4), x, y);
+				SetVariables(int.Parse(Word(model, 4).TrimStart('#')), x, y);
 			});
 			return table;
 		}

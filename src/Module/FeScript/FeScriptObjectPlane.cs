@@ -329,6 +329,8 @@ namespace DalraDor.Module.FeScript
 
             meshPacking = new CsGraphicMeshPacking();
             meshPacking.SetLinkPlane(plane);
+            // The plane's display shows and hides the packed meshes; the packing is always shown.
+            meshPacking.SetStatusDisplay(true);
 
             SetPriority();
 
