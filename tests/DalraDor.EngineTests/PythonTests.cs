@@ -19,7 +19,7 @@ namespace DalraDor.EngineTests
 			Engine.CopyFolder(Path.Combine(System.AppContext.BaseDirectory, "Data"), Path.Combine(Engine.GameFolder, "DalraDor"));
 		}
 
-		private static GameObject Find(string name)
+		internal static GameObject Find(string name)
 		{
 			foreach (Transform transform in Object.FindObjectsOfType<Transform>())
 			{

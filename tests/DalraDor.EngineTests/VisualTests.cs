@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using DalraDor.Controller;
+using DalraDor.Module.DalraDor2;
+using DalraDor.Value;
 using UnityEngine;
 using Xunit;
 
@@ -17,13 +19,10 @@ namespace DalraDor.EngineTests
 		}
 
 		/// <summary>
-		/// A two-part image loaded into "cg 2" as a scene line does: the dif draws body variant 1
-		/// and face variant 0, and the attribute rectangle is read back by id.
+		/// The two-part image "chara" with attribute 7 at (48, 20), 4 by 2, colour 255.
 		/// </summary>
-		[Fact]
-		public void GraphicControllerLoadsATwoPartDifWithItsBlocksAndAttributes()
+		private static void WriteChara()
 		{
-			Engine.Start();
 			string image = Path.Combine(Engine.GameFolder, "DalraDor", "image");
 			System.IO.File.WriteAllText(Path.Combine(image, "chara.atx"), @"{""width"":64,""height"":32,""textures"":[""chara_body.png"",""chara_face.png""],
 				""blocks"":[
@@ -34,6 +33,17 @@ namespace DalraDor.EngineTests
 				""attributes"":[{""id"":7,""x"":48,""y"":20,""width"":4,""height"":2,""color"":255}]}");
 			Png(Path.Combine(image, "chara_body.png"), 64, 32);
 			Png(Path.Combine(image, "chara_face.png"), 16, 16);
+		}
+
+		/// <summary>
+		/// A two-part image loaded into "cg 2" as a scene line does: the dif draws body variant 1
+		/// and face variant 0, and the attribute rectangle is read back by id.
+		/// </summary>
+		[Fact]
+		public void GraphicControllerLoadsATwoPartDifWithItsBlocksAndAttributes()
+		{
+			Engine.Start();
+			WriteChara();
 			GraphicController graphic = GraphicController.Instance;
 
 			graphic.CommandLoad("cg 2", "chara,1,0");
@@ -46,6 +56,39 @@ namespace DalraDor.EngineTests
 
 			graphic.CommandRemove("cg 2");
 			Engine.Frames(1);
+		}
+
+		/// <summary>
+		/// Scene gfxscene: attr and attpos write into the variables #600 and #610 name, the colour
+		/// box is red at half alpha, a picture never displayed is hidden, a blurred picture's blur
+		/// goes when it is removed, and a script's graphic takes its colour, blend and off().
+		/// </summary>
+		[Fact]
+		public void PicturesTakeTheirAttributesColourDisplayAndBlurFromSceneLinesAndScripts()
+		{
+			PythonTests.CopyData();
+			WriteChara();
+			TaskCs2Scene task = null;
+			string log = Engine.Log(() => task = SaveLoadTests.StartScene("gfxscene"));
+			Variable<int> ints = VariableData.Instance.Data.IntVariable;
+			Assert.Equal((48, 20, 4, 2, 255, 148, 70), (ints[600], ints[601], ints[602], ints[603], ints[604], ints[610], ints[611]));
+			Assert.Equal(new Color(1f, 0f, 0f, 128 / 255f), Mesh(GraphicManager.Instance["cg 3"].GraphicImageGameObject).GetComponent<MeshRenderer>().material.color);
+			Assert.False(GraphicManager.Instance["cg 4"].GraphicImageGameObject.activeSelf);
+			string[] ids = log.Substring(log.IndexOf("pygfx: ") + 7).Split(' ', '\n');
+			GameObject shown = Mesh(Mesh(PythonTests.Find("GraphicBase : PyGraphic[" + ids[0] + "]")));
+			Assert.Equal(new Color(1f, 0f, 0f, 128 / 255f), shown.GetComponent<MeshRenderer>().material.color);
+			Assert.True(shown.activeSelf);
+			Assert.False(Mesh(Mesh(PythonTests.Find("GraphicBase : PyGraphic[" + ids[1] + "]"))).activeSelf);
+
+			Assert.NotNull(PythonTests.Find("BlurRenderer0"));
+			SaveLoadTests.NextPage();
+			Assert.Null(PythonTests.Find("BlurRenderer0"));
+			SaveLoadTests.EndScene(task);
+		}
+
+		private static GameObject Mesh(GameObject parent)
+		{
+			return parent.transform.GetChild(0).gameObject;
 		}
 
 		/// <summary>

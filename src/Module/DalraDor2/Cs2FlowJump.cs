@@ -211,6 +211,8 @@ namespace DalraDor.Module.DalraDor2
 				mesImage = new CsGraphicAtrasTexture();
 				mesImage.ReadFile(SingletonClass<global::DalraDor.Config.ConfigData>.Instance.systemSetting.JumpMessage);
 				mesImage.SetLinkPlane(mesPlane);
+				// The plane shows and hides the message; the picture on it is always displayed.
+				mesImage.SetStatusDisplay(true);
 				Rect boundingBox = mesImage.GetBoundingBox();
 				// Centres the message; for example on 1280x720 a 400x100 image sits at (440, 310).
 				Vector3 position3 = new Vector3((screenResolution.x - boundingBox.width) * 0.5f, (screenResolution.y - boundingBox.height) * 0.5f, 100f);
