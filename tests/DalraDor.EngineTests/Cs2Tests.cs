@@ -104,15 +104,14 @@ namespace DalraDor.EngineTests
 
 		/// <summary>
 		/// Read skip runs through read pages and stops at the first unread one (a page counts as
-		/// read once a later one has been reached); a jump runs through read lines and stops at a
-		/// choice.
+		/// read once it has been clicked past, the page on screen does not); a jump runs through
+		/// read lines and stops at a choice.
 		/// </summary>
 		[Fact]
 		public void SkipStopsAtUnreadTextAndAJumpStopsAtAChoice()
 		{
 			GlobalData.Instance.alreadyReadInformation.Import(new System.Collections.Generic.Dictionary<string, int>());
 			SaveLoadTests.StartScene("0_02_06");
-			SaveLoadTests.NextPage();
 			SaveLoadTests.NextPage();
 			SaveLoadTests.NextPage();
 			SaveLoadTests.EndScene(Player.GetTask());

@@ -1032,7 +1032,7 @@ namespace DalraDor.Module.DalraDor2
 		{
 			// The read position is recorded before the block changes, otherwise the page just
 			// shown would never be marked as read.
-			UpdateReadInformation();
+			IncrementReadInformation();
 			
 			ClearStepFlag();
 			
