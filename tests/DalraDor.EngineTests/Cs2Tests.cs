@@ -135,5 +135,19 @@ namespace DalraDor.EngineTests
 			Assert.Equal(Cs2FlowManager.Flow.Select, Player.flowManager.GetCurrentFlow());
 			SaveLoadTests.EndScene(Player.GetTask());
 		}
+
+		/// <summary>
+		/// A jump to a scene that does not exist is logged and ends the scene as "end" does.
+		/// </summary>
+		[Fact]
+		public void AJumpToAMissingSceneLogsItAndEndsTheScene()
+		{
+			PythonTests.CopyData();
+			TaskCs2Scene task = null;
+			string log = Engine.Log(() => task = SaveLoadTests.StartScene("badjump"));
+			Assert.Contains("cannot read no_such_scene", log);
+			Assert.Equal(0, task.ExitCode);
+			SaveLoadTests.EndScene(task);
+		}
 	}
 }

@@ -59,7 +59,16 @@ namespace DalraDor.Module.DalraDor2
 			table.Add("movie", Movie);
 			table.Add("jump", model =>
 			{
-				model.NovelCommand.LoadScene(Word(model, 1));
+				// A scene that cannot be loaded is logged, and this scene ends as "end" ends it.
+				if (!model.NovelCommand.LoadScene(Word(model, 1)))
+				{
+					foreach (string error in ModuleDalraDor2.DalraDor2.ScriptModelScene.Errors)
+					{
+						Debug.LogError(error);
+					}
+					End(model);
+					return;
+				}
 				// The new scene's commands are queued on the next frame.
 				model.WaitStatus.SetTime(0);
 			});
