@@ -122,6 +122,10 @@ namespace DalraDor.Module.DalraDor2
 			this.novelCommand = new NovelCommand();
 			this.flowManager = new Cs2FlowManager(player.GetTask());
 			this.messageWindow = new Cs2MessageWindow(player, this);
+			// The face picture is the window's reference graphic 0 (its bank): MES_SETFACE shows it.
+			CsGraphic face = GraphicManager.Instance[GraphicManager.Instance.GetKeyString(GraphicType.Fw, 0)];
+			face.referenceId = 0;
+			this.messageWindow.SetReferenceGraphic(face);
 			for (int i = 0; i < this.desyncFes.Length; i++)
 			{
 				this.desyncFes[i] = new DesyncFes();

@@ -85,6 +85,14 @@ namespace DalraDor.Module.DalraDor2
         {
             if (taskMessageWindow != null)
             {
+                // The reference graphics leave the window's plane, hidden, before it goes, so that
+                // their objects outlive it; the next window shows them again.
+                foreach (CsGraphic cg in referenceGraphicList)
+                {
+                    cg.SetLinkLayer(KeyManager<LayerSetManager, CsLayerSet>.Instance.DefaultVisual2DLayerSet.RootLayer);
+                    cg.SetStatusDisplay(false);
+                    cg.UpdateStatus();
+                }
                 taskMessageWindow.EndTask();
                 taskMessageWindow = null;
             }

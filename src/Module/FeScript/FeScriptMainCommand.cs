@@ -66,6 +66,7 @@ namespace DalraDor.Module.FeScript
 			Add("issavedata", (player, objects, param) => { Store(param, 1, SaveData.IsExistSaveData(Int(param, 2)) ? 1 : 0); return null; });
 			Add("getsavedata", GetSaveData);
 			Add("getthumbnail", GetThumbnail);
+			Add("linkgraphic", LinkGraphic);
 			Add("volume", (player, objects, param) =>
 			{
 				SingletonClass<ConfigData>.Instance.Sound.SetVolume(Text(param, 1), null, Int(param, 2) / 100f);
@@ -278,6 +279,31 @@ namespace DalraDor.Module.FeScript
 			thumbnail.SetStatusDisplay(image.Status.IsDisplay);
 			thumbnail.UpdateStatus();
 			plane.LinkGraphic(thumbnail, image.Priority);
+			return null;
+		}
+
+		/// <summary>
+		/// "linkgraphic image id alpha": the graphic lent to the script as reference id (the message
+		/// window's face picture) is shown on the image object's plane, at its position and priority,
+		/// at the alpha.
+		/// </summary>
+		private static WaitStatus LinkGraphic(FeScriptPlayer player, List<FeScriptObject> objects, string[] param)
+		{
+			var found = param.Length > 1 ? player.FindObjects(param[1]) : null;
+			var image = (found != null && found.Count > 0) ? found[0] as FeScriptObjectCImage : null;
+			var plane = image != null ? image.Plane as FeScriptObjectPlane : null;
+			var graphic = player.GetReferenceGraphic(Int(param, 2));
+			if (plane == null || graphic == null)
+			{
+				return null;
+			}
+			Color32 color = image.Status.Color;
+			graphic.SetStatusAnchor(image.Status.Anchor);
+			graphic.SetStatusPosition(image.Status.Position);
+			graphic.SetStatusColor(new Color32(color.r, color.g, color.b, (byte)Int(param, 3)));
+			graphic.SetStatusDisplay(true);
+			graphic.UpdateStatus();
+			plane.LinkGraphic(graphic, image.Priority);
 			return null;
 		}
 

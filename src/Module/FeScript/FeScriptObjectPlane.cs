@@ -346,8 +346,8 @@ namespace DalraDor.Module.FeScript
         }
 
         /// <summary>
-        /// Requires Initialize to have run, since meshPacking is created there; graphics other than
-        /// mesh containers are ignored.
+        /// Requires Initialize to have run, since meshPacking is created there; a graphic other
+        /// than a mesh container (a scene's picture) is linked to the plane itself.
         /// </summary>
         public void LinkGraphic(CsGraphic cg,float pri)
         {
@@ -355,6 +355,11 @@ namespace DalraDor.Module.FeScript
             if (mesh != null)
             {
                 meshPacking.AddMesh(cg.referenceId, pri, mesh);
+            }
+            else if (cg != null)
+            {
+                cg.SetLinkPlane(csPlane as CsPlane);
+                cg.SetRenderingOrder((int)pri);
             }
         }
 
