@@ -104,15 +104,14 @@ namespace DalraDor.EngineTests
 
 		/// <summary>
 		/// Read skip runs through read pages and stops at the first unread one (a page counts as
-		/// read once a later one has been reached); a jump runs through read lines and stops at a
-		/// choice.
+		/// read once it has been clicked past, the page on screen does not); a jump runs through
+		/// read lines and stops at a choice.
 		/// </summary>
 		[Fact]
 		public void SkipStopsAtUnreadTextAndAJumpStopsAtAChoice()
 		{
 			GlobalData.Instance.alreadyReadInformation.Import(new System.Collections.Generic.Dictionary<string, int>());
 			SaveLoadTests.StartScene("0_02_06");
-			SaveLoadTests.NextPage();
 			SaveLoadTests.NextPage();
 			SaveLoadTests.NextPage();
 			SaveLoadTests.EndScene(Player.GetTask());
@@ -135,6 +134,20 @@ namespace DalraDor.EngineTests
 			Assert.Equal("0_02_06.4", Page);
 			Assert.Equal(Cs2FlowManager.Flow.Select, Player.flowManager.GetCurrentFlow());
 			SaveLoadTests.EndScene(Player.GetTask());
+		}
+
+		/// <summary>
+		/// A jump to a scene that does not exist is logged and ends the scene as "end" does.
+		/// </summary>
+		[Fact]
+		public void AJumpToAMissingSceneLogsItAndEndsTheScene()
+		{
+			PythonTests.CopyData();
+			TaskCs2Scene task = null;
+			string log = Engine.Log(() => task = SaveLoadTests.StartScene("badjump"));
+			Assert.Contains("cannot read no_such_scene", log);
+			Assert.Equal(0, task.ExitCode);
+			SaveLoadTests.EndScene(task);
 		}
 	}
 }
