@@ -321,6 +321,8 @@ namespace DalraDor.AddOn
 
             // Restores the active render texture so later rendering does not draw into rt.
             RenderTexture.active = null;
+            rt.Release();
+            UnityEngine.Object.Destroy(rt);
         }
 
         void CreateSprite(Texture2D tex2D)
