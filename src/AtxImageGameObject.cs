@@ -196,10 +196,6 @@ namespace DalraDor
         /// </summary>
         bool LoadImage(AtxFileInfo atxFileInfo)
         {
-            // Assigned before ClearObject, which sets AtxFileInfo to null; the field is null after
-            // this call and only the local is used below.
-            this.AtxFileInfo = atxFileInfo;
-
             // 今回使わないオブジェクトをクリア
             var name = this.name;
             ClearObject();
@@ -213,6 +209,9 @@ namespace DalraDor
             {
                 return false;
             }
+
+            // Assigned after ClearObject, which sets AtxFileInfo to null, so ReloadMaterials can use it.
+            this.AtxFileInfo = atxFileInfo;
 
             GetAttribute(atxFileInfo);
 
@@ -358,10 +357,9 @@ namespace DalraDor
             // color argument itself is not applied here.
             materials[0].mainTexture = UnityEngine.Texture2D.whiteTexture;
 
-            // Called before the renderer exists, so it only records the value; the stencil on the
-            // new material comes from its asset.
-            SetStencil(Stencil);
             rendererObject = MakeMeshRenderer(mesh, materials, null);
+            // Called after the renderer exists, so the stencil reaches the new material.
+            SetStencil(Stencil);
             SetRenderingOrder(orderInLayer);
 
             return true;
