@@ -322,9 +322,8 @@ namespace DalraDor
             float decibel;
             if (vol > 0)
             {
-                // Mathf.Log is the natural log, so this is not 20*log10: a volume of 0.5 gives
-                // about -13.9 rather than -6.0.
-                decibel = 20.0f * Mathf.Log(vol);
+                // 20*log10 of the volume: a volume of 0.5 gives about -6.0.
+                decibel = 20.0f * Mathf.Log10(vol);
             }
             else
             {
@@ -438,9 +437,9 @@ namespace DalraDor
                 if (ratio != 1)
                 {
                     // The ratio is divided by the BGM config volume because that is already
-                    // applied on the mixer, for example 0.4 / 0.8 = 0.5. A BGM volume of 0 makes
-                    // this infinite.
-                    float newRatio = ratio / bgm;
+                    // applied on the mixer, for example 0.4 / 0.8 = 0.5. A BGM volume of 0 leaves
+                    // the ratio undivided.
+                    float newRatio = (bgm > 0) ? ratio / bgm : ratio;
                     if (newRatio != 1)
                     {
                         sn.fade = true;

@@ -38,7 +38,7 @@ namespace DalraDor.EngineTests
 		{
 			var field = typeof(AudioMixer).GetField("parameters", BindingFlags.NonPublic | BindingFlags.Instance);
 			var values = (Dictionary<string, float>)field.GetValue(AudioManager.Instance.audioMixer);
-			return Math.Exp(values[name] / 20);
+			return Math.Pow(10, values[name] / 20);
 		}
 
 		/// <summary>
