@@ -296,13 +296,16 @@ namespace DalraDor.Config
 			if( SaveInfo == null )
 			{
 				SaveInfo = new SaveConfig();
-				// Default only sets the thumbnail size; SavePath is still null here and is passed
-				// on as is.
+				// Default only sets the thumbnail size; SavePath is still null here, so SaveFolder
+				// keeps its initial value.
 				SaveInfo.Default();
 			}
 			// SavePath may hold %Name% macros, such as "%APPDATA%/%Brand%/%Title%", which expand
 			// against the game information loaded earlier.
-			SaveFolder = ExpandPathMacro(SaveInfo.SavePath);
+			if (SaveInfo.SavePath != null)
+			{
+				SaveFolder = ExpandPathMacro(SaveInfo.SavePath);
+			}
 		}
 		
 		/// <summary>
