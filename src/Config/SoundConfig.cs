@@ -489,7 +489,7 @@ namespace DalraDor.Config
 		{
 			foreach (var item in src.InfoMap)
 			{
-				var node = mg.SearchFromFilename(item.Value.label, null);
+				var node = mg.InfoMap.ContainsKey(item.Value.label) ? mg.SearchFromFilename(item.Value.label, null) : null;
 				if (node != null)
 				{
 					item.Value.volume = node.volume;
