@@ -167,8 +167,12 @@ namespace DalraDor.Controller
                     {
                         tempEfkPlane = new CsEfkPlane();
                         tempEfkPlane.SetParentLayer(parentLayer);
-                        tempEfkPlane.CopyStatus(plane);
-                        tempEfkPlane.VisualStatusSet.CopyDefault(plane.VisualStatusSet);
+                        if (plane != null)
+                        {
+                            tempEfkPlane.CopyStatus(plane);
+                            tempEfkPlane.VisualStatusSet.CopyDefault(plane.VisualStatusSet);
+                            plane.Dispose();
+                        }
                     }
                     else
                     {
@@ -193,8 +197,12 @@ namespace DalraDor.Controller
                     {
                         tempEfkPlane3D = new CsEfkPlane3D();
                         tempEfkPlane3D.SetParentLayer(parentLayer);
-                        tempEfkPlane3D.CopyStatus(plane);
-                        tempEfkPlane3D.VisualStatusSet.CopyDefault(plane.VisualStatusSet);
+                        if (plane != null)
+                        {
+                            tempEfkPlane3D.CopyStatus(plane);
+                            tempEfkPlane3D.VisualStatusSet.CopyDefault(plane.VisualStatusSet);
+                            plane.Dispose();
+                        }
                     }
                     else
                     {
@@ -271,16 +279,11 @@ namespace DalraDor.Controller
         /// <param name="key">削除を行うプレーンのキー</param>
         public void CommandRemove(string key)
         {
-            // The entry is taken out of the manager only when it is a CsEfkPlane, but it is
-            // disposed in either case.
+            // The entry is taken out of the manager and then disposed, whatever its concrete type.
             CsEplPlane plane = this.planeManager[key];
             if (plane != null)
             {
-                CsEfkPlane tmp1 = plane as CsEfkPlane;
-                if (tmp1 != null)
-                {
-                    this.planeManager.Remove(tmp1.KeyName);
-                }
+                this.planeManager.Remove(plane.KeyName);
                 plane.Dispose();
             }
         }
