@@ -235,10 +235,13 @@ namespace DalraDor.Controller
         /// <param name="key">初期化を行うグラフィックスのキー</param>
         public void CommandClear(string key)
         {
-            // This passes the indexer result straight to ClearGraphic, which dereferences it
-            // without checking, so the key must refer to a graphic.
+            // ClearGraphic dereferences its argument without checking, so it is called only when
+            // the key refers to a graphic.
             CsGraphic plane = this.graphicManager[key];
-            this.ClearGraphic(plane);
+            if (plane != null)
+            {
+                this.ClearGraphic(plane);
+            }
         }
 
         /// <summary>
