@@ -101,11 +101,11 @@ namespace DalraDor
 					// Already pressed: the first bound key found released ends the press.
 					foreach (KeyCode code in keyCords)
 					{
-						// Mouse0 has no Up check here; the press ends on the first frame
-						// IsTouchDown is false, and a held touch skips to the next bound key.
+						// Mouse0 is checked with IsTouchUp; the press ends on the frame the touch
+						// is released, and otherwise skips to the next bound key.
 						if (code == KeyCode.Mouse0)
 						{
-							if (inputManager.IsTouchDown())
+							if (!layerInput.IsTouchUp())
 							{
 								continue;
 							}
