@@ -22,6 +22,7 @@ namespace DalraDor
         public override void Dispose()
         {
             base.Dispose();
+            System.GC.SuppressFinalize(this);
         }
 
         /// <summary> デストラクタ </summary>
