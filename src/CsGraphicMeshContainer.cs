@@ -87,7 +87,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicMeshContainer()
         {
-            Dispose();
+            // Engine objects may only be touched on the main thread, so nothing is released here.
         }
         /// <summary>
         /// 破棄.
@@ -97,6 +97,7 @@ namespace DalraDor
             base.Dispose();
             // Clearing also informs the owner, so the packed mesh drops this container's part.
             this.ClearGraphic();
+            global::System.GC.SuppressFinalize(this);
         }
         /// <summary>
         /// 初期化.
