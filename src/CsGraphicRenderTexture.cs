@@ -40,6 +40,8 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicRenderTexture()
         {
+            // Unity objects cannot be destroyed from the finalizer thread.
+            cameraObject = null;
             Dispose(); 
         }
 
