@@ -61,11 +61,8 @@ namespace DalraDor
 				return;
 			}
 
-			// A duplicate id is still assigned here even though AddId then refuses to register it,
-			// so two instances can report the same LayerId while only the first is in EntryId.
-			layerId = id;
-
-			AddId( id, layer );
+			// The id is kept only when AddId registers it; a duplicate leaves the id unknown.
+			if ( AddId( id, layer ) ) layerId = id;
 		}
 
 		/// <summary>自由なIDを設定</summary>
