@@ -210,7 +210,7 @@ namespace DalraDor
 
             //転送
             plTransform.localPosition = position;
-            plTransform.rotation = quaternion;
+            plTransform.localRotation = quaternion;
             plTransform.localScale = scale;
             // The render child is moved by the negated anchor, so the anchor point lands on the
             // plane's position and rotation and scale pivot around it.
