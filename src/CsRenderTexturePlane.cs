@@ -172,7 +172,7 @@ namespace DalraDor
             quaternion *= Quaternion.AngleAxis(rotate.z, Vector3.back);
 
             plTransform.localPosition = position;
-            plTransform.rotation = quaternion;
+            plTransform.localRotation = quaternion;
             plTransform.localScale = scale;
             renderTransform.localPosition = -(status.Anchor.FlipY());
         }
