@@ -139,8 +139,8 @@ namespace DalraDor
         // 音量設定
         public void SetVolume(float vol)
         {
-            // Volume is not updated here, so OnSaveData writes the value last loaded (1.0 by
-            // default), not the value set through this method.
+            // Volume is recorded here, so OnSaveData writes the value set through this method.
+            Volume = vol;               // 音量の記録
             PlaneVideoGameObject?.SetVolume(vol);
         }
 

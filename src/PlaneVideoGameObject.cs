@@ -64,9 +64,9 @@ namespace DalraDor {
                     plSize.y = (int)videoPlayer.height;
                 }
                 UpdateMesh();
-                // Resets the volume to full scaled by the master volume each time the mesh is
-                // built.
-                SetVolume(1.0f);
+                // Reapplies the plane's volume, scaled by the master volume, each time the mesh
+                // is built.
+                SetVolume(OwnerPlane.Volume);
                 isUpdateMesh = false;
             }
             
