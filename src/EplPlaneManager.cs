@@ -110,10 +110,9 @@ namespace DalraDor
 				// プレーンを生成
 				switch ( type )
 				{
-					// Both types create a CsEfkPlane, so an EplPlane request still yields an
-					// effect plane whose type differs, and the next load recreates it again.
+					// Each type creates the plane class that matches it.
 					case LayerType.EplPlane:
-						newPlane = new CsEfkPlane();
+						newPlane = new CsEplPlane();
 						break;
 					case LayerType.EfkPlane:
 						newPlane = new CsEfkPlane();
