@@ -27,8 +27,8 @@ namespace DalraDor
 				}
 
 				/// <summary>
-				/// Returns -1 when the label or line has no entry, since TryGetValue leaves the out
-				/// value at zero only on a miss inside a known label.
+				/// Returns -1 when the label or line has no entry; TryGetValue sets the out value
+				/// to zero on a miss inside a known label, so that case is reset to -1.
 				/// </summary>
 				public int GetNext(string label, int line)
 				{
@@ -36,7 +36,7 @@ namespace DalraDor
 
 					if (IfElseState.ContainsKey(label))
 					{
-						IfElseState[label].TryGetValue(line, out ret);
+						if (!IfElseState[label].TryGetValue(line, out ret)) { ret = -1; }
 					}
 					return ret;
 				}
