@@ -59,6 +59,10 @@ namespace DalraDor
         public override void Create()
         {
             CreateCamera();
+            if (blurCamera == null)
+            {
+                return;
+            }
             CreateTexture();
             CreateMesh();
             CreateMaskRenderer();
@@ -196,7 +200,10 @@ namespace DalraDor
         /// </summary>
         public override void Invalidate()
         {
-            blurCamera.Render();
+            if (blurCamera != null)
+            {
+                blurCamera.Render();
+            }
         }
 
         /// <summary>
