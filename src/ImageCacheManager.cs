@@ -22,7 +22,7 @@ namespace DalraDor
         private const int dataSizeMax = 268435456; // 256MB
 
         /// <summary>
-        /// dataSizeCurrent is not reset here.
+        /// dataSizeCurrent is reset here.
         /// </summary>
         public void Clear()
         {
@@ -35,6 +35,7 @@ namespace DalraDor
                 }
             }
             Cache.Clear();
+            dataSizeCurrent = 0;
         }
 
         public void Add(string filename, AtxImageBase atx)
