@@ -288,6 +288,10 @@ namespace DalraDor
 								statusKeyPair.Value._SetStateFromManager(InputState.None);
 							}
 						}
+						else
+						{
+							statusKeyPair.Value._SetStateFromManager(InputState.None);
+						}
 					}
 					else
 					{
