@@ -319,6 +319,8 @@ namespace DalraDor.Module.DalraDor2
 			// If the scene fails to load, the flow skips replay and fades back in.
 			if (!cs2Data.novelCommand.LoadScene(cs2Data.logReturnInitializeNode.sceneName))
 			{
+				SingletonClass<GraphicController>.Instance.StayUpdateStatus(stay: false);
+				cs2Player.UpdateGraphic();
 				localFlow = LocalFlow.FadeIn1;
 				return;
 			}
