@@ -19,7 +19,7 @@ namespace DalraDor.Module.DalraDor2
         private Cs2FlowSelect.LocalFlow localFlow;
         private Script.ScriptTask childScriptTask;
         /// <summary>
-        /// Stays -1 if the script task vanishes, and Exit then indexes selectParam with it.
+        /// Stays -1 if the script task vanishes, and Exit then loads no scene.
         /// </summary>
         private int selectNo = -1;
         private bool statusAuto;
@@ -124,8 +124,8 @@ namespace DalraDor.Module.DalraDor2
             }
             this.childScriptTask = null;
             this.cs2Player.novelCommand.IncrementReadInformation();
-            // If the next scene fails to load, the global mode is set to Wait.
-            if (!this.cs2Player.novelCommand.LoadScene(this.cs2Data.selectParam[this.selectNo].next))
+            // If no choice was made or the next scene fails to load, the global mode is set to Wait.
+            if (this.selectNo < 0 || !this.cs2Player.novelCommand.LoadScene(this.cs2Data.selectParam[this.selectNo].next))
             {
                 this.cs2Data.GlobalMode.Set(GlobalMode.StatusType.Wait);
             }
