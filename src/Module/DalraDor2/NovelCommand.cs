@@ -220,7 +220,7 @@ namespace DalraDor.Module.DalraDor2
 						}
 						
 						// オート待ち前にキー待ちが発生した
-						if( PlayingModel.WaitStatus.Status != WaitStatus.StatusType.Normal || IsInputWait )
+						if( ( PlayingModel != null && PlayingModel.WaitStatus.Status != WaitStatus.StatusType.Normal ) || IsInputWait )
 						{
 							if( cs2Data.remainAutoTime > 0f )
 							{
@@ -718,7 +718,7 @@ namespace DalraDor.Module.DalraDor2
 			
 			// A quit or tick wait cannot be passed in jump mode, so the jump reports that it must
 			// stop there.
-			switch( PlayingModel.WaitStatus.Status )
+			switch( PlayingModel != null ? PlayingModel.WaitStatus.Status : WaitStatus.StatusType.Normal )
 			{
 				case WaitStatus.StatusType.Quit:
 				case WaitStatus.StatusType.Tick:
