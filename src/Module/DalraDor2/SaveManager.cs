@@ -363,6 +363,12 @@ namespace DalraDor.Module.DalraDor2
                 return false;
             }
 
+            // 同じ番号への移動は何もしない
+            if (from == to)
+            {
+                return true;
+            }
+
             // 移動先がすでにあるかチェック
             bool exchangeFlag = false;
             // A swap goes through this shared temporary file; if it is left behind by an earlier
