@@ -96,9 +96,9 @@ namespace DalraDor.Module.FeScript
 				var info = listButton[ id ];
 				// Taken off the plane it was attached to first: a plane is destroyed with its children.
 				info.buttonPlane.SetParentLayer( parentObject.RootLayer );
+				listGameObject.Remove( info.buttonPlane.GetCollider().gameObject );
 				ModuleFeScript.FeScript.ReturnReserveButton( info.buttonPlane );
-				// The collider entry stays in listGameObject, so a plane borrowed again later can
-				// still resolve to this info.
+				// The collider entry is removed from listGameObject as well.
 				listButton.Remove( id );
 			}
 		}
@@ -308,6 +308,8 @@ namespace DalraDor.Module.FeScript
 						currentPushLObject.ChangeButtonStatus( FeScriptObject.ButtonStatus.Push );
 						currentPushLObject.ChangeButtonStatus( FeScriptObject.ButtonStatus.Release );
 						layerInput.SetDone();
+						currentPushLObject = null;
+					}else{
 						currentPushLObject = null;
 					}
 				}
