@@ -362,6 +362,8 @@ namespace DalraDor.Module.FeScript
             {
                 csObject.TerminateMotion();
                 csObject.UpdateMotion(0.0f);
+                csObject.UpdateStatus();
+                ApplyMotionStatus();
                 csObject.ClearMotion();
             }
         }
