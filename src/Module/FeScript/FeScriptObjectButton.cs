@@ -98,8 +98,8 @@ namespace DalraDor.Module.FeScript
 
 		public override bool ChangeID(bool force = false)
 		{
-			// The force argument is not passed on, so the base call always uses its default.
-			if(base.ChangeID() == true)
+			// The force argument is passed on to the base call.
+			if(base.ChangeID(force) == true)
 			{
 				UpdateBoundingBox = true;
 				return true;
