@@ -241,6 +241,7 @@ namespace DalraDor.Module.FeScript
             idMap = new Dictionary<int, int>(src.idMap);
             this.File = src.File;
             currentIdIndex = src.currentIdIndex;
+            posMode = src.posMode;
 
             Initialize();
 
