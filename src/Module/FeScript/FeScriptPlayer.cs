@@ -322,7 +322,7 @@ namespace DalraDor.Module.FeScript
             {
                 // param[1] is the object command; the object name itself is dropped before the
                 // call.
-                if (FeScriptCommandTable<FeScriptObjectCommand>.Instance.TryGetCommand(param[1]))
+                if (param.Length > 1 && FeScriptCommandTable<FeScriptObjectCommand>.Instance.TryGetCommand(param[1]))
                 {
                     FeScriptCommandTable<FeScriptObjectCommand>.Instance.PlayCommand(this, objs, param.Skip(1).ToArray());
                 }
@@ -543,6 +543,12 @@ namespace DalraDor.Module.FeScript
                 // Runs the handler synchronously with zero time; it may stop early at its first
                 // wait.
                 Play(0);
+                // A handler stopped at a wait still holds its origin at the bottom of the stack;
+                // return there so the caller resumes where the handler was called from.
+                if (handlerStack.Count > 0)
+                {
+                    labelBlocks.ImportCurrent(handlerStack.Last());
+                }
                 currentAtObject = null;
 
                 if(vb != null)
