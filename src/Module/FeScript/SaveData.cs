@@ -36,6 +36,7 @@ namespace DalraDor.Module.FeScript
         public bool Open(int no)
         {
             saveNo = no;
+            variableSet = null;
 
             saveData = saveManager.PreviewLoad(no);
             if (saveData != null)
