@@ -61,6 +61,12 @@ namespace DalraDor.Particle.Cs2Particle
         /// </summary>
         public void addSpline(cs2ParticleVector3 pos)
         {
+            // A point added to a full table wraps back to index 0. The wrap does not reset
+            // m_distance.
+            if (m_use_size >= m_table_size)
+            {
+                m_use_size = 0;
+            }
             cs2ParticleSpline.spline work = new cs2ParticleSpline.spline();
             work.pos = pos;
             work.speed = new cs2ParticleVector3(0, 0, 0);
@@ -76,12 +82,6 @@ namespace DalraDor.Particle.Cs2Particle
 
             m_use_size++;
             m_distance += work.distance;
-            // Writing the twenty-first point indexes past the array before this check runs. The
-            // wrap to 0 does not reset m_distance.
-            if (m_use_size > m_table_size)
-            {
-                m_use_size = 0;
-            }
         }
 
         /// <summary>
