@@ -210,9 +210,16 @@ namespace DalraDor {
 
         /// <summary>
         /// Rebuilds materials, vertices, UVs and triangles from Textures. The old materials are
-        /// replaced, not destroyed here.
+        /// destroyed and replaced.
         /// </summary>
         private void UpdateMesh() {
+            if(Materials != null) {
+                foreach (var mat in Materials) {
+                    if(mat != null) {
+                        Destroy(mat);
+                    }
+                }
+            }
             Materials = new List<Material>();
             UVs = new List<Vector2>();
             Vertices = new List<Vector3>();
@@ -278,12 +285,11 @@ namespace DalraDor {
                                 float y1 = y0 + 1;
 
                                 float uvX0 = t.UVOffset.x;
-                                // The strip's V steps by i / Size.y over the full 0..1 range
-                                // rather than by UVSize, so these strips assume the piece uses its
-                                // whole texture.
-                                float uvY0 = t.UVOffset.y + (i / t.Size.y);     // Y座標先頭
+                                // The strip's V steps by UVSize.y / Size.y, so the strips stay
+                                // within the piece's texture area.
+                                float uvY0 = t.UVOffset.y + (i * t.UVSize.y / t.Size.y);     // Y座標先頭
                                 float uvX1 = uvX0 + t.UVSize.x;
-                                float uvY1 = uvY0 + (1 / t.Size.y);     // Y座標座標一行
+                                float uvY1 = uvY0 + (t.UVSize.y / t.Size.y);     // Y座標座標一行
 
                                 Vector3 p0 = new Vector3(x0, -y0, 0);
                                 Vector3 p1 = new Vector3(x1, -y0, 0);
@@ -317,9 +323,9 @@ namespace DalraDor {
                                 float x1 = x0 + 1;
                                 float y1 = y0 + t.Size.y;
 
-                                float uvX0 = t.UVOffset.x + (i / t.Size.x);     // X座標先頭
+                                float uvX0 = t.UVOffset.x + (i * t.UVSize.x / t.Size.x);     // X座標先頭
                                 float uvY0 = t.UVOffset.y;
-                                float uvX1 = uvX0 + (1 / t.Size.x);         // X座標一行
+                                float uvX1 = uvX0 + (t.UVSize.x / t.Size.x);         // X座標一行
                                 float uvY1 = uvY0 + t.UVSize.y;
 
                                 Vector3 p0 = new Vector3(x0, -y0, 0);
@@ -398,9 +404,9 @@ namespace DalraDor {
                                 float y1 = y0 + 1;
 
                                 float uvX0 = t.UVOffset.x;
-                                float uvY0 = t.UVOffset.y + (i / t.Size.y);     // Y座標先頭
+                                float uvY0 = t.UVOffset.y + (i * t.UVSize.y / t.Size.y);     // Y座標先頭
                                 float uvX1 = uvX0 + t.UVSize.x;
-                                float uvY1 = uvY0 + (1 / t.Size.y);     // Y座標座標一行
+                                float uvY1 = uvY0 + (t.UVSize.y / t.Size.y);     // Y座標座標一行
 
                                 Vector3 p0 = new Vector3(x0, -y0, 0);
                                 Vector3 p1 = new Vector3(x1, -y0, 0);
@@ -432,9 +438,9 @@ namespace DalraDor {
                                 float x1 = x0 + 1;
                                 float y1 = y0 + t.Size.y;
 
-                                float uvX0 = t.UVOffset.x + (i / t.Size.x);     // X座標先頭
+                                float uvX0 = t.UVOffset.x + (i * t.UVSize.x / t.Size.x);     // X座標先頭
                                 float uvY0 = t.UVOffset.y;
-                                float uvX1 = uvX0 + (1 / t.Size.x);         // X座標一行
+                                float uvX1 = uvX0 + (t.UVSize.x / t.Size.x);         // X座標一行
                                 float uvY1 = uvY0 + t.UVSize.y;
 
                                 Vector3 p0 = new Vector3(x0, -y0, 0);
@@ -489,9 +495,9 @@ namespace DalraDor {
                 SetTriangles(face, j);
             }
 
-            // Only records the current mode as the request; the mode actually applied comes from
-            // ChangeBlendMode below.
-            SetBlendMode(blendMode);
+            // Keeps the pending request; the mode actually applied comes from ChangeBlendMode
+            // below.
+            SetBlendMode(changeBlendMode);
 
             // New materials start without the raster values, so they are pushed here before the
             // first draw.
