@@ -262,7 +262,7 @@ namespace DalraDor
 			{
 				System.UInt64 initinfo = node.indexInitialize[i];
 				int index = GetInitIndex(initinfo);
-				if( InitializeList.Count <= index )
+				if( index < 0 || InitializeList.Count <= index )
 				{
 					continue;
 				}
@@ -277,8 +277,8 @@ namespace DalraDor
 					return index;
 				}
 			}
-			// When nothing matches, index 0 is returned, not -1.
-			return 0;
+			// When nothing matches, index 0 is returned, or -1 when there are no snapshots.
+			return InitializeList.Count == 0 ? -1 : 0;
 		}
 
 		/// <summary>
@@ -335,7 +335,7 @@ namespace DalraDor
 
 			//更新する場所
 			index--;
-			if( index < RouteQueue.Count)
+			if( index >= 0 && index < RouteQueue.Count)
 			{
 				// The new top node is rewound to the given step; with index 0 the top node is
 				// rewound and nothing is removed.
