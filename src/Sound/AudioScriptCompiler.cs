@@ -184,7 +184,7 @@ namespace DalraDor.Sound
 			}
 			else
 			{
-				ret = (int)(float.Parse(prm) * 100);
+				ret = (int)(float.Parse(prm, System.Globalization.CultureInfo.InvariantCulture) * 100);
 			}
 
 			return ret;
