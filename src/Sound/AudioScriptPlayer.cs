@@ -80,6 +80,7 @@ namespace DalraDor.Sound
 			waitTime = 0;
 			waitRemain = 0;
 			modeWaitJoin = false;
+			fadeExec = false;
 			IsPlay = false;
 		}
 
