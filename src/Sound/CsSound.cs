@@ -116,6 +116,8 @@ namespace DalraDor.Sound
 			MotionPlayer.Clear();
 			this.Status.Initialize();
 			preLoad = false;
+			endFlag = false;
+			endFadeTime = 0;
 		}
 
 		//------------------------------------------------------------------
