@@ -75,8 +75,14 @@ namespace DalraDor
 					}
 					stfNo += src[index].ToString();
 				}
-				// int.Parse throws when "$str" has no digits after it or the number overflows.
-				var nNo = int.Parse(stfNo);
+				// When "$str" has no digits after it or the number overflows, the text is kept as is.
+				int nNo;
+				if (!int.TryParse(stfNo, out nNo))
+				{
+					dst += src.Substring(sz, 4 + count);
+					pos = sz + 4 + count;
+					continue;
+				}
 				// Unknown numbers become an empty string.
 				var varStr = GetVariable(nNo);
 				dst += varStr;
