@@ -220,6 +220,9 @@ namespace DalraDor {
         
         
         private void UpdateMesh() {
+            foreach (var old in Materials) {
+                Destroy(old);
+            }
             Materials = new List<Material>();
             UVs = new List<Vector2>();
             Vertices = new List<Vector3>();
