@@ -69,6 +69,10 @@ namespace DalraDor
         public override void Create()
         {
             CreateCamera();
+            if (blurCamera[0] == null)
+            {
+                return;
+            }
             CreateTexture();
             CreateMesh();
             CreateMaskRenderer();
