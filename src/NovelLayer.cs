@@ -155,7 +155,7 @@ namespace DalraDor
             scale = scaleVec;
 
             t.localPosition = position;
-            t.rotation = rotation;
+            t.localRotation = rotation;
             t.localScale = scale;
             BaseGameObject.SetActive(Status.IsDisplay && !temporaryHide);
 
