@@ -33,6 +33,11 @@ namespace DalraDor
                 // The camera is destroyed after the base has been disposed.
                 UnityEngine.Object.Destroy(cameraObject);
             }
+            if (renderTexture != null)
+            {
+                renderTexture.Release();
+                UnityEngine.Object.Destroy(renderTexture);
+            }
         }
 
         /// <summary>
@@ -42,6 +47,7 @@ namespace DalraDor
         {
             // Unity objects cannot be destroyed from the finalizer thread.
             cameraObject = null;
+            renderTexture = null;
             Dispose(); 
         }
 
