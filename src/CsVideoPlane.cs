@@ -182,7 +182,7 @@ namespace DalraDor
             // Script coordinates grow downward, so Y is flipped into Unity's upward axis. Shift is
             // added on top of Position, and the resolution offset is applied last.
             planeBaseTransform.localPosition     = visualStatus.Position.FlipY() + visualStatus.Shift.FlipY() + resolutionOffset;
-            planeBaseTransform.rotation  = visualStatus.Quaternion;
+            planeBaseTransform.localRotation  = visualStatus.Quaternion;
             planeBaseTransform.localScale      = visualStatus.Scale;
             if (VisualStatusSet.GetUpdateColor(out UnityEngine.Color32 color))
             {
