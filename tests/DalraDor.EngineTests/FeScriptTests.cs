@@ -71,6 +71,69 @@ namespace DalraDor.EngineTests
 			}
 		}
 
+		/// <summary>
+		/// A push handler that waits ends there: the main script goes on from its own line, not
+		/// from the handler's line after the wait.
+		/// </summary>
+		[Fact]
+		public void AHandlerThatWaitsReturnsTheMainScriptToWhereItWas()
+		{
+			TaskFeScript task = StartScript("test_handler_wait");
+			try
+			{
+				Engine.Frames(2);
+				// btn is at 100,100 (240x60) from the top left.
+				Engine.Click(220, 590);
+				Engine.Frames(12);
+
+				Assert.Equal(7, Globals[602]);
+				Assert.Equal(1, task.ExitCode);
+			}
+			finally
+			{
+				task.EndTask();
+				Engine.Frames(1);
+			}
+		}
+
+		/// <summary>
+		/// A line with only an object's name and a text with "$str" but no number do not stop the
+		/// script.
+		/// </summary>
+		[Fact]
+		public void AnObjectNameAloneAndATextWithABareStrMarkerArePassedOver()
+		{
+			TaskFeScript task = StartScript("test_lines");
+			try
+			{
+				Assert.Equal(3, task.ExitCode);
+			}
+			finally
+			{
+				task.EndTask();
+				Engine.Frames(1);
+			}
+		}
+
+		/// <summary>
+		/// A single-line else ends the if/else scan of its label; a single-line if after it whose
+		/// condition fails steps to the next line instead of going back to the label's first line.
+		/// </summary>
+		[Fact]
+		public void AFailedIfAfterASingleLineElseStepsToTheNextLine()
+		{
+			TaskFeScript task = StartScript("test_ifelse");
+			try
+			{
+				Assert.Equal(12, task.ExitCode);
+			}
+			finally
+			{
+				task.EndTask();
+				Engine.Frames(1);
+			}
+		}
+
 		[Fact]
 		public void AChildScriptsExitCodeReachesItsParent()
 		{
