@@ -74,6 +74,25 @@ namespace DalraDor.EngineTests
 		}
 
 		/// <summary>
+		/// Return held on a page whose text is all shown does not go on while it is held; its
+		/// release goes on to the next page.
+		/// </summary>
+		[Fact]
+		public void AHeldReturnGoesOnToTheNextPageOnlyWhenReleased()
+		{
+			TaskCs2Scene task = SaveLoadTests.StartScene("0_02_06");
+			Engine.Click(640, 360);
+			Input.SetKey(KeyCode.Return, true);
+			Engine.Frames(30);
+			Assert.Equal("0_02_06.1", Page);
+
+			Input.SetKey(KeyCode.Return, false);
+			Engine.Frames(30);
+			Assert.Equal("0_02_06.2", Page);
+			SaveLoadTests.EndScene(task);
+		}
+
+		/// <summary>
 		/// The backlog lists the read lines newest first; returning to a line replays the scene up
 		/// to its page.
 		/// </summary>

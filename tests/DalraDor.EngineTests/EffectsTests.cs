@@ -19,7 +19,7 @@ namespace DalraDor.EngineTests
 		/// <summary>
 		/// Writes a scene file into the engine's game copy and starts it as TestFes does.
 		/// </summary>
-		private static TaskCs2Scene StartScene(string name, string text)
+		internal static TaskCs2Scene StartScene(string name, string text)
 		{
 			Engine.Start();
 			System.IO.File.WriteAllText(Path.Combine(Engine.GameFolder, "DalraDor", "scene", name + ".cst"), "*" + name + "\n" + text);
@@ -148,6 +148,20 @@ namespace DalraDor.EngineTests
 			}
 			Assert.Null(EplPlaneController.Instance.GetPlaneFromKey("epl 0"));
 			Assert.Empty(Object.FindObjectsOfType<PlaneEfkGameObject>());
+		}
+
+		/// <summary>
+		/// "epl 0 load", "epl 0 remove", then "epl 0 load" again: the second load makes a new
+		/// plane under the key, with no plane before it, and plays the effect.
+		/// </summary>
+		[Fact]
+		public void AnEffectLoadedAgainAfterItsPlaneWasRemovedPlaysOnANewPlane()
+		{
+			TaskCs2Scene task = StartScene("fxeplagain", "epl 0 load efk/effect01.efk 1 0\nepl 0 remove\nepl 0 load efk/effect01.efk 1 0\n【葵】また光っています。\n");
+			var plane = Assert.IsType<CsEfkPlane>(EplPlaneController.Instance.GetPlaneFromKey("epl 0"));
+			Assert.True(plane.PlaneEfkGameObject.IsPlay());
+			Assert.Single(Object.FindObjectsOfType<PlaneEfkGameObject>());
+			SaveLoadTests.EndScene(task);
 		}
 	}
 }

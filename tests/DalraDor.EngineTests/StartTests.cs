@@ -68,7 +68,39 @@ namespace DalraDor.EngineTests
 			string game = Path.Combine(Path.GetTempPath(), "dalrador-quit-" + System.Guid.NewGuid().ToString("N"));
 			Engine.CopyFolder(Path.Combine(Engine.GameFolder, "DalraDor"), Path.Combine(game, "DalraDor"));
 			string persistent = Path.Combine(game, "persistent");
-			var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(System.AppContext.BaseDirectory, "Player.dll")}\" \"{game}\" TestObject")
+			RunHost(game, "TestObject", "frames 3\nquit\n");
+
+			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "SoundConfig.json")));
+			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "TextConfig.json")));
+			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "savedatageneral.dat")));
+		}
+
+		/// <summary>
+		/// Through the host example, with no config/SaveConfig.json packaged: the start goes on
+		/// with the persistent folder as the save folder, shows the title and writes the global
+		/// save there.
+		/// </summary>
+		[Fact]
+		public void AStartWithNoSaveConfigShowsTheTitleAndSavesInThePersistentFolder()
+		{
+			Engine.Start();
+			string game = Path.Combine(Path.GetTempPath(), "dalrador-nosave-" + System.Guid.NewGuid().ToString("N"));
+			Engine.CopyFolder(Path.Combine(Engine.GameFolder, "DalraDor"), Path.Combine(game, "DalraDor"));
+			System.IO.File.Delete(Path.Combine(game, "DalraDor", "config", "SaveConfig.json"));
+
+			string output = RunHost(game, "TestHappiness2", "frames 30\ndump\nquit\n");
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("texture=title_bg.png", output);
+			Assert.True(System.IO.File.Exists(Path.Combine(game, "persistent", "savedatageneral.dat")));
+		}
+
+		/// <summary>
+		/// Runs the host example on a game folder with the given boot component and input, and
+		/// returns what it wrote to standard output.
+		/// </summary>
+		private static string RunHost(string game, string boot, string input)
+		{
+			var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(System.AppContext.BaseDirectory, "Player.dll")}\" \"{game}\" {boot}")
 			{
 				RedirectStandardInput = true,
 				RedirectStandardOutput = true,
@@ -76,15 +108,12 @@ namespace DalraDor.EngineTests
 			};
 			using (Process player = Process.Start(start))
 			{
-				player.StandardInput.Write("frames 3\nquit\n");
+				player.StandardInput.Write(input);
 				player.StandardInput.Close();
-				player.StandardOutput.ReadToEnd();
+				string output = player.StandardOutput.ReadToEnd();
 				Assert.True(player.WaitForExit(60000));
+				return output;
 			}
-
-			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "SoundConfig.json")));
-			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "TextConfig.json")));
-			Assert.True(System.IO.File.Exists(Path.Combine(persistent, "savedatageneral.dat")));
 		}
 	}
 }

@@ -86,6 +86,24 @@ namespace DalraDor.EngineTests
 			SaveLoadTests.EndScene(task);
 		}
 
+		/// <summary>
+		/// "cg 5 blur 300" on a picture that "cg 5 targetlayer2d" left with no linked plane: the
+		/// blur has nothing to draw on, makes no renderers, and the scene goes on with no error.
+		/// </summary>
+		[Fact]
+		public void ABlurOnAPictureWithNoLinkedPlaneMakesNothingAndRaisesNoError()
+		{
+			TaskCs2Scene task = null;
+			string log = Engine.Log(() =>
+			{
+				task = EffectsTests.StartScene("gfxblurnoplane", "cg 5 load ch01\ncg 5 targetlayer2d\ncg 5 blur 300\n【葵】一。\n");
+				Engine.Frames(10);
+			});
+			Assert.DoesNotContain("Exception", log);
+			Assert.Null(PythonTests.Find("BlurRenderer0"));
+			SaveLoadTests.EndScene(task);
+		}
+
 		private static GameObject Mesh(GameObject parent)
 		{
 			return parent.transform.GetChild(0).gameObject;
