@@ -139,8 +139,8 @@ namespace DalraDor
         // 音量設定
         public void SetVolume(float vol)
         {
-            // Volume is not updated here, so OnSaveData writes the value last loaded (1.0 by
-            // default), not the value set through this method.
+            // Volume is recorded here, so OnSaveData writes the value set through this method.
+            Volume = vol;               // 音量の記録
             PlaneVideoGameObject?.SetVolume(vol);
         }
 
@@ -182,7 +182,7 @@ namespace DalraDor
             // Script coordinates grow downward, so Y is flipped into Unity's upward axis. Shift is
             // added on top of Position, and the resolution offset is applied last.
             planeBaseTransform.localPosition     = visualStatus.Position.FlipY() + visualStatus.Shift.FlipY() + resolutionOffset;
-            planeBaseTransform.rotation  = visualStatus.Quaternion;
+            planeBaseTransform.localRotation  = visualStatus.Quaternion;
             planeBaseTransform.localScale      = visualStatus.Scale;
             if (VisualStatusSet.GetUpdateColor(out UnityEngine.Color32 color))
             {
