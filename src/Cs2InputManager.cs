@@ -189,7 +189,7 @@ namespace DalraDor
 		{
 			// Each KEY gets a KeyState and a default binding here; the Update loop checks every
 			// KEY, so a new enum value with no binding simply never fires.
-			layerInput = new LayerInputWrapper(InputLayerType.UserInterface, 5);
+			layerInput = new LayerInputWrapper(InputLayerType.UserInterface, InputPriority.Cs2InputMain);
 			foreach(KEY key in System.Enum.GetValues(typeof(KEY)))
 			{
 				KeyState state = new KeyState(System.Enum.GetName(typeof(KEY), key), layerInput, this);

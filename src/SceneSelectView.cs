@@ -48,7 +48,7 @@ namespace DalraDor
             isInitialized = true;
             {
                 Rect rect = GetLayerInputRect();
-                this.LayerInput = new LayerInput(InputLayerType.System, 20, rect);
+                this.LayerInput = new LayerInput(InputLayerType.System, InputPriority.SceneSelect, rect);
                 this.LayerInput.AddKey(KeyCode.S);
                 this.LayerInput.AddKey(KeyCode.R);
             }

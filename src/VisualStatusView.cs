@@ -99,7 +99,7 @@ namespace DalraDor
                 Size = rectTransform.sizeDelta;
                 Position = new Vector2(0, 0);
                 Rect rect = GetLayerInputRect();
-                this.layerInputUI = new LayerInput(InputLayerType.System, 10, rect);
+                this.layerInputUI = new LayerInput(InputLayerType.System, InputPriority.VisualStatus, rect);
                 // Needs LayerInputSize, which GetLayerInputRect sets just above; the two calls
                 // must stay in this order.
                 SetRect();
@@ -110,7 +110,7 @@ namespace DalraDor
             }
             // 画面キー
             {
-                this.layerInputScreen = new LayerInput(InputLayerType.System, 11);
+                this.layerInputScreen = new LayerInput(InputLayerType.System, InputPriority.VisualStatusDrag);
                 // Both buttons share one handler and are told apart by e.ID. The right-button
                 // handle is kept so the wheel can be suppressed during a right drag.
                 dragEventLeft  = layerInputScreen.AddDragEvent(DragButtonID.Touch     , new EventHandler<DragEventArgs>(OnDragEventScreen));

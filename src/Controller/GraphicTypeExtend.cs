@@ -41,7 +41,7 @@ namespace DalraDor.Controller
 		/// </summary>
 		public static int MaxCount(this GraphicType type)
 		{
-			return 6;
+			return MaxGraphicCount;
 		}
 
 		private const int MaxGraphicCount = 6;

@@ -71,7 +71,7 @@ namespace DalraDor.Module.DalraDor2
 				break;
 			case LocalFlow.FadeOut:
 				passTime += deltaTime;
-				if (passTime >= 0.5)
+				if (passTime >= fadeTime)
 				{
 					topMask.SetStatusColor(new Color32(0, 0, 0, byte.MaxValue));
 					// Motion is stopped once the screen is fully black, before the load replaces
@@ -82,7 +82,7 @@ namespace DalraDor.Module.DalraDor2
 				else
 				{
 					// For example, 0.25 s into the fade gives alpha 127.
-					int alpha = (int)Mathf.Lerp(0f, 255f, (float)(passTime / 0.5));
+					int alpha = (int)Mathf.Lerp(0f, 255f, (float)(passTime / fadeTime));
 					topMask.SetStatusColor(new Color32(0, 0, 0, (byte)alpha));
 				}
 				break;
@@ -99,7 +99,7 @@ namespace DalraDor.Module.DalraDor2
 				break;
 			case LocalFlow.FadeIn:
 				passTime += deltaTime;
-				if (passTime >= 0.5)
+				if (passTime >= fadeTime)
 				{
 					topMask.SetStatusColor(new Color32(0, 0, 0, 0));
 					topMask.SetStatusDisplay(display: false);
@@ -107,7 +107,7 @@ namespace DalraDor.Module.DalraDor2
 				}
 				else
 				{
-					int alpha = 255 - (int)Mathf.Lerp(0f, 255f, (float)(passTime / 0.5));
+					int alpha = 255 - (int)Mathf.Lerp(0f, 255f, (float)(passTime / fadeTime));
 					topMask.SetStatusColor(new Color32(0, 0, 0, (byte)alpha));
 				}
 				break;

@@ -74,9 +74,9 @@ namespace DalraDor.Module.DalraDor2
                     {
                         // Alpha rises over 0.5 s; at 0.25 s the cast gives 127. Lerp clamps, so
                         // the byte never overflows.
-                        byte b = (byte)Mathf.Lerp(0f, 255f, (float)(this.passTime / 0.5));
+                        byte b = (byte)Mathf.Lerp(0f, 255f, (float)(this.passTime / fadeTime));
                         this.topMask.SetStatusColor(new Color32(0, 0, 0, b));
-                        if (this.passTime >= 0.5)
+                        if (this.passTime >= fadeTime)
                         {
                             // Motion and desync tasks stop only once the screen is fully black.
                             this.cs2Data.globalMotionManager.Active(false);
@@ -136,9 +136,9 @@ namespace DalraDor.Module.DalraDor2
                     this.passTime += (double)deltaTime;
                     {
                         // Mirror of the fade-out: 255 minus the Lerp, down to 0 at 0.5 s.
-                        byte b2 = (byte)(255 - (int)Mathf.Lerp(0f, 255f, (float)(this.passTime / 0.5)));
+                        byte b2 = (byte)(255 - (int)Mathf.Lerp(0f, 255f, (float)(this.passTime / fadeTime)));
                         this.topMask.SetStatusColor(new Color32(0, 0, 0, b2));
-                        if (this.passTime >= 0.5)
+                        if (this.passTime >= fadeTime)
                         {
                             this.localFlow = Cs2FlowSaveLoad.LocalFlow.Exit;
                         }
