@@ -678,7 +678,7 @@ namespace DalraDor
 
             foreach (var mat in meshRenderer.materials)
             {
-                mat.SetInt("_Stencil", (int)stencil);
+                mat.SetInt("_Stencil", stencil);
             }
         }
         public void EnableStencil(bool enable)

@@ -538,7 +538,7 @@ namespace DalraDor
         public void SetTargetLayer2D()
         {
             var visual2DLayerSet = KeyManager<LayerSetManager, CsLayerSet>.Instance.DefaultVisual2DLayerSet;
-            var rootLayer = visual2DLayerSet.RootLayer as CsLayer;
+            var rootLayer = visual2DLayerSet.RootLayer;
 
             // Going 2D restores the stored priority, which undoes any temporary Z-based order from
             // 3D.

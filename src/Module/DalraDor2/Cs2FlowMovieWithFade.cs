@@ -56,8 +56,8 @@ namespace DalraDor.Module.DalraDor2
                         // become 1.5.
                         Vector3 zero = Vector3.zero;
                         Vector2 videoSize = this.videoPlane.GetVideoSize();
-                        zero.x = (float)SingletonClass<SystemData>.Instance.ScreenResolution.x / videoSize.x;
-                        zero.y = (float)SingletonClass<SystemData>.Instance.ScreenResolution.y / videoSize.y;
+                        zero.x = SingletonClass<SystemData>.Instance.ScreenResolution.x / videoSize.x;
+                        zero.y = SingletonClass<SystemData>.Instance.ScreenResolution.y / videoSize.y;
                         zero.z = 1f;
                         if (zero.x < zero.y)
                         {
@@ -142,7 +142,7 @@ namespace DalraDor.Module.DalraDor2
             // Centre anchor and centre of screen, both at depth 5.
             Vector3 vector = new Vector3(0f, 0f, 5f);
             this.videoPlane.SetStatusAnchor(vector);
-            vector = new Vector3((float)SingletonClass<SystemData>.Instance.ScreenResolution.x / 2f, (float)SingletonClass<SystemData>.Instance.ScreenResolution.y / 2f, 5f);
+            vector = new Vector3(SingletonClass<SystemData>.Instance.ScreenResolution.x / 2f, SingletonClass<SystemData>.Instance.ScreenResolution.y / 2f, 5f);
             this.videoPlane.SetStatusPosition(vector);
             this.videoPlane.SetStatusDisplay(true);
             this.cancelFlag = this.cs2Data.playMovieCancelFlag;

@@ -70,7 +70,7 @@ namespace DalraDor.Module.DalraDor2
                     this.localFlow = Cs2FlowSaveLoad.LocalFlow.FadeOut;
                     break;
                 case Cs2FlowSaveLoad.LocalFlow.FadeOut:
-                    this.passTime += (double)deltaTime;
+                    this.passTime += deltaTime;
                     {
                         // Alpha rises over 0.5 s; at 0.25 s the cast gives 127. Lerp clamps, so
                         // the byte never overflows.
@@ -133,7 +133,7 @@ namespace DalraDor.Module.DalraDor2
                     this.localFlow = Cs2FlowSaveLoad.LocalFlow.FadeIn;
                     break;
                 case Cs2FlowSaveLoad.LocalFlow.FadeIn:
-                    this.passTime += (double)deltaTime;
+                    this.passTime += deltaTime;
                     {
                         // Mirror of the fade-out: 255 minus the Lerp, down to 0 at 0.5 s.
                         byte b2 = (byte)(255 - (int)Mathf.Lerp(0f, 255f, (float)(this.passTime / fadeTime)));

@@ -33,7 +33,7 @@ namespace DalraDor.Module.DalraDor2
 			topMask = cs2Data.planeTopMask;
 			// Opaque black is set here so the first frame after loading shows no scene before the
 			// fade starts.
-			topMask.SetStatusColor(new Color32((byte)0,(byte)0,(byte)0,255));
+			topMask.SetStatusColor(new Color32(0,0,0,255));
 			topMask.SetStatusDisplay(true);
 		}
 
@@ -66,7 +66,7 @@ namespace DalraDor.Module.DalraDor2
 							// 255 - 127 = 128.
 							int alpha = 255 - (int)(Mathf.Lerp(0, 255, (float)(passTime/fadeTime)));
 
-							topMask.SetStatusColor(new Color32((byte)0,(byte)0,(byte)0,(byte)alpha));
+							topMask.SetStatusColor(new Color32(0,0,0,(byte)alpha));
 
 							if(passTime >= fadeTime)
 							{

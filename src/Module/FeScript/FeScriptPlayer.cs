@@ -771,14 +771,14 @@ namespace DalraDor.Module.FeScript
             // Saves where the cursor was so RestoreCursorPosition can move it back.
             backupCursorPosition = MoveCursorGameObject.GetCurrentPosition();
             GameObject obj = new GameObject("MoveCursor");
-            MoveCursorGameObject comp = (MoveCursorGameObject)obj.AddComponent<MoveCursorGameObject>();
+            MoveCursorGameObject comp = obj.AddComponent<MoveCursorGameObject>();
             comp.ToPosition(pos);
         }
 
         public void RestoreCursorPosition()
         {
             GameObject obj = new GameObject("MoveCursor");
-            MoveCursorGameObject comp = (MoveCursorGameObject)obj.AddComponent<MoveCursorGameObject>();
+            MoveCursorGameObject comp = obj.AddComponent<MoveCursorGameObject>();
             comp.ToPosition(backupCursorPosition);
         }
 
