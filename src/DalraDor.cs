@@ -308,26 +308,26 @@ namespace DalraDor
 			}
 			if (layerSetManager.DefaultVisual3DLayerSet == null)
 			{
-				Visual3DLayerSet layerSet2 = this.gameObject.CreateChild("VisualLayerSet3D").AddComponent<Visual3DLayerSet>();
-				layerSet2.SetOffsetWorldPosition(this.SystemData.PositionOffset3D);
-				layerSetManager.SetDefaultLayerSet(layerSet2, true);
+				Visual3DLayerSet visual3DLayerSet = this.gameObject.CreateChild("VisualLayerSet3D").AddComponent<Visual3DLayerSet>();
+				visual3DLayerSet.SetOffsetWorldPosition(this.SystemData.PositionOffset3D);
+				layerSetManager.SetDefaultLayerSet(visual3DLayerSet, true);
 			}
 			if (layerSetManager.DefaultNovelLayerSet == null)
 			{
-				NovelLayerSet layerSet3 = this.gameObject.CreateChild("NovelLayerSet").AddComponent<NovelLayerSet>();
-				layerSet3.SetOffsetWorldPosition(this.SystemData.PositionOffset2D);
-				layerSetManager.SetDefaultLayerSet(layerSet3, true);
+				NovelLayerSet novelLayerSet = this.gameObject.CreateChild("NovelLayerSet").AddComponent<NovelLayerSet>();
+				novelLayerSet.SetOffsetWorldPosition(this.SystemData.PositionOffset2D);
+				layerSetManager.SetDefaultLayerSet(novelLayerSet, true);
 			}
 			if (layerSetManager.DefaultUILayerSet == null)
 			{
-				GameObject gameObject = this.gameObject.CreateChild("UILayerSet");
-				layerSetManager.SetDefaultLayerSet(gameObject.AddComponent<UILayerSet>(), true);
+				GameObject uiLayerSetObject = this.gameObject.CreateChild("UILayerSet");
+				layerSetManager.SetDefaultLayerSet(uiLayerSetObject.AddComponent<UILayerSet>(), true);
 			}
 			if (layerSetManager.DefaultFesLayerSet == null)
 			{
-				FesLayerSet layerSet4 = this.gameObject.CreateChild("FesLayerSet2D").AddComponent<FesLayerSet>();
-				layerSet4.SetOffsetWorldPosition(this.SystemData.PositionOffset2D);
-				layerSetManager.SetDefaultLayerSet(layerSet4, true);
+				FesLayerSet fesLayerSet = this.gameObject.CreateChild("FesLayerSet2D").AddComponent<FesLayerSet>();
+				fesLayerSet.SetOffsetWorldPosition(this.SystemData.PositionOffset2D);
+				layerSetManager.SetDefaultLayerSet(fesLayerSet, true);
 			}
 		}
 

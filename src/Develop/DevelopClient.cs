@@ -181,10 +181,10 @@ namespace DalraDor.Develop
 		/// </summary>
 		private PipedData RequestGraphicStatus()
 		{
-			GraphicManager instance = KeyManager<GraphicManager, CsGraphic>.Instance;
-			string[] keys = instance.Keys.ToArray<string>();
+			GraphicManager graphicManager = KeyManager<GraphicManager, CsGraphic>.Instance;
+			string[] keys = graphicManager.Keys.ToArray<string>();
 			global::DalraDor.File.SaveBuffer saveBuffer = new global::DalraDor.File.SaveBuffer();
-			saveBuffer.OnSaveDataProcess(instance, false);
+			saveBuffer.OnSaveDataProcess(graphicManager, false);
 			PipedData pipedData = new PipedData("GraphicStatus");
 			pipedData.FromSaveBuffer(saveBuffer);
 			return pipedData;

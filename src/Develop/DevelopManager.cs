@@ -84,16 +84,16 @@ namespace DalraDor.Develop
 				return;
 			}
 			FileTag fileTag = new FileTag("PYTHON", "");
-			string text = "pytest";
-			string text2 = fileTag.ReadFile(text);
-			if (text2 == null)
+			string fileName = "pytest";
+			string source = fileTag.ReadFile(fileName);
+			if (source == null)
 			{
 				Debug.Log("python script read error");
 				return;
 			}
 			this.python = new PythonInstance();
-			this.python.SetSourceFileName(text);
-			if (!this.python.LoadWithExecute(text2))
+			this.python.SetSourceFileName(fileName);
+			if (!this.python.LoadWithExecute(source))
 			{
 				Debug.Log("python script compile error");
 				return;
@@ -270,10 +270,10 @@ namespace DalraDor.Develop
 
 		private void DebugTest()
 		{
-			GraphicManager instance = KeyManager<GraphicManager, CsGraphic>.Instance;
-			string[] keys = instance.Keys.ToArray<string>();
+			GraphicManager graphicManager = KeyManager<GraphicManager, CsGraphic>.Instance;
+			string[] keys = graphicManager.Keys.ToArray<string>();
 			global::DalraDor.File.SaveBuffer saveBuffer = new global::DalraDor.File.SaveBuffer();
-			saveBuffer.OnSaveDataProcess(instance, false);
+			saveBuffer.OnSaveDataProcess(graphicManager, false);
 			PipedData data = new PipedData("GraphicStatus");
 			data.FromSaveBuffer(saveBuffer);
 			this.SyncGraphicStatus(data);
@@ -290,17 +290,17 @@ namespace DalraDor.Develop
 		/// </summary>
 		private void SyncGraphicStatus(PipedData data, TargetGraphicType type)
 		{
-			int num = 0;
+			int index = 0;
 			for (;;)
 			{
-				string name = string.Format("{0} {1}", type.GetTypeName(), num);
-				byte[] array = data[name];
-				if (array == null)
+				string name = string.Format("{0} {1}", type.GetTypeName(), index);
+				byte[] bytes = data[name];
+				if (bytes == null)
 				{
 					break;
 				}
-				this.SyncGraphicStatus(type, num, array);
-				num++;
+				this.SyncGraphicStatus(type, index, bytes);
+				index++;
 			}
 		}
 
@@ -308,18 +308,18 @@ namespace DalraDor.Develop
 		/// The outer buffer holds a packed "status" and "filename"; the status is unpacked again
 		/// into a visual status set.
 		/// </summary>
-		private void SyncGraphicStatus(TargetGraphicType type, int index, byte[] array)
+		private void SyncGraphicStatus(TargetGraphicType type, int index, byte[] bytes)
 		{
-			global::DalraDor.File.SaveBuffer saveBuffer = global::DalraDor.File.SaveBuffer.FromByteArray(array);
+			global::DalraDor.File.SaveBuffer saveBuffer = global::DalraDor.File.SaveBuffer.FromByteArray(bytes);
 			saveBuffer.AddPackKeys(new string[]
 			{
 				"status",
 				"filename"
 			});
 			saveBuffer.Unpack();
-			global::DalraDor.File.SaveBuffer saveBuffer2 = global::DalraDor.File.SaveBuffer.FromByteArray(saveBuffer["status"]);
+			global::DalraDor.File.SaveBuffer statusBuffer = global::DalraDor.File.SaveBuffer.FromByteArray(saveBuffer["status"]);
 			CommonVisualStatusSet commonVisualStatusSet = new CommonVisualStatusSet();
-			saveBuffer2.OnLoadDataProcess(commonVisualStatusSet);
+			statusBuffer.OnLoadDataProcess(commonVisualStatusSet);
 			CommonVisualStatus newVisualStatus = commonVisualStatusSet.newVisualStatus;
 			string @string = saveBuffer.GetString("filename");
 			bool isDisplay = newVisualStatus.IsDisplay;

@@ -200,8 +200,8 @@ namespace DalraDor.Module.DalraDor2
 				mesPlane = new CsPlane();
 				mesPlane.SetVram(SingletonMonoBehaviour<global::DalraDor.DalraDor>.Instance.SystemData.SystemVram, point, resolution);
 				// The z offset of -5 from the mask puts the message plane in front of the mask.
-				Vector3 position2 = new Vector3(0f, 0f, position.z - 5f);
-				mesPlane.SetStatusPosition(position2);
+				Vector3 mesPlanePosition = new Vector3(0f, 0f, position.z - 5f);
+				mesPlane.SetStatusPosition(mesPlanePosition);
 				mesPlane.SetStatusDisplay(display: false);
 				CsLayer rootLayer = KeyManager<LayerSetManager, CsLayerSet>.Instance.DefaultVisual2DLayerSet.RootLayer;
 				mesPlane.SetParentLayer(rootLayer);
@@ -215,8 +215,8 @@ namespace DalraDor.Module.DalraDor2
 				mesImage.SetStatusDisplay(true);
 				Rect boundingBox = mesImage.GetBoundingBox();
 				// Centres the message; for example on 1280x720 a 400x100 image sits at (440, 310).
-				Vector3 position3 = new Vector3((screenResolution.x - boundingBox.width) * 0.5f, (screenResolution.y - boundingBox.height) * 0.5f, 100f);
-				mesImage.SetStatusPosition(position3);
+				Vector3 mesImagePosition = new Vector3((screenResolution.x - boundingBox.width) * 0.5f, (screenResolution.y - boundingBox.height) * 0.5f, 100f);
+				mesImage.SetStatusPosition(mesImagePosition);
 				mesImage.Invalidate();
 			}
 			// Graphic status updates are held while steps run in bulk and are released once the

@@ -43,13 +43,13 @@ namespace DalraDor.Module.DalraDor2
                     // Both keys may match in one frame; either leads to Stop.
                     if (this.cancelFlag != 0)
                     {
-                        bool flag = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.DECIDE);
-                        bool flag2 = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.CANCEL);
-                        if ((this.cancelFlag & 1) != 0 && flag2)
+                        bool decidePressed = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.DECIDE);
+                        bool cancelPressed = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.CANCEL);
+                        if ((this.cancelFlag & 1) != 0 && cancelPressed)
                         {
                             this.localFlow = Cs2FlowMovie.LocalFlow.Stop;
                         }
-                        if ((this.cancelFlag & 2) != 0 && flag)
+                        if ((this.cancelFlag & 2) != 0 && decidePressed)
                         {
                             this.localFlow = Cs2FlowMovie.LocalFlow.Stop;
                         }

@@ -54,20 +54,20 @@ namespace DalraDor.Module.DalraDor2
                         // Scales uniformly by the smaller axis ratio so the whole video fits. For
                         // example, 1280x720 on a 1920x1200 screen gives 1.5 and 1.667, so both
                         // become 1.5.
-                        Vector3 zero = Vector3.zero;
+                        Vector3 scale = Vector3.zero;
                         Vector2 videoSize = this.videoPlane.GetVideoSize();
-                        zero.x = SingletonClass<SystemData>.Instance.ScreenResolution.x / videoSize.x;
-                        zero.y = SingletonClass<SystemData>.Instance.ScreenResolution.y / videoSize.y;
-                        zero.z = 1f;
-                        if (zero.x < zero.y)
+                        scale.x = SingletonClass<SystemData>.Instance.ScreenResolution.x / videoSize.x;
+                        scale.y = SingletonClass<SystemData>.Instance.ScreenResolution.y / videoSize.y;
+                        scale.z = 1f;
+                        if (scale.x < scale.y)
                         {
-                            zero.y = zero.x;
+                            scale.y = scale.x;
                         }
                         else
                         {
-                            zero.x = zero.y;
+                            scale.x = scale.y;
                         }
-                        this.videoPlane.SetStatusScale(zero);
+                        this.videoPlane.SetStatusScale(scale);
                         this.localFlow = Cs2FlowMovieWithFade.LocalFlow.Play;
                     }
                     break;
@@ -78,13 +78,13 @@ namespace DalraDor.Module.DalraDor2
                 case Cs2FlowMovieWithFade.LocalFlow.Wait:
                     if (this.cancelFlag != 0)
                     {
-                        bool flag = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.DECIDE);
-                        bool flag2 = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.CANCEL);
-                        if ((this.cancelFlag & 1) != 0 && flag2)
+                        bool decidePressed = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.DECIDE);
+                        bool cancelPressed = SingletonMonoBehaviour<Cs2InputManager>.Instance.IsAction(Cs2InputManager.KEY.CANCEL);
+                        if ((this.cancelFlag & 1) != 0 && cancelPressed)
                         {
                             this.localFlow = Cs2FlowMovieWithFade.LocalFlow.FadeOut1;
                         }
-                        if ((this.cancelFlag & 2) != 0 && flag)
+                        if ((this.cancelFlag & 2) != 0 && decidePressed)
                         {
                             this.localFlow = Cs2FlowMovieWithFade.LocalFlow.FadeOut1;
                         }
