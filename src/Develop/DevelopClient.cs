@@ -1,6 +1,5 @@
 using System.IO;
 using System.IO.Pipes;
-using System.Linq;
 using System.Threading;
 using DalraDor.File;
 using DalraDor.Script;
@@ -182,7 +181,6 @@ namespace DalraDor.Develop
 		private PipedData RequestGraphicStatus()
 		{
 			GraphicManager graphicManager = KeyManager<GraphicManager, CsGraphic>.Instance;
-			string[] keys = graphicManager.Keys.ToArray<string>();
 			global::DalraDor.File.SaveBuffer saveBuffer = new global::DalraDor.File.SaveBuffer();
 			saveBuffer.OnSaveDataProcess(graphicManager, false);
 			PipedData pipedData = new PipedData("GraphicStatus");

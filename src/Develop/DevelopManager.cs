@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using DalraDor.File;
 using DalraDor.Module;
 using DalraDor.Script;
@@ -271,7 +270,6 @@ namespace DalraDor.Develop
 		private void DebugTest()
 		{
 			GraphicManager graphicManager = KeyManager<GraphicManager, CsGraphic>.Instance;
-			string[] keys = graphicManager.Keys.ToArray<string>();
 			global::DalraDor.File.SaveBuffer saveBuffer = new global::DalraDor.File.SaveBuffer();
 			saveBuffer.OnSaveDataProcess(graphicManager, false);
 			PipedData data = new PipedData("GraphicStatus");
@@ -320,9 +318,6 @@ namespace DalraDor.Develop
 			global::DalraDor.File.SaveBuffer statusBuffer = global::DalraDor.File.SaveBuffer.FromByteArray(saveBuffer["status"]);
 			CommonVisualStatusSet commonVisualStatusSet = new CommonVisualStatusSet();
 			statusBuffer.OnLoadDataProcess(commonVisualStatusSet);
-			CommonVisualStatus newVisualStatus = commonVisualStatusSet.newVisualStatus;
-			string @string = saveBuffer.GetString("filename");
-			bool isDisplay = newVisualStatus.IsDisplay;
 		}
 
 		private SceneSelectView sceneSelectView;

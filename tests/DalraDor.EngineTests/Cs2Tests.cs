@@ -99,7 +99,7 @@ namespace DalraDor.EngineTests
 		[Fact]
 		public void TheBacklogListsLinesNewestFirstAndReturnsToOne()
 		{
-			TaskCs2Scene task = SaveLoadTests.StartScene("0_02_06");
+			SaveLoadTests.StartScene("0_02_06");
 			SaveLoadTests.NextPage();
 			SaveLoadTests.NextPage();
 			Assert.Equal("0_02_06.3", Page);

@@ -170,7 +170,7 @@ namespace DalraDor.EngineTests
 		[Fact]
 		public void GlobalDataKeepsReadPagesAndViewedPicturesAcrossARestart()
 		{
-			TaskCs2Scene task = StartScene("0_02_06_a");
+			StartScene("0_02_06_a");
 			NextPage();
 			EndScene(ModuleDalraDor2.DalraDor2.cs2Player.GetTask());
 			Assert.True(ModuleDalraDor2.DalraDor2.SaveGlobalData());
