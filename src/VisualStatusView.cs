@@ -210,8 +210,9 @@ namespace DalraDor
         //【解像度切り替えイベント】
         public void OnChangeResolution(object sender, ResolutionEventArgs e)
         {
-            // Keeps the panel at the same relative place. Example: x 400 going from a 1920 to a
-            // 1280 screen becomes 266.67.
+            // Keeps the input area on the panel's window pixels: Position is in screen-resolution
+            // units, so it scales by the old over the new window size as LayerInputSize does.
+            // Example: x 400 going from a 1920 to a 1280 window becomes 600.
             Position.x = Position.x * e.oldScreenSize.x / e.newScreenSize.x;
             Position.y = Position.y * e.oldScreenSize.y / e.newScreenSize.y;
 

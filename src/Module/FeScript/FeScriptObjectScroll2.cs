@@ -316,7 +316,7 @@ namespace DalraDor.Module.FeScript
 				}
 				else
 				{
-					// Mouse movement having stopped also ends the drag here, not only Release.
+					// The cursor leaving the layer also ends the drag here, not only Release.
 					IsDrag = false;
 					ChangeStatus(BarStatus.Normal);
 				}
