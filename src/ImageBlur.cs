@@ -78,14 +78,14 @@ namespace DalraDor
             CreateMaskRenderer();
 
             // Each camera sees only its own layer, which is what links the passes into one chain.
-            blurCamera[0].cullingMask = 1<<8;
-            blurCamera[1].cullingMask = 1<<9;
-            blurCamera[2].cullingMask = 1<<10;
+            blurCamera[0].cullingMask = CullingMask.GetMask(CullingMask.Layer.BlurFlow01);
+            blurCamera[1].cullingMask = CullingMask.GetMask(CullingMask.Layer.BlurFlow02);
+            blurCamera[2].cullingMask = CullingMask.GetMask(CullingMask.Layer.BlurFlow03);
 
             // Quad 2 keeps the layer it was created with, so none of the three blur cameras
             // captures it.
-            blurRenderGameObject[0].layer = 9;
-            blurRenderGameObject[1].layer = 10;
+            blurRenderGameObject[0].layer = (int)CullingMask.Layer.BlurFlow02;
+            blurRenderGameObject[1].layer = (int)CullingMask.Layer.BlurFlow03;
         }
 
         public override void Update()

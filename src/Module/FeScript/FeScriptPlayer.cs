@@ -790,7 +790,7 @@ namespace DalraDor.Module.FeScript
         void CreatePrivateVariable(VariableSet vs)
         {
             privateVariableSet = vs;
-            for (int n = 0; n < 512; n++)
+            for (int n = 0; n < ScriptTask.LocalVariableCount; n++)
             {
                 privateVariableSet.IntVariable[n] = 0;
             }
