@@ -97,35 +97,20 @@ namespace DalraDor.EngineTests
 		}
 
 		/// <summary>
-		/// A line with only an object's name and a text with "$str" but no number do not stop the
-		/// script.
+		/// Lines that once stopped the script or sent it back run on to its exit code: a line with
+		/// only an object's name and a text with "$str" but no number (test_lines, 3); a single-line
+		/// if whose condition fails after a single-line else, which ends the label's if/else scan,
+		/// steps to the next line, not back to the label's first (test_ifelse, 12).
 		/// </summary>
-		[Fact]
-		public void AnObjectNameAloneAndATextWithABareStrMarkerArePassedOver()
+		[Theory]
+		[InlineData("test_lines", 3)]
+		[InlineData("test_ifelse", 12)]
+		public void PlainLinesRunOnToTheScriptsExitCode(string script, int exitCode)
 		{
-			TaskFeScript task = StartScript("test_lines");
+			TaskFeScript task = StartScript(script);
 			try
 			{
-				Assert.Equal(3, task.ExitCode);
-			}
-			finally
-			{
-				task.EndTask();
-				Engine.Frames(1);
-			}
-		}
-
-		/// <summary>
-		/// A single-line else ends the if/else scan of its label; a single-line if after it whose
-		/// condition fails steps to the next line instead of going back to the label's first line.
-		/// </summary>
-		[Fact]
-		public void AFailedIfAfterASingleLineElseStepsToTheNextLine()
-		{
-			TaskFeScript task = StartScript("test_ifelse");
-			try
-			{
-				Assert.Equal(12, task.ExitCode);
+				Assert.Equal(exitCode, task.ExitCode);
 			}
 			finally
 			{
