@@ -161,6 +161,7 @@ namespace DalraDor.Sound
 			{
 				loopingBoundary = (float)vorbisReader.TotalTime.TotalSeconds;
 				loopingSamples = vorbisReader.TotalSamples;
+				tmpLoopingSamples = loopingSamples;
 			}
 			// A non-looping clip plays from sample 0 to the last sample.
 			if (!isLoop)

@@ -60,6 +60,18 @@ namespace DalraDor.Sound
 		internal void ResetCursor()
 		{
 			cursor = 0;
+			BeginWhile();
+		}
+
+		// A while statement under the cursor loads its repeat count and starts its body again.
+		void BeginWhile()
+		{
+			if (IsEnd() || statementList[cursor].command != Command.While)
+			{
+				return;
+			}
+			loopCount = statementList[cursor].prm1 - 1;
+			statementList[cursor].script?.ResetCursor();
 		}
 
 		// スクリプトの解釈が終わったかどうか
@@ -132,6 +144,7 @@ namespace DalraDor.Sound
 						return GetStatement();
 					}
 					cursor++;
+					BeginWhile();
 					return GetStatement();
 				}
 				return null;
@@ -183,14 +196,22 @@ namespace DalraDor.Sound
 		// ボイスかどうか
 		internal bool IsVoice()
 		{
-			// The script counts as voice if any file it names is a voice for this label in the
-			// config.
+			// The script counts as voice if any file it names, in a while body too, is a voice for
+			// this label in the config.
 			var config = SingletonClass<Config.ConfigData>.Instance.Sound;
 			foreach (Statement data in statementList)
 			{
 				if (data.filename != null)
 				{
 					if (config.IsVoice(soundLabel, data.filename))
+					{
+						return true;
+					}
+				}
+				if (data.script != null)
+				{
+					data.script.SetSoundLabel(soundLabel);
+					if (data.script.IsVoice())
 					{
 						return true;
 					}

@@ -50,6 +50,8 @@ namespace DalraDor.Sound
 			}
 
 			audioScript.SetSoundLabel(SoundLabel);
+			// A while on the first line loads its repeat count.
+			audioScript.ResetCursor();
 			IsVoice = audioScript.IsVoice();
 
 			return true;

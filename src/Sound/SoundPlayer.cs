@@ -49,7 +49,8 @@ namespace DalraDor.Sound
         {
             if (soundFile != null)
             {
-                soundFile.Dispose();
+                // The file manager disposes the file and drops its entry.
+                soundFileManager.Close(soundName, soundID);
                 soundFile = null;
             }
             if (audioGameObject != null)
@@ -88,6 +89,7 @@ namespace DalraDor.Sound
 				return false;
             }
             nextID++;
+            soundName = name;
             // ゲームオブジェクトを作る.
             if (!referenceGameObject)
             {

@@ -1,9 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using DalraDor.Config;
 using DalraDor.Controller;
+using DalraDor.Sound;
 using NVorbis;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -138,6 +142,77 @@ namespace DalraDor.EngineTests
 				audio.Close(id);
 				Engine.Frames(1);
 			}
+		}
+
+		/// <summary>
+		/// %loops, "while 2" over v0001 on its first line and "while 2" over v0002 right after it:
+		/// its voices, all in while bodies, lower the BGM as a voice does, and each plays twice,
+		/// also when the script is stopped and played again.
+		/// </summary>
+		[Fact]
+		public void AnAudioScriptRepeatsEachCountedWhileAndIsAVoiceByItsWhileBodies()
+		{
+			Engine.Start();
+			System.IO.File.WriteAllText(Path.Combine(Engine.GameFolder, "DalraDor", "sound", "script", "loops.txt"),
+				"while 2\nplay v0001\nwait 0\nend\nwhile 2\nplay v0002\nwait 0\nend\n");
+			var audio = AudioManager.Instance;
+			int bgm = audio.Open("bgm", "bgm01", "bgm", true);
+			int id = audio.Open("pcm", "%loops", "pcm");
+			try
+			{
+				audio.Play(bgm);
+				Assert.True(audio.Play(id));
+				Engine.Frames(15);
+				Assert.Equal(0.5, Mixer("bgm"), 3);
+
+				audio.Stop(id);
+				Assert.True(audio.Play(id));
+				var clips = new List<AudioClip>();
+				FramesWhile(() =>
+				{
+					AudioClip clip = Source("pcm : loops")?.clip;
+					if (clip != null && !clips.Contains(clip))
+					{
+						clips.Add(clip);
+					}
+					return audio.IsPlay(id);
+				});
+				Assert.Equal(new[] { "v0001", "v0001", "v0002", "v0002" }, clips.Select(clip => clip.name));
+			}
+			finally
+			{
+				audio.Close(bgm);
+				audio.Close(id);
+				Engine.Frames(1);
+			}
+		}
+
+		/// <summary>
+		/// se01 (0.3 s, no loop points) opened to play once, then switched to loop: it plays on past
+		/// its end, and closing its channel drops its file from the file manager.
+		/// </summary>
+		[Fact]
+		public void AnSeSwitchedToLoopPlaysOnPastItsEndAndItsChannelReleasesItsFile()
+		{
+			Engine.Start();
+			var audio = AudioManager.Instance;
+			object manager = typeof(AudioManager).GetField("soundFileManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(audio);
+			var files = (IDictionary)typeof(SoundFileManager).GetField("soundList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+			int open = files.Count;
+			int id = audio.Open("se", "se01", "se");
+			try
+			{
+				Assert.True(audio.Play(id));
+				audio.Loop(id, true);
+				Assert.True(Task.Run(() => Engine.Frames(60)).Wait(10000));
+				Assert.True(audio.IsPlay(id));
+			}
+			finally
+			{
+				audio.Close(id);
+				Engine.Frames(1);
+			}
+			Assert.Equal(open, files.Count);
 		}
 
 		/// <summary>
