@@ -31,6 +31,9 @@ namespace DalraDor
         // セーブで使用する文字列.
         private const string strID = "id";
         private const string strAttribute = "attribute";
+        private const string strImageMode = "imageMode";
+        private const string strBoxWidth = "boxWidth";
+        private const string strBoxHeight = "boxHeight";
         // 所有している画像.
         private AtxImage atxImage;
         /// <summary>
@@ -63,7 +66,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicAtrasTexture()
         {
-            Dispose();
+            // Engine objects may only be touched on the main thread, so nothing is released here.
         }
         /// <summary>
         /// 破棄.
@@ -125,6 +128,7 @@ namespace DalraDor
 
             FileName = "";
             imageID = -1;
+            imageMode = ImageMode.Atx;
 
             base.ClearGraphic();
         }
@@ -325,7 +329,7 @@ namespace DalraDor
                 // ファイル名を初期化.
                 this.FileName = null;
                 // Clearing the file name makes SetBlurLevel skip the blur change and makes
-                // OnAfterLoad clear the graphic after a load.
+                // OnAfterLoad build the colour box again after a load.
                 this.imageID = -1;
                 this.atxImage = null;
             }
@@ -632,6 +636,10 @@ namespace DalraDor
             {
                 saveBuffer.SetInt(strAttribute, 0);
             }
+            // カラーボックスの情報を保存.
+            saveBuffer.SetInt(strImageMode, (int)imageMode);
+            saveBuffer.SetFloat(strBoxWidth, boxSize.x);
+            saveBuffer.SetFloat(strBoxHeight, boxSize.y);
         }
         /// <summary>
         /// 読み込み処理.
@@ -658,6 +666,15 @@ namespace DalraDor
                     gvs.Attribute.Import(attribute);
                 }
             }
+            imageMode = (ImageMode)saveBuffer.GetInt(strImageMode);
+            boxSize = new Vector2(saveBuffer.GetFloat(strBoxWidth), saveBuffer.GetFloat(strBoxHeight));
+            if (imageMode == ImageMode.ColorBox)
+            {
+                // With no file name the load above cleared the picture: a colour box takes its
+                // saved status and motions again.
+                LoadMotion(saveBuffer);
+                File.SaveBuffer.FromByteArray(saveBuffer[strStatus])?.OnLoadDataProcess(VisualStatusSet);
+            }
 
             return ret;
         }
@@ -671,6 +688,9 @@ namespace DalraDor
 
             keys.Add(strID);
             keys.Add(strAttribute);
+            keys.Add(strImageMode);
+            keys.Add(strBoxWidth);
+            keys.Add(strBoxHeight);
 
             return keys;
         }
@@ -681,9 +701,15 @@ namespace DalraDor
         public override bool OnAfterLoad()
         {
             bool ret = base.OnAfterLoad();
-            // ロードされたファイル名が存在しない場合はクリア処理.
+            // ロードされたファイル名が存在しない場合はクリア処理. A colour box is made again.
             if (string.IsNullOrEmpty(this.FileName))
             {
+                if (imageMode == ImageMode.ColorBox)
+                {
+                    SetStatusColorBox(newVisualStatus.Color, boxSize);
+                    UpdateStatus();
+                    return ret;
+                }
                 ClearGraphic();
                 return ret;
             }

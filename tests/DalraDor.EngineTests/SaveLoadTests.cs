@@ -165,6 +165,29 @@ namespace DalraDor.EngineTests
 		}
 
 		/// <summary>
+		/// A colour box shown on an earlier page than the saved one is built again by the load, at
+		/// its size, in its colour, shown.
+		/// </summary>
+		[Fact]
+		public void ALoadBuildsAgainAColourBoxOfAnEarlierPage()
+		{
+			TaskCs2Scene task = EffectsTests.StartScene("boxsave", "cg 3 colorbox 255 0 0 128 200 100\ncg 3 disp 1\n【葵】一。\n#600 = 2\n【葵】二。\n#600 = 3\n【葵】三。\n");
+			NextPage();
+			task.GetPlayer().ReceiveMessage(0xFFFF0003u, 0, (int)Cs2Player.CommandMessageID.QSAVE);
+			NextPage();
+			task.GetPlayer().ReceiveMessage(0xFFFF0003u, 0, (int)Cs2Player.CommandMessageID.QLOAD);
+			Engine.Frames(90);
+			Cs2Player player = ModuleDalraDor2.DalraDor2.cs2Player;
+			Assert.Equal("boxsave.2", player.GetTask().LabelBlocks.CurrentBlockName);
+			var box = (CsGraphicAtrasTexture)Graphic("cg 3");
+			Assert.Equal(new Vector2(200, 100), box.boxSize);
+			GameObject mesh = box.GraphicImageGameObject.transform.GetChild(0).gameObject;
+			Assert.True(mesh.activeInHierarchy);
+			Assert.Equal(new Color(1f, 0f, 0f, 128 / 255f), mesh.GetComponent<MeshRenderer>().material.color);
+			EndScene(player.GetTask());
+		}
+
+		/// <summary>
 		/// Read pages and viewed pictures go into the global save and come back from it.
 		/// </summary>
 		[Fact]
