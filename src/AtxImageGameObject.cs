@@ -237,8 +237,7 @@ namespace DalraDor
             {
                 foreach (var t in set.TextureIndexList)
                 {
-                    // With a custom material set, every slot gets the same shared instance, so
-                    // mainTexture ends as the last texture assigned.
+                    // With a custom material set, every slot gets its own copy of it.
                     GetMaterial(imageflip, true, out materials[materialtrunk]);
                     if (set.AtxImage as AtxImage is AtxImage atximage)
                     {
@@ -503,7 +502,7 @@ namespace DalraDor
             //ユーザーが与えたマテリアルが有ったら優先的に使用する（マスク画像として利用）。
             if (customMaterial != null)
             {
-                mat = customMaterial;
+                mat = Instantiate(customMaterial);
                 SetMaterialParam(mat);
                 return true;
             }

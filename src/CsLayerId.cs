@@ -247,8 +247,8 @@ namespace DalraDor
 				// 所属が包括関係
 				if ( -1 != System.Array.IndexOf( layerTypes, IdToType( item.Key ) ) )
 				{
-					// ビルドしてリストに登録
-					list[IdToNumber( item.Key )] = item.Value;
+					// ビルドしてリストに登録: keyed by the whole LayerId, as numbers repeat across types
+					list[item.Key] = item.Value;
 				}
 			}
 

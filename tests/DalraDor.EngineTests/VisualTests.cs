@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using DalraDor.Controller;
 using DalraDor.Module.DalraDor2;
 using DalraDor.Value;
@@ -37,7 +38,8 @@ namespace DalraDor.EngineTests
 
 		/// <summary>
 		/// A two-part image loaded into "cg 2" as a scene line does: the dif draws body variant 1
-		/// and face variant 0, and the attribute rectangle is read back by id.
+		/// and face variant 0, and the attribute rectangle is read back by id; the layers of the
+		/// graphic and plane types, whose numbers repeat, are all in their dictionary.
 		/// </summary>
 		[Fact]
 		public void GraphicControllerLoadsATwoPartDifWithItsBlocksAndAttributes()
@@ -53,8 +55,27 @@ namespace DalraDor.EngineTests
 			Assert.Equal((48, 20, 4, 2, 255), (x, y, width, height, color));
 			graphic.CommandAttr("cg 2", 8, out x, out y, out width, out height, out color);
 			Assert.Equal((0, 0, 0, 0, 0), (x, y, width, height, color));
+			var types = new[] { LayerType.Graphic, LayerType.Plane };
+			Assert.Equal(CsLayerId.GetLayerList(types).Count, CsLayerId.GetLayerDictionary(types).Count);
 
 			graphic.CommandRemove("cg 2");
+			Engine.Frames(1);
+		}
+
+		/// <summary>
+		/// A picture given a custom material draws each of its two textures with its own copy of it.
+		/// </summary>
+		[Fact]
+		public void APictureWithACustomMaterialDrawsEachTextureWithItsOwnCopy()
+		{
+			Engine.Start();
+			WriteChara();
+			var picture = new CsGraphicAtrasTexture();
+			picture.SetCustomMaterial("AtxImageMaterialPoint");
+			Assert.True(picture.ReadFile("chara,1,0"));
+			Material[] materials = Mesh(picture.GraphicImageGameObject).GetComponent<MeshRenderer>().materials;
+			Assert.Equal(new[] { "chara_body.png", "chara_face.png" }, materials.Select(material => material.mainTexture.name));
+			picture.Dispose();
 			Engine.Frames(1);
 		}
 
