@@ -81,8 +81,7 @@ namespace DalraDor
 
         public override void Dispose()
         {
-            // DestroyObject runs only once even if Dispose is called again, for example by the
-            // finalizer.
+            // DestroyObject runs only once even if Dispose is called again.
             if (!isDispose)
             {
                 DestroyObject();
@@ -91,7 +90,7 @@ namespace DalraDor
         }
         ~CsGraphic()
         {
-            this.Dispose();
+            // Engine objects may only be touched on the main thread, so nothing is released here.
         }
 
         public void UpdateKeyName(string keyName)

@@ -20,7 +20,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicCaptureTexture()
         {
-            Dispose();
+            // Engine objects may only be touched on the main thread, so nothing is released here.
         }
         /// <summary>
         /// 破棄.

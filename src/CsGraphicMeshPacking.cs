@@ -48,9 +48,7 @@ namespace DalraDor
 		/// </summary>
 		~CsGraphicMeshPacking()
 		{
-			// The finalizer calls Dispose as well, so Dispose can run twice: once explicitly and
-			// once from here.
-			Dispose();
+			// Engine objects may only be touched on the main thread, so nothing is released here.
 		}
 
 		/// <summary>

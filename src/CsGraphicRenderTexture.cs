@@ -45,10 +45,7 @@ namespace DalraDor
         /// </summary>
         ~CsGraphicRenderTexture()
         {
-            // Unity objects cannot be destroyed from the finalizer thread.
-            cameraObject = null;
-            renderTexture = null;
-            Dispose(); 
+            // Engine objects may only be touched on the main thread, so nothing is released here.
         }
 
         /// <summary>

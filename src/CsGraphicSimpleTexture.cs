@@ -33,8 +33,7 @@ namespace DalraDor
 		{
             if (GraphicImageGameObject != null)
             {
-				// The object is set to null after Destroy, so a second Dispose call, for example
-				// from the finalizer, skips it.
+				// The object is set to null after Destroy, so a second Dispose call skips it.
 				GameObject.Destroy(GraphicImageGameObject);
                 GraphicImageGameObject = null;
             }
@@ -47,7 +46,7 @@ namespace DalraDor
 		/// </summary>
 		~CsGraphicSimpleTexture()
 		{
-			Dispose();
+			// Engine objects may only be touched on the main thread, so nothing is released here.
 		}
 
 		/// <summary>
