@@ -46,8 +46,8 @@ namespace DalraDor
                 // VRAM Y grows downward while world Y grows upward, so the VRAM offset is added to
                 // X but subtracted from Y.
                 ma.Min = new Vector3(SingletonClass<SystemData>.Instance.VramBasePosition.x + vp.x, SingletonClass<SystemData>.Instance.VramBasePosition.y - vp.y, 0);
-                // Max is Min plus the size with no flip of Y, unlike the layer set mapping.
-                ma.Max = ma.Min + (Vector3Int)vram.VramSize;
+                // Max is Min plus the size with Y flipped, as in the layer set mapping.
+                ma.Max = ma.Min + (Vector3Int)vram.VramSize.FlipY();
                 vram.OnChangeWorldMap(ma);
             }
         }
