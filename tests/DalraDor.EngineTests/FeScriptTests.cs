@@ -73,16 +73,20 @@ namespace DalraDor.EngineTests
 
 		/// <summary>
 		/// A push handler that waits ends there: the main script goes on from its own line, not
-		/// from the handler's line after the wait.
+		/// from the handler's line after the wait; the focus the pointer gives the button first,
+		/// which has no handler, leaves the main script's wait as it was too.
 		/// </summary>
 		[Fact]
 		public void AHandlerThatWaitsReturnsTheMainScriptToWhereItWas()
 		{
+			UnityEngine.Input.mousePosition = UnityEngine.Vector3.zero;
 			TaskFeScript task = StartScript("test_handler_wait");
 			try
 			{
-				Engine.Frames(2);
+				Engine.Frames(1);
 				// btn is at 100,100 (240x60) from the top left.
+				UnityEngine.Input.mousePosition = new UnityEngine.Vector3(220, 590, 0);
+				Engine.Frames(1);
 				Engine.Click(220, 590);
 				Engine.Frames(12);
 

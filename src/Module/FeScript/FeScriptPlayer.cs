@@ -517,11 +517,9 @@ namespace DalraDor.Module.FeScript
             string name = tag + ".0";
             if (labelBlocks.SetCurrentBlock(name) == false)
             {
+                // PopCurrent restores the line the handler was called from, where the caller
+                // goes on, as after a handler that ran.
                 PopCurrent();
-                // PopCurrent had restored the current line without stepping, and Play will step
-                // once more afterward, so back up one line to end where the handler was called
-                // from.
-                labelBlocks.StepLine(-1);
             }
             else
             {
