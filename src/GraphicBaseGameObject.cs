@@ -14,42 +14,34 @@ namespace DalraDor
         /// Each getter reads OwnerGraphic.Status directly, so it throws while Initialize has not
         /// been called.
         /// </summary>
-        [SerializeField]
         private bool IsDisplay
         {
             get { return OwnerGraphic.Status.IsDisplay; }
         }
-        [SerializeField]
         private Vector3 Anchor
         {
             get { return OwnerGraphic.Status.Anchor; }
         }
-        [SerializeField]
         private Vector3 Position
         {
             get { return OwnerGraphic.Status.Position; }
         }
-        [SerializeField]
         private Vector3 Scale
         {
             get { return OwnerGraphic.Status.Scale; }
         }
-        [SerializeField]
         private Vector3 Rotate
         {
             get { return OwnerGraphic.Status.Rotate; }
         }
-        [SerializeField]
         private Vector3 Shift
         {
             get { return OwnerGraphic.Status.Shift; }
         }
-        [SerializeField]
         private Color32 Color
         {
             get { return OwnerGraphic.Status.Color; }
         }
-        [SerializeField]
         private Color Tone
         {
             get { return OwnerGraphic.Status.Tone; }

@@ -9,16 +9,16 @@ namespace DalraDor {
         /// <summary>
         /// These getters read through OwnerPlane, so they throw until Initialize has been called.
         /// </summary>
-        [SerializeField] private bool                IsDisplay { get { return OwnerPlane.Status.IsDisplay; } } // 表示状態 Status.VisualStatusで持つように通知
+        private bool                IsDisplay { get { return OwnerPlane.Status.IsDisplay; } } // 表示状態 Status.VisualStatusで持つように通知
 
-        [SerializeField] private Vector3            Anchor   { get { return OwnerPlane.Status.Anchor; } }       // アンカー値 Status.VisualStatusで持つように通知
-        [SerializeField] private Vector3            Position { get { return OwnerPlane.Status.Position; } }    // 平行移動値 Status.VisualStatusで持つように通知
-        [SerializeField] private Vector3            Scale    { get { return OwnerPlane.Status.Scale; } }       // 拡大値 Status.VisualStatusで持つように通知
-        [SerializeField] private Vector3            Rotate { get { return OwnerPlane.Status.Rotate; } }       // 回転値 Status.VisualStatusで持つように通知
-        [SerializeField] private Vector3            Shift { get { return OwnerPlane.Status.Shift; } }        // 振動値 Status.VisualStatusで持つように通知
+        private Vector3            Anchor   { get { return OwnerPlane.Status.Anchor; } }       // アンカー値 Status.VisualStatusで持つように通知
+        private Vector3            Position { get { return OwnerPlane.Status.Position; } }    // 平行移動値 Status.VisualStatusで持つように通知
+        private Vector3            Scale    { get { return OwnerPlane.Status.Scale; } }       // 拡大値 Status.VisualStatusで持つように通知
+        private Vector3            Rotate { get { return OwnerPlane.Status.Rotate; } }       // 回転値 Status.VisualStatusで持つように通知
+        private Vector3            Shift { get { return OwnerPlane.Status.Shift; } }        // 振動値 Status.VisualStatusで持つように通知
 
-        [SerializeField] private Color32            Color    { get { return OwnerPlane.Status.Color; } }       // 色 Status.VisualStatusで持つように通知
-        [SerializeField] private Color              Tone     { get { return OwnerPlane.Status.Tone; } }        // 調整
+        private Color32            Color    { get { return OwnerPlane.Status.Color; } }       // 色 Status.VisualStatusで持つように通知
+        private Color              Tone     { get { return OwnerPlane.Status.Tone; } }        // 調整
 
 
         //------------------------------------------------------------
