@@ -81,6 +81,12 @@ namespace DalraDor.Sound
 
         public bool Open(string soundlabel, string name, float intro, float looping, int introsample, int loopingsample)
         {
+            // A file this player opened before is closed in the file manager first.
+            if (soundFile != null)
+            {
+                soundFileManager.Close(soundName, soundID);
+                soundFile = null;
+            }
             // オープンする.
             soundID = nextID;
             // isLoop must be set before Open for it to reach the sound file.

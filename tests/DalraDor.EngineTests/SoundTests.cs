@@ -57,6 +57,15 @@ namespace DalraDor.EngineTests
 			return pulled;
 		}
 
+		/// <summary>
+		/// The sound files open in AudioManager's file manager.
+		/// </summary>
+		private static IDictionary OpenFiles()
+		{
+			object manager = typeof(AudioManager).GetField("soundFileManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AudioManager.Instance);
+			return (IDictionary)typeof(SoundFileManager).GetField("soundList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+		}
+
 		private static float[] Decode(string file, int start, int count)
 		{
 			using (var reader = new VorbisReader(Path.Combine(Engine.GameFolder, "DalraDor", "sound", file)))
@@ -147,7 +156,7 @@ namespace DalraDor.EngineTests
 		/// <summary>
 		/// %loops, "while 2" over v0001 on its first line and "while 2" over v0002 right after it:
 		/// its voices, all in while bodies, lower the BGM as a voice does, and each plays twice,
-		/// also when the script is stopped and played again.
+		/// also when the script is stopped and played again, each file open only while it plays.
 		/// </summary>
 		[Fact]
 		public void AnAudioScriptRepeatsEachCountedWhileAndIsAVoiceByItsWhileBodies()
@@ -156,6 +165,7 @@ namespace DalraDor.EngineTests
 			System.IO.File.WriteAllText(Path.Combine(Engine.GameFolder, "DalraDor", "sound", "script", "loops.txt"),
 				"while 2\nplay v0001\nwait 0\nend\nwhile 2\nplay v0002\nwait 0\nend\n");
 			var audio = AudioManager.Instance;
+			int open = OpenFiles().Count;
 			int bgm = audio.Open("bgm", "bgm01", "bgm", true);
 			int id = audio.Open("pcm", "%loops", "pcm");
 			try
@@ -178,6 +188,8 @@ namespace DalraDor.EngineTests
 					return audio.IsPlay(id);
 				});
 				Assert.Equal(new[] { "v0001", "v0001", "v0002", "v0002" }, clips.Select(clip => clip.name));
+				// The script has ended and closed its channel: only the BGM is open.
+				Assert.Equal(open + 1, OpenFiles().Count);
 			}
 			finally
 			{
@@ -196,9 +208,7 @@ namespace DalraDor.EngineTests
 		{
 			Engine.Start();
 			var audio = AudioManager.Instance;
-			object manager = typeof(AudioManager).GetField("soundFileManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(audio);
-			var files = (IDictionary)typeof(SoundFileManager).GetField("soundList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-			int open = files.Count;
+			int open = OpenFiles().Count;
 			int id = audio.Open("se", "se01", "se");
 			try
 			{
@@ -212,7 +222,7 @@ namespace DalraDor.EngineTests
 				audio.Close(id);
 				Engine.Frames(1);
 			}
-			Assert.Equal(open, files.Count);
+			Assert.Equal(open, OpenFiles().Count);
 		}
 
 		/// <summary>
